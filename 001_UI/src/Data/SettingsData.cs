@@ -1,0 +1,14 @@
+using System;
+
+namespace Data
+{
+    [Serializable]
+    public class SettingsData
+    {
+        public bool IsSoundOn;
+        
+        public int DataVersion;
+        
+        public string ClientVersion;
+    }
+}

@@ -1,0 +1,130 @@
+using UnityEngine;
+using System;
+using Data;
+
+namespace Sound
+{
+    /// <summary>
+    /// Pooled player for one clip at a time; IsFree tells the pool whether it can be reused, and Id
+    /// identifies the current play request.
+    /// </summary>
+    public class SoundSource : MonoBehaviour
+    {
+        public int Id { get; set; }
+
+        public bool IsFree;
+
+        public AudioSource source;
+        private float duration;
+        private float startTimestamp;
+        public float TimePlayed { get { return Time.time - startTimestamp; } }
+        public float Duration { get { return duration; } }
+        public float StartTimestamp { get { return startTimestamp; } }
+        private SoundResourceData data;
+
+        private bool isInited = false;
+        /// <summary>
+        /// Safe to call repeatedly; reuses an assigned or attached AudioSource and only adds one
+        /// when none exists.
+        /// </summary>
+        public void Init()
+        {
+            IsFree = true;
+            if (source == null)
+            {
+                source = GetComponent<AudioSource>();
+                if (source == null)
+                {
+                    source = gameObject.AddComponent<AudioSource>();
+                }
+            }
+
+            isInited = true;
+        }
+
+        public void Play(int id, SoundResourceData data)
+        {
+            if (!isInited)
+            {
+                this.Init();
+            }
+
+            this.Id = id;
+            this.data = data;
+
+            this.transform.position = data.Position;
+
+            source.clip = (AudioClip)data.GetResource();
+            try
+            {
+                // A non-positive Duration means play the whole clip, so a 3.5 s clip with Duration
+                // 0 stops after 3.5 s.
+                duration = data.Duration <= 0 ? source.clip.length : data.Duration;
+            }
+            catch (Exception e)
+            {
+                Debug.LogErrorFormat("Exception in SoundManager.PlaySound with message = {0}", e.Message);
+            }
+
+            source.loop = data.PlayMode == SoundPlaymode.Loop;
+
+            // A positive Offset delays the logical start; Update starts playback once Time.time
+            // reaches that point.
+            if (data.Offset <= 0)
+            {
+                startTimestamp = Time.time;
+            }
+            else
+            {
+                startTimestamp = Time.time + data.Offset;
+            }
+
+            source.volume = data.Volume;
+
+            source.Play();
+            IsFree = false;
+        }
+        public void Stop()
+        {
+            source.Stop();
+            source.clip = null;
+            IsFree = true;
+        }
+        public void Pause()
+        {
+            source.Pause();
+        }
+
+        /// <summary>
+        /// Drives timing: stops non-looping sounds after duration and restarts a stopped source
+        /// while still inside its window.
+        /// </summary>
+        void Update()
+        {
+            if (source != null)
+            {
+                if (source.isPlaying)
+                {
+                    // Looping sounds never stop here, only through an explicit Stop.
+                    if (Time.time >= startTimestamp + duration && data.PlayMode != SoundPlaymode.Loop)
+                    {
+                        Stop();
+                    }
+                }
+                else
+                {
+                    // A source that is not playing but inside its window is resumed, so a paused
+                    // sound restarts within the next frame.
+                    if (Time.time >= startTimestamp && Time.time <= startTimestamp + duration)
+                    {
+                        source.Play();
+                    }
+                    else
+                    {
+                        Stop();
+                    }
+                }
+            }
+        }
+    }
+}

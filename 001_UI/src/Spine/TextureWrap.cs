@@ -1,0 +1,8 @@
+namespace Spine {
+	public enum TextureWrap {
+		/// <summary>
+		/// MirroredRepeat is zero, so it, not Repeat, is the default value.
+		/// </summary>
+		MirroredRepeat, ClampToEdge, Repeat
+	}
+}

@@ -1,0 +1,147 @@
+using Core;
+using Data;
+using Data.Localization;
+using DG.Tweening;
+using Game.Match3;
+using Server;
+using System;
+using System.Collections.Generic;
+using UI.TopInterface;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI.Popups
+{
+    /// <summary>
+    /// Pre-date popup: shows currency, zone rewards and power-up slots, and reports start or close
+    /// through the popup callbacks.
+    /// </summary>
+    public class UIStartMatchPopup : UIBasePopup
+    {
+        [SerializeField]
+        private Button startButton;
+
+        [SerializeField]
+        private Button closeButton;
+
+        [SerializeField]
+        private Button shadow;
+
+        [Header("Top")]
+        [SerializeField]
+        private Text title;
+
+        [SerializeField]
+        private Text hardCurrencyValue;
+
+        [SerializeField]
+        private Text softCurrencyValue;
+
+        [SerializeField]
+        private Button addDollarsButton;
+
+        [SerializeField]
+        private Button addCrystalsButton;
+
+        [Header("Power Ups")]
+        [SerializeField]
+        private List<UIPowerUpElement> powerUps;
+
+        [Header("Rewards")]
+        [SerializeField]
+        private RewardElement rewardPrefab;
+
+        [SerializeField]
+        private RectTransform rewardsTransform;
+
+        private MatchGameMode mode;
+
+        private StartMatchPopupData data;
+
+        public override void Init(int weight, object data, Action<UIBasePopup> confirmCallback, Action<UIBasePopup> cancelCallback, int? order = default(int?))
+        {
+            base.Init(weight, data, confirmCallback, cancelCallback, order);
+            this.data = (StartMatchPopupData)data;
+            mode = this.data.mode;
+            // A non-closable popup hides both the close button and the shadow, so start is the
+            // only way out.
+            closeButton.gameObject.SetActive(this.data.isClosable);
+            shadow.gameObject.SetActive(this.data.isClosable);
+            DatingGirlData selectedGirl = MainInterface.Instance.PlayerData.MainData.SelectedGirl;
+            // Classic and FirstGame use the ordinary date title; every other mode counts as a
+            // super date.
+            title.text = string.Format(LocalizationManager.Instance.GetLocalizedText((mode == MatchGameMode.Classic || mode == MatchGameMode.FirstGame) ? "date_with" : "super_date_with"));
+            if (powerUps != null)
+            {
+                foreach (UIPowerUpElement powerUp in powerUps)
+                {
+                    powerUp.Init(mode);
+                }
+            }
+
+            foreach (ZoneReward zoneReward in MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.ZoneRewards)
+            {
+                // A reward element is created for each zone reward on every Init; none are cleared
+                // beforehand.
+                UnityEngine.Object.Instantiate(rewardPrefab, rewardsTransform, worldPositionStays: false).Init(zoneReward);
+            }
+
+            startButton.onClick.AddListener(OnStartButtonClick);
+            closeButton.onClick.AddListener(OnCloseButtonClick);
+            // Listeners are cleared first so repeated Init calls do not stack shop openings.
+            addDollarsButton.onClick.RemoveAllListeners();
+            addDollarsButton.onClick.AddListener(BuySoft);
+            addCrystalsButton.onClick.RemoveAllListeners();
+            addCrystalsButton.onClick.AddListener(BuyHard);
+            MainInterface.Instance.PlayerData.MainData.OnMainDataChanged += Refresh;
+            Refresh();
+        }
+
+        private void Refresh()
+        {
+            Maindata mainData = MainInterface.Instance.PlayerData.MainData;
+            hardCurrencyValue.text = mainData.HardCurrency.ToString();
+            softCurrencyValue.text = mainData.SoftCurrency.ToString();
+        }
+
+        private void OnStartButtonClick()
+        {
+            // The currency subscription must be removed on both exits, or a closed popup would
+            // keep receiving data changes.
+            MainInterface.Instance.PlayerData.MainData.OnMainDataChanged -= Refresh;
+            if (confirmCallback != null)
+            {
+                confirmCallback(this);
+            }
+        }
+
+        private void OnCloseButtonClick()
+        {
+            // Closing clears every selected power-up so picks do not carry into the next date.
+            MainInterface.Instance.PlayerData.MainData.SelectedPowerUp = PowerUpType.None;
+            MainInterface.Instance.PlayerData.MainData.OnMainDataChanged -= Refresh;
+            if (cancelCallback != null)
+            {
+                cancelCallback(this);
+            }
+        }
+
+        private void BuySoft()
+        {
+            Action action = delegate
+            {
+                UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Cash, 2);
+            };
+            action();
+        }
+
+        private void BuyHard()
+        {
+            Action action = delegate
+            {
+                UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Crystals, 2);
+            };
+            action();
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UITutorialArrowTweener : MonoBehaviour
+{
+    [SerializeField]
+    private float animationTimeOffset;
+    [SerializeField]
+    private float animationCoordsOffset;
+
+    [SerializeField]
+    private Image image;
+
+    private Tween animation;
+    private Tweener animationTweener;
+    private RectTransform rectT;
+
+    private void Awake()
+    {
+        if (this == null || transform == null)
+        {
+            return;
+        }
+
+        // Each loop of the delayed call, with yoyo over 999 loops, fires PlayAnimation once,
+        // starting one up-and-down jump per animationTimeOffset period. The final true makes it
+        // ignore Time.timeScale.
+        this.animation = DOVirtual.DelayedCall(this.animationTimeOffset, this.PlayAnimation, true)
+            .SetLoops(999, LoopType.Yoyo);
+
+        this.rectT = GetComponent<RectTransform>();
+
+        image.DOFade(1, this.animationTimeOffset);
+    }
+
+    private void Start()
+    {
+    }
+
+    private void PlayAnimation()
+    {
+        this.StartCoroutine(this.Jump());
+    }
+
+    private IEnumerator Jump()
+    {
+        // Both halves take animationTimeOffset / 2, so one jump fits within one delay period; with
+        // 1s and offset 20, it moves up 20 over 0.5s, then back down over 0.5s.
+        this.animationTweener = transform.DOLocalMoveY(transform.localPosition.y + animationCoordsOffset,
+            animationTimeOffset / 2);
+        yield return new WaitForSeconds(animationTimeOffset / 2);
+        // Reads localPosition after the wait, so the down move starts from wherever the up tween
+        // ended.
+        this.animationTweener = transform.DOLocalMoveY(transform.localPosition.y - animationCoordsOffset,
+            this.animationTimeOffset / 2);
+        yield return new WaitForSeconds(animationTimeOffset / 2);
+    }
+
+    private void OnDestroy()
+    {
+        // Tweens are killed on destroy so they never touch this transform after it is gone.
+        if (this.animationTweener != null)
+        {
+            this.animationTweener.Kill();
+            this.animationTweener = null;
+        }
+
+        if (this.animation != null)
+        {
+            this.animation.Kill();
+            this.animation = null;
+        }
+
+        this.StopAllCoroutines();
+    }
+}

@@ -1,0 +1,128 @@
+using Tutorial;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UITutorialElement : MonoBehaviour
+{
+    [SerializeField]
+    private bool enabled;
+    [SerializeField]
+    private GameObject highlight;
+    [SerializeField]
+    private TriggerType triggerType;
+    [SerializeField]
+    private TutorialType tutorialType;
+    [SerializeField]
+    private TutorialStageType tutorialStageType;
+
+    private Canvas canvas;
+    private int sortingOrder;
+
+    private void Awake()
+    {
+        switch (this.triggerType)
+        {
+            case TriggerType.Tutorial:
+                // Only the events matching triggerType are subscribed, but OnDestroy unsubscribes
+                // all four, which is harmless for handlers never added.
+                Core.Singleton<TutorialManager>.Instance.OnTutorialStarted += this.OnTutorialStart;
+                Core.Singleton<TutorialManager>.Instance.OnTutorialEnded += this.OnTutorialEnd;
+                break;
+            case TriggerType.TutorialStage:
+                Core.Singleton<TutorialManager>.Instance.OnTutorialStageStarted += this.OnTutorialStageStarted;
+                Core.Singleton<TutorialManager>.Instance.OnTutorialStageEnded += this.OnTutorialStageEnded;
+                break;
+        }
+
+        // Highlighted elements are drawn at sorting order 152 so they render over the rest of the
+        // UI.
+        this.sortingOrder = 152;
+
+        if (this.highlight != null)
+        {
+            this.highlight.SetActive(false);
+        }
+    }
+
+    public void Enabled(bool enable)
+    {
+        this.enabled = enable;
+    }
+    
+    private void OnTutorialStart(Tutorial.Tutorial tutorial)
+    {
+        // The element is highlighted only when its own tutorial starts and it is enabled.
+        if (this.tutorialType == tutorial.Type && this.enabled)
+        {       
+            this.canvas = this.GetComponent<Canvas>();
+            if (this.canvas == null)
+            {
+                // A Canvas is added when absent, and overrideSorting is what lets this element
+                // sort apart from its parent canvas.
+                this.canvas = this.gameObject.AddComponent<Canvas>();
+            }
+
+            this.canvas.overrideSorting = true;
+            this.canvas.sortingOrder = this.sortingOrder;
+            
+            if (this.highlight != null)
+            {
+                this.highlight.SetActive(true);
+            }
+        }
+    }
+
+    private void OnTutorialEnd(Tutorial.Tutorial tutorial)
+    {
+        if (this.tutorialType == tutorial.Type)
+        {
+            if (this.highlight != null)
+            {
+                this.highlight.SetActive(false);
+            }
+
+            // Destroys the canvas even if it was on the object beforehand rather than added here.
+            GameObject.Destroy(this.canvas);
+        }
+    }
+    private void OnTutorialStageStarted(TutorialStage stage)
+    {
+        if (this.tutorialStageType == stage.Id && this.enabled)
+        {
+            this.canvas = this.GetComponent<Canvas>();
+            if (this.canvas == null)
+            {
+                this.canvas = this.gameObject.AddComponent<Canvas>();
+            }
+
+            this.canvas.overrideSorting = true;
+            this.canvas.sortingOrder = this.sortingOrder;
+
+            if (this.highlight != null)
+            {
+                this.highlight.SetActive(true);
+            }
+        }
+    }
+
+    private void OnTutorialStageEnded(TutorialStage stage)
+    {
+        if (this.tutorialStageType == stage.Id)
+        {
+            if (this.highlight != null)
+            {
+                this.highlight.SetActive(false);
+            }
+
+            GameObject.Destroy(this.canvas);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        Core.Singleton<TutorialManager>.Instance.OnTutorialStarted -= this.OnTutorialStart;
+        Core.Singleton<TutorialManager>.Instance.OnTutorialEnded -= this.OnTutorialEnd;
+        Core.Singleton<TutorialManager>.Instance.OnTutorialStageStarted -= this.OnTutorialStageStarted;
+        Core.Singleton<TutorialManager>.Instance.OnTutorialStageEnded -= this.OnTutorialStageEnded;
+    }
+}
