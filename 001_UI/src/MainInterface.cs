@@ -90,8 +90,8 @@ public class MainInterface : Singleton<MainInterface>
 
         AsyncUtil.Execute(
                 AssetBundleManager.Instance.LoadBundlesByTrigger(response.item.is_new_user ?
-                                                                    AssetBundleDownloadTriggerType.MainDownloadNewUser :
-                                                                    AssetBundleDownloadTriggerType.MainDownloadOldUser, ""),
+                                                                    AssetBundleDownloadTriggerType.RegisterNewUser :
+                                                                    AssetBundleDownloadTriggerType.LoginUser, ""),
                 action);
 
 
@@ -107,7 +107,7 @@ public class MainInterface : Singleton<MainInterface>
                 TitleKey = "warning",
                 DescriptionKey = "check_internet_connection",
             },
-            PopupTargetType.Main,
+            1,
             (UIBasePopup confirmP) =>
             {
                 // Either button retries, so startup waits here until the network is reachable.
@@ -170,7 +170,7 @@ public class MainInterface : Singleton<MainInterface>
                             TitleKey = "warning",
                             DescriptionKey = "update_version",
                         },
-                        PopupTargetType.Main,
+                        1,
                         (UIBasePopup confirmP) =>
                         {
                             Application.OpenURL("https://play.google.com/store/apps/details?id=com.torbenia.passionpuzzle");

@@ -53,7 +53,7 @@ public class QuestManager : Singleton<QuestManager>
                     if (quest.Id == 35)
                     {
                         // если завершили последнее задание, показываем сообщение что это последнее
-                        UIPopupManager.Instance.ShowPopup(UIpopupType.QuestEnding, null, 1);
+                        UIPopupManager.Instance.ShowPopup(UIpopupType.InformPopup, new InformPopupInfo { TitleKey = "quests_ending_title", DescriptionKey = "quests_ending_description" }, 1);
                         return;
                     }
                     else

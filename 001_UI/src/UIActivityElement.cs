@@ -1,5 +1,5 @@
 using Core;
-using Utils.EnumUtils;
+using static Utils.EnumUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -120,12 +120,12 @@ public class UIAffectionElement : MonoBehaviour
                                     type = NewPhotoPopupType.outfit
                                 };
 
-                                // The photo popup opens only once the new-photo popup has opened
-                                // successfully, and both share the same data.
-                                UIPopupManager.Instance.ShowPopup(UIpopupType.NewPhotoPopup, popupData, isBlockBackLayer: true, 
-                                    onOpenSuccess: (popup) =>
+                                // The photo popup opens only once the new-photo popup is confirmed
+                                // (its view button), and both share the same data.
+                                UIPopupManager.Instance.ShowPopup(UIpopupType.NewPhotoPopup, popupData, 
+                                    confirmCallback: (popup) =>
                                     {
-                                        UIPopupManager.Instance.ShowPopup(UIpopupType.PhotoPopup, popupData, isBlockBackLayer: true);
+                                        UIPopupManager.Instance.ShowPopup(UIpopupType.PhotoPopup, popupData);
                                     });
                             }
                         }

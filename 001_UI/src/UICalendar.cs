@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Core;
-using Food.DailyReward;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Data;
-using Food.DailyReward;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

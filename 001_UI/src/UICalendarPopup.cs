@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core;
-using Food.DailyReward;
 using Data;
 using Game;
 using Server;

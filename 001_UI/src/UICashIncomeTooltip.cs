@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Core;
-using Core.Configuration;
 using DG.Tweening;
 using UI.Tooltip;
 using UnityEngine;

@@ -93,7 +93,7 @@ public class UICrystallShopPopup : UIBasePopup, UIShopViewDelegate
         // Soft and hard currency packs are only listed when their promo type is currently active.
         var activePromos = PromoUtils.Convert(StaticData.Data.Promo.Where(x => x.IsActive).Select(p => p.Type).ToList());
 
-        sales = StaticData.Data.ShopPacks.Where(shopPack => shopPack.Type == ShopPackType.Sales 
+        sales = StaticData.Data.ShopPacks.Where(shopPack => shopPack.Type == ShopPackType.StarterPack 
         && PlayerPrefs.GetString(shopPack.GooglePlayId, "") != "true" 
         && shopPack.IsActive).OrderBy(shopPack => StringUtil.TryToInt(shopPack.Price.Replace("$",""), 0)).ToList();
 

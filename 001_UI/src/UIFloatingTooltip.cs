@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using Core;
 using DG.Tweening;
 using UI.Tooltip;
-using UI.View;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -157,7 +157,7 @@ public class UIGatchaPopup : UIBasePopup {
                                 openShopAction();
                             }
                             
-                        }, overlayAlpha : 200);
+                        });
                 };
                 openShopAction();
         }
@@ -213,7 +213,7 @@ public class UIGatchaPopup : UIBasePopup {
                             openShopAction();
                         }
                             
-                    }, overlayAlpha : 200);
+                    });
             };
             openShopAction();
         }
@@ -267,7 +267,7 @@ public class UIGatchaPopup : UIBasePopup {
 
 						GirlStaticData girl = StaticData.Data.Girls.FirstOrDefault(x => x.Id == info.Parameter);
                         if (girl != null) {
-                            Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.NewGirlPopup, girl, 2, null, overlayAlpha: 260);
+                            Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.NewGirlPopup, girl, 2, null);
                         }
 
                         break;
@@ -291,8 +291,8 @@ public class UIGatchaPopup : UIBasePopup {
                             Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.NewPhotoPopup, outfitData, 2,
                                 popup => {
                                     Singleton<UIPopupManager>.Instance.ShowPopup(UIpopupType.PhotoPopup, outfitData, 3, 
-                                        null, overlayAlpha: 260);
-                                }, overlayAlpha: 260);
+                                        null);
+                                });
                         }
                         break;
                     case GatchaRewardType.Photo:
@@ -314,8 +314,8 @@ public class UIGatchaPopup : UIBasePopup {
                         Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.NewPhotoPopup, photoData, 2,
                             newPhotoPopup => {
                                 Singleton<UIPopupManager>.Instance.ShowPopup(UIpopupType.PhotoPopup, photoData, 3, photoPopup => {
-                                }, overlayAlpha: 260);
-                            }, overlayAlpha: 260);
+                                });
+                            });
                         break;
                 }
             }
@@ -334,13 +334,13 @@ public class UIGatchaPopup : UIBasePopup {
     }
 
     void UpdateGallerySize() {
-        Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.BuyPopupSimple, new BuyPopupInfo() {
+        Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.BuyGalleryPopup, new BuyPopupInfo() {
                 TitleKey = "resize_photogallery",
                 DescriptionKey = "resize_photogallery_description",
                 Cost = StaticData.Data.Consts.PhotoGalleryResizeCost
             }, 3,
             p => {
-                // The callback casts the popup to UIBuyGalleryPopup, so the BuyPopupSimple type
+                // The callback casts the popup to UIBuyGalleryPopup, so the BuyGalleryPopup type
                 // must produce that class.
                 UIBuyGalleryElement.BuyGalleryData data = ((UIBuyGalleryPopup) p).SelectedData;
                 if (data != null) {
@@ -369,7 +369,7 @@ public class UIGatchaPopup : UIBasePopup {
                                         } else {
                                             openShopAction();
                                         }
-                                    }, overlayAlpha : 200);
+                                    });
                             };
                             openShopAction();
                         }
@@ -391,7 +391,7 @@ public class UIGatchaPopup : UIBasePopup {
                                         } else {
                                             openShopAction();
                                         }
-                                    }, overlayAlpha : 200);
+                                    });
                             };
                             openShopAction();
                         }

@@ -57,7 +57,7 @@ public class UIGirl : MonoBehaviour
     /// Unlike ShowGirl, the character disappears at once. Only the gifts fade and the callback
     /// waits for the duration.
     /// </summary>
-    public void HideGirl(float duration, Action onCompleteCallback)
+    public void HideGirl(float duration, Action onCompleteCallback = null)
     {
         controller.gameObject.SetActive(false);
 

@@ -1,9 +1,6 @@
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Core;
-using Core.Audio;
-using Core.Configuration;
-using Core.UI;
 using Data;
 using Data.Localization;
 using Sound;

@@ -1,8 +1,5 @@
 using System.Runtime.CompilerServices;
 using Core;
-using Core.Audio;
-using Core.Configuration;
-using Core.UI;
 using Data.Localization;
 using Sound;
 using UnityEngine;

@@ -1,11 +1,7 @@
 using System;
 using System.Linq;
 using Core;
-using Core.Audio;
-using Core.Configuration;
-using Core.UI;
 using Data;
-using Data.Message;
 using Data.Localization;
 using Sound;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System;
 using Core;
-using Core.Audio;
-using Core.Configuration;
 using Data;
 using Sound;
 using UnityEngine;

@@ -18,7 +18,7 @@ public class UITooltipButton : MonoBehaviour
 	/// A null parameters array shows the localized text as is; otherwise it is used as
 	/// string.Format arguments.
 	/// </summary>
-	public void SetTooltipId(string id, object[] parameters)
+	public void SetTooltipId(string id, params object[] parameters)
 	{
 		tooltipId = id;
 		this.parameters = parameters;

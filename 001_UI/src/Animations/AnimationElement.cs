@@ -20,7 +20,7 @@ namespace Animations
         [SerializeField]
         int count = 0;
         bool isStopping = false;
-        public EmotionState State = EmotionState.None;
+        public EmotionState State = EmotionState.Stopped;
 
         EmotionStage info;
 

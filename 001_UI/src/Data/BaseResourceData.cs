@@ -1,4 +1,5 @@
 using Animations;
+using Asset;
 using Core;
 using System;
 using UnityEngine;

@@ -261,7 +261,7 @@ namespace Data
         }
 
         /// <summary>
-        /// Days before the next day become Claimed. The next day becomes CanClaim or Claimed
+        /// Days before the next day become Claimed. The next day becomes ReadyForClaim or Claimed
         /// depending on the server flag. Later days are left untouched, so they keep the Locked
         /// state set when the static data was parsed.
         /// </summary>
@@ -276,7 +276,7 @@ namespace Data
 
                 if(reward.Day == dailyRewardNextDay)
                 {
-                    reward.State = canGetDailyReward ? DailyRewardState.CanClaim : DailyRewardState.Claimed;
+                    reward.State = canGetDailyReward ? DailyRewardState.ReadyForClaim : DailyRewardState.Claimed;
                 }
             }
         }
@@ -444,12 +444,12 @@ namespace Data
                     }
 
                     data.GemUpgrades = new List<GirlUpgrade>();
-                    // Only gem types from Red to Yellow inclusive get an upgrade track, which
+                    // Only gem types from Red to Purple inclusive get an upgrade track, which
                     // relies on the enum's order. Each track holds the upgrade rows whose gem id
                     // matches.
                     foreach (var gemType in Enum.GetValues(typeof(GemType)))
                     {
-                        if((GemType)gemType >= GemType.Red && (GemType)gemType <= GemType.Yellow)
+                        if((GemType)gemType >= GemType.Red && (GemType)gemType <= GemType.Purple)
                         {
                             GirlUpgrade gu = new GirlUpgrade();
                             gu.CurrentUpgradeLevel = 0;
@@ -1042,7 +1042,7 @@ namespace Data
                         foreach (var gu in p.player_girl_upgrade.Where(x => x.Value.girl_id == g.Id))
                         {
                             // Every upgrade row must carry a gem id that has a track. Tracks exist
-                            // only for Red through Yellow, and First throws for any other id.
+                            // only for Red through Purple, and First throws for any other id.
                             g.GemUpgrades.First(x => (int)x.UpgradeType == gu.Value.gem_id).CurrentUpgradeLevel = gu.Value.upgrade_level;
                         }
                     }
@@ -1310,7 +1310,7 @@ namespace Data
                             float time = 0;
                             // The gacha zone does not use elapsed time. It takes the server's
                             // next-roll time directly, or 0 when that value is absent.
-                            if(zone.Value.zone_id == (int)ZoneType.Gatcha)
+                            if(zone.Value.zone_id == (int)ZoneType.Mall)
                             {
                                 time = profileData.item.gacha_roll_next_time.HasValue ? profileData.item.gacha_roll_next_time.Value : 0;
                             }

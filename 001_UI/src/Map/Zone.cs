@@ -274,7 +274,7 @@ namespace Map
             // for the server to answer.
             Singleton<MainInterface>.Instance.PlayerData.MainData.SoftCurrency += Data.ZoneInfo.Revenue;
             
-            Singleton<TooltipManager>.Instance.ShowIncomeTooltip(IncomeTooltipType.Value, Data.ZoneInfo.Revenue.ToString(), Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>("money").GetResource());
+            Singleton<TooltipManager>.Instance.ShowIncomeTooltip(IncomeTooltipType.Value, Data.ZoneInfo.Revenue.ToString(), (Sprite)Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>("money").GetResource());
 
             // Resets the timer to the full interval for the next collection.
             Data.ProfitTimer = Data.ZoneInfo.TimeToProfit;

@@ -27,7 +27,8 @@ namespace Server
         const string PROD_SERVER_URL = "https://api.example/";
         const string TEST_SERVER_URL = "https://test-api.example/";
         
-        public ServerManagerStatus Status;
+        private ServerManagerStatus status;
+        public ServerManagerStatus Status { get { return status; } set { status = value; OnStatusChanged?.Invoke(value); } }
         public ServerURL ServerType;
 
         private string URL;
@@ -68,9 +69,9 @@ namespace Server
         /// Builds one analytics record and posts it at once through ServerPostCoroutineNew, so it
         /// does not wait behind queued actions. The event type comes from an exact match on T. A
         /// subclass of a listed type, or any unlisted type, leaves `type` at its default and is
-        /// still sent. The cast throws if `data` is not a T.
+        /// still sent. T is inferred from the argument's static type.
         /// </summary>
-        public void SendEvent<T>(object data) where T : BaseAnalyticEvent
+        public void SendEvent<T>(T data) where T : BaseAnalyticEvent
         { 
             var analyticManagerRequestItem = new ServerAnalyticRequestItem();
             var converted = (T)data;
@@ -1814,7 +1815,7 @@ namespace Server
                     .Add("item", MainInterface.Instance.PlayerData.MainData.SelectedPowerUp.ToString());
                 // The "item" param starts as the enum name and is overwritten with the item's
                 // localized title when a matching power-up item exists.
-                if (MainInterface.Instance.PlayerData.MainData.SelectedPowerUp != PowerUp.None)
+                if (MainInterface.Instance.PlayerData.MainData.SelectedPowerUp != PowerUpType.None)
                 {
                     var itemData = StaticData.Data.Items.FirstOrDefault(x => x.Type == ItemType.PowerUp && x.PowerUpType == MainInterface.Instance.PlayerData.MainData.SelectedPowerUp);
                     if (itemData != null)
@@ -2520,9 +2521,11 @@ namespace Server
 
             // The response body is parsed whatever the HTTP status or network error. Only a body
             // that deserializes to a non-null object reaches the callback.
+            OnServerRequest?.Invoke();
             yield return www.SendWebRequest();
 
             yield return www.isDone;
+            OnServerResponse?.Invoke();
 
             Response response = default(Response);
             // A malformed body is logged and swallowed. The callback is then skipped, so the
@@ -2559,9 +2562,11 @@ namespace Server
                 www = string.IsNullOrEmpty(token) ? UnityWebRequest.Get(URL + path) : UnityWebRequest.Get(URL + path + "?key=" + token);
             }
 
+            OnServerRequest?.Invoke();
             yield return www.SendWebRequest();
 
             yield return www.isDone;
+            OnServerResponse?.Invoke();
 
             Response response = default(Response);
             // Unlike the POST variant, a parse failure here is not caught. It ends the coroutine

@@ -32,7 +32,11 @@ namespace Tutorial {
         /// <summary>
         /// Declared after None, so its value is 20.
         /// </summary>
-        Match3GemHighlight
+        Match3GemHighlight,
+        /// <summary>
+        /// Tag-selection tutorials, which StartTutorial ignores; declared last, so they take 21 to 30.
+        /// </summary>
+        SelectTag, SelectTag1, SelectTag2, SelectTag3, SelectTag4, SelectTag5, SelectTag6, SelectTag7, SelectTag8, SelectTag9
 	}
 
 	/// <summary>

@@ -11,11 +11,8 @@ using Dialog;
 using Game.Match3;
 using Server;
 using Sound;
-using Stores;
-using LeoLuz.PlugNPlayPurchasingSuite.Utility;
 using UI.Popups;
 using UI.Tooltip;
-using UI.Derivative;
 
 namespace UI
 {
@@ -711,8 +708,8 @@ namespace UI
                     DescriptionKey = "buy_energy_description",
                     Cost = StaticData.Data.Consts.EnergyRefillCost
                 },
-                parNum: (int)ConfirmPopupButtonType.Custom1,
-                p1: (confirmP) =>
+                weight: (int)ConfirmPopupButtonType.Custom1,
+                confirmCallback: (confirmP) =>
                 {
                     // An ad-based refill returns here, so no currency is spent.
                     if (((UIBuyEnergyPopup)confirmP).IsAdsConfirm)
@@ -740,8 +737,8 @@ namespace UI
                                 mainData.HardCurrency), 6f);
 
                             UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Crystals,
-                                parNum: (int)ConfirmPopupButtonType.Custom2,
-                                p1: (shopP) =>
+                                weight: (int)ConfirmPopupButtonType.Custom2,
+                                confirmCallback: (shopP) =>
                                 {
                                     if (mainData.HardCurrency >= StaticData.Data.Consts.EnergyRefillCost)
                                     {
@@ -840,8 +837,8 @@ namespace UI
                     DescriptionKey = "buy_energy_description",
                     Cost = StaticData.Data.Consts.EnergyRefillCost
                 },
-                parNum: (int)ConfirmPopupButtonType.Custom1,
-                p1: (confirmP) =>
+                weight: (int)ConfirmPopupButtonType.Custom1,
+                confirmCallback: (confirmP) =>
                 {
                     if (((UIBuyEnergyPopup)confirmP).IsAdsConfirm)
                     {
@@ -863,8 +860,8 @@ namespace UI
                                 mainData.HardCurrency), 6f);
 
                             UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Crystals,
-                                parNum: (int)ConfirmPopupButtonType.Custom2,
-                                p1: (shopP) =>
+                                weight: (int)ConfirmPopupButtonType.Custom2,
+                                confirmCallback: (shopP) =>
                                 {
                                     if (mainData.HardCurrency >= StaticData.Data.Consts.EnergyRefillCost)
                                     {
@@ -885,8 +882,8 @@ namespace UI
 			{
 				UIManager.Instance.PopupManager.ShowPopup(UIpopupType.StartMatchPopup, 
 					new StartMatchPopupData(MatchGameMode.Game, true),
-                         parNum: (int)ConfirmPopupButtonType.Custom1,
-                         p1: (p) =>
+                         weight: (int)ConfirmPopupButtonType.Custom1,
+                         confirmCallback: (p) =>
                          {
                              matchMode = MatchGameMode.Game;
                              DialogGameplayManager.Instance.ShowRandomReplic(ReplicType.Match);
@@ -936,8 +933,8 @@ namespace UI
                        100 - MainInterface.Instance.PlayerData.MainData.SoftCurrency), 5f);
 
                     UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Cash,
-                        parNum: (int)ConfirmPopupButtonType.Custom1,
-                        p1: (shopConfirm) =>
+                        weight: (int)ConfirmPopupButtonType.Custom1,
+                        confirmCallback: (shopConfirm) =>
                         {
                             if (Data.StaticData.Data.Profile.SoftCurrency >= 100)
                             {
@@ -994,8 +991,8 @@ namespace UI
                     DescriptionKey = "buy_energy_description",
                     Cost = StaticData.Data.Consts.EnergyRefillCost
                 },
-                parNum: (int)ConfirmPopupButtonType.Custom1,
-                p1: (confirmP) =>
+                weight: (int)ConfirmPopupButtonType.Custom1,
+                confirmCallback: (confirmP) =>
                 {
                     if (((UIBuyEnergyPopup)confirmP).IsAdsConfirm)
                     {
@@ -1017,8 +1014,8 @@ namespace UI
                                 mainData.HardCurrency), 6f);
 
                             UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Crystals,
-                                parNum: (int)ConfirmPopupButtonType.Custom2,
-                                p1: (shopP) =>
+                                weight: (int)ConfirmPopupButtonType.Custom2,
+                                confirmCallback: (shopP) =>
                                 {
                                     if (mainData.HardCurrency >= StaticData.Data.Consts.EnergyRefillCost)
                                     {
@@ -1038,13 +1035,13 @@ namespace UI
             if (MainInterface.Instance.PlayerData.MainData.EnergyCount >= 4)
             {
                 UIManager.Instance.PopupManager.ShowPopup(UIpopupType.SuperGamePopup, MainInterface.Instance.PlayerData.MainData.SelectedGirl,
-                    parNum: (int)ConfirmPopupButtonType.Custom1,
-                    p1: (p) =>
+                    weight: (int)ConfirmPopupButtonType.Custom1,
+                    confirmCallback: (p) =>
                     {
                         UIManager.Instance.PopupManager.ShowPopup(UIpopupType.StartMatchPopup,
                         new StartMatchPopupData(MatchGameMode.SuperGame, true),
-                             parNum: (int)ConfirmPopupButtonType.Custom1,
-                             p1: (pp) =>
+                             weight: (int)ConfirmPopupButtonType.Custom1,
+                             confirmCallback: (pp) =>
                              {
                                  matchMode = MatchGameMode.SuperGame;
                                  DialogGameplayManager.Instance.ShowRandomReplic(ReplicType.Match);
@@ -1187,8 +1184,8 @@ namespace UI
                         {
                             UIPopupManager.Instance.ShowPopup(UIpopupType.StartMatchPopup,
                             new StartMatchPopupData(matchMode, false),
-                                parNum: (int)ConfirmPopupButtonType.Custom1,
-                                p1: (p) =>
+                                weight: (int)ConfirmPopupButtonType.Custom1,
+                                confirmCallback: (p) =>
                                 {
                                     Match3GameplayManager.Instance.StartGame(matchMode, dialogStageid);
                                 });

@@ -1,5 +1,4 @@
 using System.Linq;
-using Analytics;
 using Data;
 using Data.Localization;
 using DG.Tweening;

@@ -1,5 +1,3 @@
-using Analytics;
-using Game.Gameplay;
 using Game.Match3;
 using Sound;
 using Tutorial;

@@ -2,7 +2,6 @@ using System.Linq;
 using Data;
 using Data.Localization;
 using DG.Tweening;
-using Game.Gameplay;
 using UnityEngine;
 using UnityEngine.UI;
 using Dialog;

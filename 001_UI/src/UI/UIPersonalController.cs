@@ -1,9 +1,6 @@
-using Analytics;
 using Data;
 using Data.Localization;
 using DG.Tweening;
-using Game.Gameplay;
-using Game.GirlAction;
 using Facebook.Unity;
 using Sound;
 using UnityEngine;

@@ -92,7 +92,7 @@ namespace UI
 				SetPhotoContent();
 				photoContent[1].Show();
 			}
-			else if (info.type == NewPhotoPopupType.newOutfit)
+			else if (info.type == NewPhotoPopupType.outfit)
 			{
 				photoContent.ForEach(p=>p.SetActive(false));
 				outfitPhotoData.SetActive(true);
@@ -136,7 +136,7 @@ namespace UI
 
 		private void SetMessage()
 		{
-			if (info.type == NewPhotoPopupType.newOutfit)
+			if (info.type == NewPhotoPopupType.outfit)
 			{
 				messageData.SetActive(false);
 				return;
@@ -187,7 +187,7 @@ namespace UI
 		/// </summary>
 		private void Update()
 		{
-			if (info.type == NewPhotoPopupType.newOutfit)
+			if (info.type == NewPhotoPopupType.outfit)
 			{
 				return;
 			}

@@ -10,7 +10,6 @@ using Sound;
 using UI.Tooltip;
 using UnityEngine;
 using UnityEngine.UI;
-using Alert;
 using Random = UnityEngine.Random;
 
 namespace UI
@@ -130,7 +129,7 @@ namespace UI
                             openShopAction();
                         }
                     };
-                    UIManager.Instance.PopupManager.ShowPopup(UIpopupType.BuyPopup, new BuyPopupInfo
+                    UIManager.Instance.PopupManager.ShowPopup(UIpopupType.SkipQuestPopup, new BuyPopupInfo
                     {
                         TitleKey= "skip_title",
                         DescriptionKey= "skip_description",

@@ -247,7 +247,7 @@ namespace UI
                 State = RateState.thx;
                 // Opening the store is delayed by 0.12 s, so the thx transition starts before the
                 // app leaves focus.
-                openRequest.DelayerCall(0.12f);
+                AsyncUtil.DelayerCall(openRequest, 0.12f);
                 
                 Singleton<NewServerManager>.Instance.SendEvent(new AnalyticSendRateMeData(){ stars = starsRate});
             }

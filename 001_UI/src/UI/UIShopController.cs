@@ -123,7 +123,7 @@ namespace UI {
     /// </summary>
     public void SetShopPacks() {
       var activePromos = PromoUtils.Convert(StaticData.Data.Promo.Where(x => x.IsActive).Select(p => p.Type).ToList());
-      sales = StaticData.Data.ShopPacks.Where(shopPack => shopPack.Type == ShopPackType.Sales 
+      sales = StaticData.Data.ShopPacks.Where(shopPack => shopPack.Type == ShopPackType.StarterPack 
       && PlayerPrefs.GetString(shopPack.GooglePlayId, "") != "true"
       && shopPack.IsActive).OrderBy(shopPack => shopPack.Price.Replace("$", "").TryToInt()).ToList();
       cash = StaticData.Data.ShopPacks.Where(shopPack => shopPack.Type == ShopPackType.SoftCurrency 

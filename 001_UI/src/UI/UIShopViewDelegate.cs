@@ -2,7 +2,6 @@ using Data;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Coffee.UIExtensions;
 using DG.Tweening;
 
 namespace UI {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using D2DCross;
 using Data;
 using Sound;
 using UnityEngine;

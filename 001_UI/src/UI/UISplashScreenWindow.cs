@@ -31,13 +31,13 @@ namespace UI
         private float startTime;
 
         /// <summary>
-        /// Bootstrap mode plays a fixed 2 second progress fill from 0 to 1. In every mode the
+        /// FakeProgress mode plays a fixed 2 second progress fill from 0 to 1. In every mode the
         /// downloading text shows only after 10 seconds.
         /// </summary>
         public void Init(UISplashScreenController controller)
         {
             this.controller = controller;
-            if (this.controller.Type == SplashScreenType.Bootstrap)
+            if (this.controller.Type == SplashScreenType.FakeProgress)
             {
                 progressDelayedCall = DOVirtual.Float(0, 1f, 2, f => { progressBar.SetProgress(f); });
                 // проигрывается анимация прогресса
@@ -58,8 +58,8 @@ namespace UI
 
         public override void Refresh()
         {
-            // Bootstrap ignores updates and keeps its fixed animation running.
-            if (controller.Type == SplashScreenType.Bootstrap)
+            // FakeProgress ignores updates and keeps its fixed animation running.
+            if (controller.Type == SplashScreenType.FakeProgress)
             {
                 return;
             }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Data;
+using Localization = Data.Localization;
 using Server;
 using Sound;
 using UI.Tooltip;

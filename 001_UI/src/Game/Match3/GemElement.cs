@@ -1,8 +1,7 @@
 using DG.Tweening;
-using Game.Data;
-using Game.Sound;
-using Game.Tutorial;
-using Game.VFX;
+using Data;
+using Sound;
+using VFX;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -436,7 +435,7 @@ namespace Game.Match3
             // Input is ignored while the board is not interactable or a tutorial runs, unless this
             // gem carries a persistent tutorial highlight, which lets the player touch exactly the
             // highlighted gem.
-            if (!Core.Singleton<MainInterface.MainInterface>.Instance.PlayerData.Match3Data.Interactable || Core.Singleton<TutorialManager>.Instance.IsTutorialActive)
+            if (!Core.Singleton<MainInterface>.Instance.PlayerData.Match3Data.Interactable || Core.Singleton<TutorialManager>.Instance.IsTutorialActive)
                 if (!stayTutorialHighlight)return;
                 
             OnStartTouch?.Invoke(this);
@@ -444,7 +443,7 @@ namespace Game.Match3
 
         private void OnMouseUp()
         {
-            if (!Core.Singleton<MainInterface.MainInterface>.Instance.PlayerData.Match3Data.Interactable || Core.Singleton<TutorialManager>.Instance.IsTutorialActive)
+            if (!Core.Singleton<MainInterface>.Instance.PlayerData.Match3Data.Interactable || Core.Singleton<TutorialManager>.Instance.IsTutorialActive)
                 if (!stayTutorialHighlight) return;
 
             if (OnUntouch != null)
@@ -453,7 +452,7 @@ namespace Game.Match3
 
         private void OnMouseEnter()
         {
-            if (!Core.Singleton<MainInterface.MainInterface>.Instance.PlayerData.Match3Data.Interactable || Core.Singleton<TutorialManager>.Instance.IsTutorialActive)
+            if (!Core.Singleton<MainInterface>.Instance.PlayerData.Match3Data.Interactable || Core.Singleton<TutorialManager>.Instance.IsTutorialActive)
                 if (!stayTutorialHighlight) return;
 
             // Dragging over a gem adds it only when it is in an active state; None and Untouchable

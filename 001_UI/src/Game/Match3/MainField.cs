@@ -668,7 +668,7 @@ namespace Game.Match3
                             Singleton<TooltipManager>.Instance.ShowFloatingTooltip(String.Format(Locale.Get("not_enough_crystalls_description"), ((int)(StaticData.Data.Consts.ExtraMovesCost *
                                     Math.Pow(1.5, Singleton<MainInterface>.Instance.PlayerData.Match3Data.BuyTurnsPower)) - Singleton<MainInterface>.Instance.PlayerData.MainData.HardCurrency)), 6f);
                     
-                            Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.RandomShop, MenuButtonType.Crystals, 1, onConfirmation:  shopConfirm =>
+                            Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Crystals, 1, confirmCallback:  shopConfirm =>
                             {
                                 if (Singleton<MainInterface>.Instance.PlayerData.MainData.HardCurrency >= (int)(StaticData.Data.Consts.ExtraMovesCost *
                                                                                                                 Math.Pow(1.5, Singleton<MainInterface>.Instance.PlayerData.Match3Data.BuyTurnsPower)))
@@ -679,19 +679,19 @@ namespace Game.Match3
                                 {
                                     openShopAction();
                                 }
-                            }, onCancellation: shopCancel => { Singleton<Match3GameplayManager>.Instance.ShowGameResults(false); });
+                            }, cancelCallback: shopCancel => { Singleton<Match3GameplayManager>.Instance.ShowGameResults(false); });
                         };
                         openShopAction();
                     }
                 };
 
-                Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.ExtraMoves, new ExtraMovesInfo
+                Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.ExtraMovesPopup, new ExtraMovesInfo
                 {
                     scoreLeft = data.GoalScore - data.Score,
                     ZoneData = Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedZone,
                     cost = (int) (StaticData.Data.Consts.ExtraMovesCost *
                                   Math.Pow(1.5, Singleton<MainInterface>.Instance.PlayerData.Match3Data.BuyTurnsPower))
-                }, 1, onConfirmation: confirmP =>
+                }, 1, confirmCallback: confirmP =>
                 {
                     if(((UIExtraMovesPopup)confirmP).IsAdsConfirm)
                     {
@@ -700,7 +700,7 @@ namespace Game.Match3
                         return;
                     }    
                     confirmAction();
-                }, onCancellation: cancelP =>
+                }, cancelCallback: cancelP =>
                 {
                     Singleton<Match3GameplayManager>.Instance.ShowGameResults(false);
                 });

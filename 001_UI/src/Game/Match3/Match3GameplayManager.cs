@@ -1,8 +1,8 @@
 using Core;
 using Data;
 using Data.Localization;
-using Game.Map;
-using Game.Sound;
+using Map;
+using Sound;
 using Server;
 using System;
 using System.Collections.Generic;
@@ -325,7 +325,7 @@ namespace Game.Match3
                             });
 
                         };
-                        if (buy.type == CurrencyType.Cash)
+                        if (buy.type == CurrencyType.Soft)
                         {
                             if (StaticData.Data.Profile.SoftCurrency >= buy.price)
                             {

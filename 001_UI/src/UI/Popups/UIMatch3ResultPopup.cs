@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Dialog;
-using UI.StatusBar;
 using UI.Tooltip;
 using Data;
 using Game.Match3;
@@ -336,8 +335,8 @@ namespace UI.Popups
                 var money = info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
                 if (money != null) {
                     NewServerManager.Instance.AddAdditionalCurrencyForWinAndAds(
-                        count: money.Count, 
-                        afterSet: () => {
+                        softWalue: money.Count, 
+                        callback: () => {
                         }
                     );
                     // Count is doubled only after the server call is sent with the original count,

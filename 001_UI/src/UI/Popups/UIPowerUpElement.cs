@@ -10,7 +10,6 @@ using System;
 using System.Linq;
 using UI.Popups;
 using UI.Tooltip;
-using UI.TopInterface;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using Game.Match3;
 using Server;
 using System;
 using System.Collections.Generic;
-using UI.TopInterface;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -67,10 +66,10 @@ namespace UI.Popups
             // only way out.
             closeButton.gameObject.SetActive(this.data.isClosable);
             shadow.gameObject.SetActive(this.data.isClosable);
-            DatingGirlData selectedGirl = MainInterface.Instance.PlayerData.MainData.SelectedGirl;
-            // Classic and FirstGame use the ordinary date title; every other mode counts as a
+            GirlStaticData selectedGirl = MainInterface.Instance.PlayerData.MainData.SelectedGirl;
+            // Game and FirstGame use the ordinary date title; every other mode counts as a
             // super date.
-            title.text = string.Format(LocalizationManager.Instance.GetLocalizedText((mode == MatchGameMode.Classic || mode == MatchGameMode.FirstGame) ? "date_with" : "super_date_with"));
+            title.text = string.Format(LocalizationManager.Instance.GetLocalizedText((mode == MatchGameMode.Game || mode == MatchGameMode.FirstGame) ? "date_with" : "super_date_with"));
             if (powerUps != null)
             {
                 foreach (UIPowerUpElement powerUp in powerUps)

@@ -99,7 +99,7 @@ namespace UI.Tooltip
             incomeTooltipsQueue.Enqueue(window);
         }
 
-        public void ShowFloatingTooltip(string text, float duration)
+        public void ShowFloatingTooltip(string text, float duration = 3f)
         {
             SoundManager.Instance.PlaySound("cloud_information_open");
             var window = Instantiate(uIFloatingTooltipPrefab, UIManager.Instance.transform, false);

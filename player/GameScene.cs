@@ -1,0 +1,61 @@
+// The scene that Unity would load, built by convention since no scene file is written: the UIManager
+// object with a controllers prefab holding one of each concrete UIBaseController and a popup manager
+// listing one placeholder prefab per UIpopupType, then the MainInterface object, whose Awake starts
+// the game. The player and the tests boot the game through Load.
+using System;
+using System.Linq;
+using System.Reflection;
+using UI;
+using UnityEngine;
+
+public static class GameScene
+{
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    public static void Load()
+    {
+        Type[] gameTypes = typeof(UIManager).Assembly.GetTypes();
+
+        var uiManager = new GameObject("UIManager").AddComponent<UIManager>();
+        var popupManager = new GameObject("PopupManager").AddComponent<UIPopupManager>();
+        popupManager.transform.SetParent(uiManager.transform, false);
+        uiManager.PopupManager = popupManager;
+        var controllers = Prefab("Controllers");
+        foreach (var type in gameTypes.Where(t => typeof(UIBaseController).IsAssignableFrom(t) && !t.IsAbstract))
+        {
+            controllers.AddComponent(type);
+        }
+        Set(uiManager, "ControllersPrefab", controllers);
+
+        var popups = Enum.GetValues(typeof(UIpopupType)).Cast<UIpopupType>().Select(popupType =>
+        {
+            string name = Normalize("UI" + popupType);
+            Type popupClass = gameTypes.First(t => typeof(UIBasePopup).IsAssignableFrom(t) && Normalize(t.Name) == name);
+            var prefab = Prefab("UI" + popupType);
+            return new UIPopupInfo { Name = popupType.ToString(), Type = popupType, PopupPrefab = (UIBasePopup)prefab.AddComponent(popupClass) };
+        }).ToList();
+        Set(popupManager, "popupsData", popups);
+
+        new GameObject("MainInterface").AddComponent<MainInterface>();
+    }
+
+    // The popup classes spell "crystal" both ways (UINotEnoughCrystallsPopup for NotEnoughCrystalsPopup).
+    static string Normalize(string name) => name.Replace("ll", "l");
+
+    // A prefab nobody drew: outside the scene until it is instantiated.
+    static GameObject Prefab(string name) => Resources.Load<GameObject>(name);
+
+    static void Set(object target, string field, object value)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, Fields | BindingFlags.DeclaredOnly);
+            if (info != null)
+            {
+                info.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}

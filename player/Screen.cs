@@ -1,0 +1,104 @@
+// The player's screen and finger: lists the active objects that show something (texts, images,
+// buttons, input fields, gems), each with a number, and acts on them by that number.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Game.Match3;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PlayerScreen
+{
+    List<GameObject> shown = new List<GameObject>();
+
+    /// <summary>The lines of the active objects that show something; their numbers serve Tap, Drag and Type.</summary>
+    public List<string> Read()
+    {
+        shown.Clear();
+        var lines = new List<string>();
+        foreach (var root in Engine.RootObjects().Where(go => go.activeInHierarchy))
+        {
+            Walk(root.transform, lines);
+        }
+        return lines;
+    }
+
+    void Walk(Transform node, List<string> lines)
+    {
+        string line = Describe(node.gameObject);
+        if (line != null)
+        {
+            lines.Add($"{shown.Count} {line}");
+            shown.Add(node.gameObject);
+        }
+        for (int i = 0; i < node.childCount; i++)
+        {
+            if (node.GetChild(i).gameObject.activeInHierarchy)
+                Walk(node.GetChild(i), lines);
+        }
+    }
+
+    static string Describe(GameObject go)
+    {
+        var gem = Find<GemElement>(go);
+        if (gem != null)
+            return $"Gem {go.name} ({gem.Row},{gem.Column}) {gem.GemColor} {gem.Info?.Type}";
+        var button = Find<Button>(go);
+        if (button != null)
+        {
+            var label = go.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
+            return $"Button {go.name}{(label != null ? $" \"{label}\"" : "")}{(button.interactable ? "" : " (disabled)")}";
+        }
+        var input = Find<InputField>(go);
+        if (input != null)
+            return $"Input {go.name} \"{input.text}\"";
+        var text = Find<Text>(go);
+        if (text != null && !string.IsNullOrEmpty(text.text) && !go.GetComponentsInParent<Button>().Any())
+            return $"Text {go.name} \"{text.text}\"";
+        var image = Find<Image>(go);
+        if (image != null && image.enabled)
+            return $"Image {go.name}";
+        return null;
+    }
+
+    // GetComponent on a placeholder adds what it is asked for, so the screen only looks.
+    static T Find<T>(GameObject go) => go == null ? default : go.GetComponents<T>().FirstOrDefault();
+
+    GameObject At(int number) => number >= 0 && number < shown.Count && shown[number] != null ? shown[number] : null;
+
+    public bool Tap(int number)
+    {
+        var button = Find<Button>(At(number));
+        if (button == null || !button.interactable)
+            return false;
+        button.onClick.Invoke();
+        return true;
+    }
+
+    /// <summary>Presses on the first object, moves over the others and lets go, a frame a step.</summary>
+    public void Drag(IList<int> numbers)
+    {
+        var first = At(numbers[0]);
+        if (first == null)
+            return;
+        first.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        Engine.RunFrame();
+        foreach (var go in numbers.Skip(1).Select(At).Where(g => g != null))
+        {
+            go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+            Engine.RunFrame();
+        }
+        first.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+    }
+
+    public bool Type(int number, string text)
+    {
+        var input = Find<InputField>(At(number));
+        if (input == null)
+            return false;
+        input.text = text;
+        input.onValueChanged.Invoke(text);
+        input.onEndEdit.Invoke(text);
+        return true;
+    }
+}

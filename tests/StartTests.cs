@@ -1,0 +1,79 @@
+using System.Linq;
+using Data;
+using Dialog;
+using GameServerStandIn;
+using Server;
+using UI;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void NewPlayerReachesTheFirstScenarioDialog()
+    {
+        Play.Boot();
+
+        Assert.True(Object.FindObjectOfType<UIDialogWindow>() != null);
+        Assert.Equal(3, MainInterface.Instance.PlayerData.MainData.SelectedGirl.Id);
+        Play.WaitFor("Button answer_scenario_start");
+        Assert.Equal(1, Play.Sent("/api/session/"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ReturningPlayerReachesTheMainMenuWithTheProfilesCurrencies()
+    {
+        Play.Boot(returning: true);
+
+        var profile = GameServer.Profile;
+        Assert.True(Play.Shows("Button Map") || Play.Shows("map"));
+        Assert.True(Play.Shows($"\"{StaticData.Data.Profile.SoftCurrency}\""));
+        Assert.True(Play.Shows($"\"{StaticData.Data.Profile.HardCurrency}\""));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void OfflineStartShowsTheInternetPopupAndGoesOnWhenBackOnline()
+    {
+        Play.Boot(setup: () => Application.internetReachability = NetworkReachability.NotReachable, frames: 60);
+
+        Play.AssertShows("check_internet_connection");
+        Assert.Equal(0, Play.Sent("/api/version/"));
+
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Play.Tap("confirmButton");
+        Play.Wait(600);
+
+        Assert.Equal(1, Play.Sent("/api/session/"));
+        Play.WaitFor("Button answer_scenario_start");
+    }
+
+    [Fact]
+    public void OlderClientGetsTheUpdatePopup()
+    {
+        Play.Boot(setup: () => GameServer.ClientVersion = "99.0.0", frames: 120);
+
+        Assert.Equal(0, Play.Sent("/api/session/"));
+        Play.Tap("confirmButton");
+        Assert.Contains("play.google.com", Application.LastOpenedUrl);
+
+        Play.Boot(setup: () => GameServer.ClientVersion = "99.0.0", frames: 120);
+        Play.Tap("closeButton");
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void EachRequestRaisesTheWaitIndicatorUntilItsAnswer()
+    {
+        int requests = 0, responses = 0;
+        Play.Boot(frames: 0);
+        NewServerManager.Instance.OnServerRequest += () => requests++;
+        NewServerManager.Instance.OnServerResponse += () => responses++;
+        Play.Wait(600);
+
+        Assert.True(requests > 3);
+        Assert.Equal(requests, responses);
+        Assert.Equal(ServerManagerStatus.DataLoaded, NewServerManager.Instance.Status);
+    }
+}
