@@ -23,7 +23,10 @@ public static class GameScene
         var controllers = Prefab("Controllers");
         foreach (var type in gameTypes.Where(t => typeof(UIBaseController).IsAssignableFrom(t) && !t.IsAbstract))
         {
-            controllers.AddComponent(type);
+            var controller = (UIBaseController)controllers.AddComponent(type);
+            // The screens that the main menu opens over itself and hides again on its Map tab.
+            if (Additional.Contains(type))
+                controller.Type = UIWindowType.Additional;
         }
         Set(uiManager, "ControllersPrefab", controllers);
 
@@ -38,6 +41,8 @@ public static class GameScene
 
         new GameObject("MainInterface").AddComponent<MainInterface>();
     }
+
+    static readonly Type[] Additional = { typeof(UIPhoneController), typeof(UIShopController), typeof(UIPersonalController), typeof(UIQuestsController) };
 
     // The popup classes spell "crystal" both ways (UINotEnoughCrystallsPopup for NotEnoughCrystalsPopup).
     static string Normalize(string name) => name.Replace("ll", "l");

@@ -12,10 +12,11 @@ public static class Play
 {
     public static PlayerScreen Screen;
 
-    /// <summary>A clean engine, the server's player and the settings of <paramref name="setup"/>, then the scene and 10 s of frames.</summary>
+    /// <summary>A clean engine on a fresh device, the server's player and the settings of <paramref name="setup"/>, then the scene and 10 s of frames.</summary>
     public static void Boot(bool returning = false, Action setup = null, int frames = 600)
     {
         Engine.Reset();
+        PlayerPrefs.DeleteAll();
         Debug.Echo = false;
         GameServer.ReturningPlayer = returning;
         setup?.Invoke();

@@ -95,7 +95,7 @@ namespace UnityEngine
     /// </summary>
     internal static class Placeholders
     {
-        public const int MaxDepth = 4;
+        public const int MaxDepth = 6;
         private const int MaxNest = 4;
 
         internal static void Fill(Component c)
