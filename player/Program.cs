@@ -1,5 +1,5 @@
 // The start: loads the scene, then runs frames and reads one command a line from standard input:
-// screen | tap N | drag N M ... | type N TEXT | wait N | quit. At the end of its input it quits.
+// screen | tap N | drag N M ... | type N TEXT (an input field, or a dropdown option) | wait N | quit. At the end of its input it quits.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -30,7 +30,7 @@ public static class Program
                     break;
                 case "type":
                     if (!screen.Type(int.Parse(words[1]), string.Join(" ", words.Skip(2))))
-                        Console.WriteLine($"no input field at {words[1]}");
+                        Console.WriteLine($"no input field or dropdown option at {words[1]}");
                     break;
                 case "wait":
                     for (int i = int.Parse(words[1]); i > 0 && !Engine.QuitRequested; i--)

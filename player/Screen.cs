@@ -52,6 +52,9 @@ public class PlayerScreen
         var input = Find<InputField>(go);
         if (input != null)
             return $"Input {go.name} \"{input.text}\"";
+        var dropdown = Find<Dropdown>(go);
+        if (dropdown != null)
+            return $"Dropdown {go.name} \"{dropdown.options.ElementAtOrDefault(dropdown.value)?.text}\" of {string.Join(", ", dropdown.options.Select(o => o.text))}";
         var text = Find<Text>(go);
         if (text != null && !string.IsNullOrEmpty(text.text) && !go.GetComponentsInParent<Button>().Any())
             return $"Text {go.name} \"{text.text}\"";
@@ -91,11 +94,16 @@ public class PlayerScreen
         first.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
     }
 
+    /// <summary>Fills input field N, or picks the option of dropdown N that reads <paramref name="text"/>.</summary>
     public bool Type(int number, string text)
     {
+        var dropdown = Find<Dropdown>(At(number));
+        int option = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == text);
+        if (option >= 0)
+            dropdown.value = option;
         var input = Find<InputField>(At(number));
         if (input == null)
-            return false;
+            return option >= 0;
         input.text = text;
         input.onValueChanged.Invoke(text);
         input.onEndEdit.Invoke(text);

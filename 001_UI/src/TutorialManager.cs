@@ -67,7 +67,7 @@ public class TutorialManager : Singleton<TutorialManager> {
         if(type == TutorialType.SelectTag8) return;
         if(type == TutorialType.SelectTag9) return;
         // An already complete tutorial is skipped by moving on to the queued tutorial, or else to
-        // the current tutorial's NextTutorial.
+        // the current tutorial's NextTutorial, unless that is the one being skipped.
         if(IsTutorialComplete(type)) {
             if (tutorialQueue.Count > 0) {
                 var nextTutorial = tutorialQueue.Dequeue();

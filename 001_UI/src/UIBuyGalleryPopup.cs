@@ -44,6 +44,16 @@ public class UIBuyGalleryPopup : UIBasePopup
         
         // ShadowButton is never given a listener here, so only closeButton cancels.
         closeButton.onClick.AddListener(OnCancel);
+
+        // No prefab is drawn here: a popup without offers gets the one the caller prices, Cost
+        // crystals for PhotoGalleryResizeValue more photos.
+        if (items.Count == 0)
+        {
+            UIBuyGalleryElement item = new GameObject("buyGalleryItem").AddComponent<UIBuyGalleryElement>();
+            item.transform.SetParent(transform, false);
+            item.Data = new UIBuyGalleryElement.BuyGalleryData { price = info.Cost, type = Data.CurrencyType.Hard, size = Data.StaticData.Data.Consts.PhotoGalleryResizeValue };
+            items.Add(item);
+        }
         
         items.ForEach(item =>
         {

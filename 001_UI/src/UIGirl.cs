@@ -24,7 +24,7 @@ public class UIGirl : MonoBehaviour
     {
         this.info = info;
 
-        controller.Init();
+        controller.Init(info.Id);
         // Unsubscribe before subscribing so repeated Init calls leave exactly one handler and each
         // emotion end is raised once.
         controller.OnEmotionEnded -= OnEmotionEndedHandler;

@@ -23,6 +23,8 @@ public class UILanguageComboBox : MonoBehaviour {
 
     public void Init()
     {
+        PlaceViews();
+
         // Only English and Russian are handled; any other locale leaves the main flag sprite
         // unchanged.
         switch (Locale.Current)
@@ -47,6 +49,20 @@ public class UILanguageComboBox : MonoBehaviour {
         
         rusLanguageButton.onClick.RemoveAllListeners();
         rusLanguageButton.onClick.AddListener(OnRusButtonClick);
+    }
+
+    /// <summary>
+    /// No prefab is drawn here: the flag and its button go in the collapsed view, the two language
+    /// buttons with their flags in the expanded one.
+    /// </summary>
+    private void PlaceViews()
+    {
+        if (mainRect.childCount > 0 || fullRect.childCount > 0)
+            return;
+        foreach (Component item in new Component[] { mainButton, mainLangImage })
+            item.transform.SetParent(mainRect, false);
+        foreach (Component item in new Component[] { rusLanguageButton, engLanguageButton, rusLangImage, engLangImage })
+            item.transform.SetParent(fullRect, false);
     }
 
     private void OnMainButtonClick()

@@ -18,6 +18,15 @@ public class UIPageContainer : MonoBehaviour {
     private int currentPageIndex;
 
     public void Init() {
+        // No prefab is drawn here: with no pages listed, the children other than the arrows are
+        // the pages.
+        if (pages.Count == 0) {
+            foreach (Transform child in transform) {
+                if (child != nextPage.transform && child != previousPage.transform)
+                    pages.Add((RectTransform)child);
+            }
+        }
+
         currentPageIndex = 0;
         ShowCurrentPage();
 

@@ -7,9 +7,9 @@ using UnityEngine.UI;
 public class UITutorialArrowTweener : MonoBehaviour
 {
     [SerializeField]
-    private float animationTimeOffset;
+    private float animationTimeOffset = 1f;
     [SerializeField]
-    private float animationCoordsOffset;
+    private float animationCoordsOffset = 20f;
 
     [SerializeField]
     private Image image;

@@ -20,6 +20,18 @@ public class UITutorialElement : MonoBehaviour
 
     private void Awake()
     {
+        // No prefab is drawn here: a blank element (its highlight holds nothing) takes the
+        // tutorial of the row it sits on, and its highlight gets an image with the arrow.
+        bool blank = this.highlight != null && this.highlight.transform.childCount == 0 && this.highlight.GetComponents<Component>().Length == 1;
+        if (blank)
+        {
+            if (this.GetComponents<UIPhotoElement>().Length > 0) this.tutorialType = TutorialType.PhonePhotos;
+            if (this.GetComponents<UIMessageElement>().Length > 0) this.tutorialType = TutorialType.PhoneMessages;
+            if (this.GetComponents<UIGirlElement>().Length > 0) this.tutorialType = TutorialType.PhoneGirls;
+            if (this.GetComponents<UI.UIUserSkillElement>().Length > 0) this.tutorialType = TutorialType.UserSkills;
+            this.highlight.AddComponent<Image>();
+        }
+
         switch (this.triggerType)
         {
             case TriggerType.Tutorial:
@@ -42,11 +54,32 @@ public class UITutorialElement : MonoBehaviour
         {
             this.highlight.SetActive(false);
         }
+
+        if (blank)
+        {
+            this.highlight.AddComponent<UITutorialArrowTweener>();
+        }
+
+        this.HighlightIfRunning();
     }
 
     public void Enabled(bool enable)
     {
         this.enabled = enable;
+        this.HighlightIfRunning();
+    }
+
+    /// <summary>
+    /// A row built while its tutorial already runs (lists are rebuilt when the profile reloads
+    /// after a step is completed) missed the start, so it is highlighted at once.
+    /// </summary>
+    private void HighlightIfRunning()
+    {
+        var manager = Core.Singleton<TutorialManager>.Instance;
+        if (this.triggerType == TriggerType.Tutorial && manager.IsTutorialActive)
+        {
+            this.OnTutorialStart(new Tutorial.Tutorial { Type = manager.CurrentTutorial });
+        }
     }
     
     private void OnTutorialStart(Tutorial.Tutorial tutorial)

@@ -186,6 +186,9 @@ namespace GooglePlayGames
         public const string LocalPlayerId = "g-local-player-1";
         public const string LocalPlayerName = "Player";
 
+        /// <summary>A setting a test may change: while true the player declines the sign-in, so it fails. A reset clears it.</summary>
+        public static bool DeclinesSignIn;
+
         private static PlayGamesPlatform instance;
         private static PlayGamesClientConfiguration configuration = PlayGamesClientConfiguration.DefaultConfiguration;
         private static bool hooked;
@@ -218,6 +221,7 @@ namespace GooglePlayGames
                             if (Social.Active is PlayGamesPlatform)
                                 Social.Active = null;
                             instance = null;
+                            DeclinesSignIn = false;
                             configuration = PlayGamesClientConfiguration.DefaultConfiguration;
                         };
                     }
@@ -262,6 +266,12 @@ namespace GooglePlayGames
 
         public void Authenticate(Action<bool, string> callback, bool silent)
         {
+            if (DeclinesSignIn)
+            {
+                Log("sign-in declined");
+                callback?.Invoke(false, "declined");
+                return;
+            }
             signedIn = true;
             Log("signed in as " + LocalPlayerName + " (" + LocalPlayerId + ")");
             callback?.Invoke(true, null);

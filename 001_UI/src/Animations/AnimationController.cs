@@ -43,8 +43,26 @@ namespace Animations
         public event Action<Emotion> OnEmotionStarted;
         public event Action<Emotion> OnEmotionEnded;
 
-        public void Init()
+        /// <summary>
+        /// No prefab is drawn here: a face without its girl id takes the id of the girl shown, and
+        /// a face without animated parts gets one part per target type.
+        /// </summary>
+        public void Init(int girlId)
         {
+            if (this.girlId == 0)
+            {
+                this.girlId = girlId;
+            }
+            if (emotionInfos.Count == 0)
+            {
+                foreach (EmotionTargetType type in Enum.GetValues(typeof(EmotionTargetType)))
+                {
+                    var element = new GameObject(type.ToString()).AddComponent<AnimationElement>();
+                    element.transform.SetParent(transform, false);
+                    emotionInfos.Add(new EmotionInfo { TargetType = type, TargetElement = element });
+                }
+            }
+
             emotionsController.Init();
             // Unsubscribing before subscribing keeps a repeated Init from attaching the handlers
             // twice.

@@ -303,11 +303,13 @@ namespace Dialog
                     }
 
                     stage.Type = (StageType)s.Value.type;
-                    // Here the next id is added even when it is null, so Childrens always has one
-                    // entry. NextStage then passes null on, and StartDialogStage(int?) returns
-                    // without ending the dialog or raising OnDialogEnded.
+                    // As for the shared stages, a null next id leaves Childrens empty, so
+                    // NextStage ends the dialog there.
                     stage.Childrens = new List<int?>();
-                    stage.Childrens.Add(s.Value.next_stage_id);
+                    if (s.Value.next_stage_id != null)
+                    {
+                        stage.Childrens.Add(s.Value.next_stage_id);
+                    }
                     group.DialogStages.Add(stage);
                 }
                 DialogStagesMain.GirlsDialogStages.Add(group);

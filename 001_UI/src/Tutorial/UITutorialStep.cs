@@ -38,7 +38,7 @@ namespace Tutorial
             canvas.overrideSorting = true;
             // Sorting order 150 keeps the step above other canvases using lower orders.
             canvas.sortingOrder = 150;
-            replica.Init(Core.Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl);
+            replica.Init(Core.Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl ?? Data.StaticData.Data.Girls[0]);
             replica.gameObject.SetActive(false);
         }
 

@@ -16,6 +16,11 @@ namespace UI
 
         [SerializeField] private BuyGalleryData data;
         private Action<BuyGalleryData> callback;
+
+        /// <summary>
+        /// The offer this button buys, as the prefab sets it.
+        /// </summary>
+        public BuyGalleryData Data { get { return data; } set { data = value; } }
         
         public void Init(Action<BuyGalleryData> callback)
         {

@@ -616,6 +616,19 @@ namespace UI
 
             girlName.SetLocalizationKey(girl.Name);
 
+            // No prefab is drawn here: a window without icons gets one heart per date and one star
+            // per super date, in their rows.
+            while (hearts.Count < girl.MaxDateCount)
+            {
+                hearts.Add(new GameObject("heart").AddComponent<Image>());
+                hearts[hearts.Count - 1].transform.SetParent(heartsTransform, false);
+            }
+            while (stars.Count < girl.SuperDateData.Count)
+            {
+                stars.Add(new GameObject("star").AddComponent<Image>());
+                stars[stars.Count - 1].transform.SetParent(starsTransform, false);
+            }
+
 			// Once all regular dates are done, stars for super dates replace the hearts. Each list
 			// fills its first CurrentSuperDate or CurrentDate icons, and the rest show empty.
 			if (girl.CurrentDate >= girl.MaxDateCount)

@@ -21,12 +21,30 @@ namespace UI
         {
             base.Init(weight, data, confirmCallback, cancelCallback, order);
 
+            DrawPages();
             pageContainer.Init();
             
             
             closeButton.onClick.AddListener(OnConfirmButtonClick);
             confirmButton.onClick.AddListener(OnConfirmButtonClick);
             shadowButton.onClick.AddListener(OnConfirmButtonClick);
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a page container without pages gets one page per tip, a text
+        /// showing the tip's localisation key.
+        /// </summary>
+        private void DrawPages()
+        {
+            if (pageContainer.GetComponentsInChildren<LocalizedText>(true).Length > 0)
+                return;
+            foreach (var key in new[] { "extra_tutorial_page_1", "extra_tutorial_page_2", "extra_tutorial_page_3" })
+            {
+                var page = new GameObject(key);
+                page.transform.SetParent(pageContainer.transform, false);
+                page.AddComponent<Text>();
+                page.AddComponent<LocalizedText>().SetLocalizationKey(key);
+            }
         }
 
         private void OnConfirmButtonClick()

@@ -31,8 +31,6 @@ namespace UI {
 
         [Header("Overview")]
         [SerializeField]
-        private RectTransform overviewPanel;
-        [SerializeField]
         private Image girlIcon;
         [SerializeField]
         private Text girlName;
@@ -45,15 +43,11 @@ namespace UI {
         [SerializeField]
         private RectTransform personalityPanel;
         [SerializeField]
-        private RectTransform factsTransform;
-        [SerializeField]
         private UIGirlFact factPrefab;
 
         [Header("Gifts")]
         [SerializeField]
         private RectTransform giftsPanel;
-        [SerializeField]
-        private RectTransform giftsTransform;
         [SerializeField]
         private UIGiftElement giftPrefab;
 
@@ -64,13 +58,11 @@ namespace UI {
         /// One panel per gem type, each set to its gem in the prefab.
         /// </summary>
         [SerializeField]
-        private List<UIGirlUpgrade> upgrades;
+        private List<UIGirlUpgrade> upgrades = new List<UIGirlUpgrade>();
 
         [Header("Affection")]
         [SerializeField]
         private RectTransform affectionPanel;
-        [SerializeField]
-        private RectTransform affectionsTransform;
         [SerializeField]
         private UIAffectionElement affectionPrefab;
 
@@ -110,7 +102,7 @@ namespace UI {
             if (girl != null) {
                 if (girl.Facts != null) {
                     foreach (var fact in girl.Facts) {
-                        var element = Instantiate(factPrefab, factsTransform, false);
+                        var element = Instantiate(factPrefab, personalityPanel, false);
                         element.gameObject.SetActive(true);
                         element.Init(fact);
                         facts.Add(element);
@@ -119,7 +111,7 @@ namespace UI {
 
                 if (girl.Gifts != null) {
                     foreach (var gift in girl.Gifts) {
-                        var element = Instantiate(giftPrefab, giftsTransform, false);
+                        var element = Instantiate(giftPrefab, giftsPanel, false);
                         element.gameObject.SetActive(true);
                         element.Init(gift, controller.OnGiftBuyClick);
                         gifts.Add(element);
@@ -128,7 +120,7 @@ namespace UI {
 
                 if (girl.Affections != null) {
                     foreach (var affection in girl.Affections) {
-                        var element = Instantiate(affectionPrefab, affectionsTransform, false);
+                        var element = Instantiate(affectionPrefab, affectionPanel, false);
                         element.gameObject.SetActive(true);
                         element.Init(affection);
                         affections.Add(element);
@@ -137,7 +129,17 @@ namespace UI {
 
                 // A panel reads the girl's upgrade of its own gem, so panels are set up only for
                 // a girl who has upgrades.
-                if (upgrades != null && girl.GemUpgrades != null && girl.GemUpgrades.Count > 0) {
+                if (girl.GemUpgrades != null && girl.GemUpgrades.Count > 0) {
+                    // No prefab is drawn here: a window without panels gets one per gem the girl
+                    // upgrades, under the skills panel.
+                    if (upgrades.Count == 0) {
+                        foreach (var gemUpgrade in girl.GemUpgrades) {
+                            var panel = new GameObject(gemUpgrade.UpgradeType.ToString()).AddComponent<UIGirlUpgrade>();
+                            panel.transform.SetParent(skillsPanel, false);
+                            panel.gem_type = gemUpgrade.UpgradeType;
+                            upgrades.Add(panel);
+                        }
+                    }
                     foreach (var upgrade in upgrades) {
                         upgrade.Init(girl, Refresh);
                     }
@@ -192,10 +194,17 @@ namespace UI {
                 button.SetState(button.Type == type ? MenuButtonState.Selected : MenuButtonState.NotSelected);
             }
 
-            overviewPanel.gameObject.SetActive(type == MenuButtonType.Overview);
+            bool isOverview = type == MenuButtonType.Overview;
+            girlIcon.gameObject.SetActive(isOverview);
+            girlName.gameObject.SetActive(isOverview);
+            girlDescription.gameObject.SetActive(isOverview);
+            datesValue.gameObject.SetActive(isOverview);
             personalityPanel.gameObject.SetActive(type == MenuButtonType.Personality);
             giftsPanel.gameObject.SetActive(type == MenuButtonType.Gifts);
             skillsPanel.gameObject.SetActive(type == MenuButtonType.Skills);
+            foreach (var upgrade in upgrades) {
+                upgrade.gameObject.SetActive(type == MenuButtonType.Skills);
+            }
             affectionPanel.gameObject.SetActive(type == MenuButtonType.Affection);
 
             if (type == MenuButtonType.Skills) {

@@ -18,7 +18,7 @@ namespace UI
     /// </summary>
     public class UIGirlUpgrade : MonoBehaviour
     {
-        [SerializeField] private GemType gem_type;
+        [SerializeField] public GemType gem_type;
 
         [SerializeField] private Image gemIcon;
 

@@ -87,6 +87,7 @@ namespace UI
     public void Init(UIMainMenuController controller, UIMainMenuButtonType menuButtonType)
     {
       this.controller = controller;
+      this.BuildTabs();
       this.addDollarsButton.onClick.RemoveAllListeners();
       this.addDollarsButton.onClick.AddListener(new UnityAction(this.OnAddDollarsButtonClick));
       this.addCrystalsButton.onClick.RemoveAllListeners();
@@ -118,6 +119,30 @@ namespace UI
       this.IsAdsReady = false;
       this.mapWindow.Init(controller);
       this.Refresh();
+    }
+
+    /// <summary>
+    /// No prefab is drawn here: a window without tab buttons gets one per UIMainMenuButtonType,
+    /// its button named after the tab, and a day icon per time of day.
+    /// </summary>
+    private void BuildTabs()
+    {
+      if (this.menuButtons.Count > 0)
+        return;
+      foreach (UIMainMenuButtonType type in Enum.GetValues(typeof (UIMainMenuButtonType)))
+      {
+        UIMainMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMainMenuButton>();
+        tab.transform.SetParent((Transform) this.transform, false);
+        tab.Type = type;
+        tab.transform.Find("button").name = type.ToString();
+        this.menuButtons.Add(tab);
+      }
+      foreach (DayTimeType dayTime in Enum.GetValues(typeof (DayTimeType)))
+        this.dayTimeSprites.Add(new UIMainMenuWindow.UIDayTimeSpriteAssociator()
+        {
+          DateTime = dayTime,
+          Sprite = Resources.Load<Sprite>(dayTime.ToString())
+        });
     }
 
     /// <summary>

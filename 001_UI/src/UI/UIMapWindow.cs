@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Data;
 using Data.Localization;
@@ -27,6 +28,7 @@ namespace UI
             if (controller == null)
                 return;
             this.controller = controller;
+            BuildZones();
             foreach (var zone in zones)
             {
                 zone.Init(controller.OnZoneClick, MapGameplayManager.Instance.GetGirlsAtZone(zone.Type));
@@ -35,6 +37,26 @@ namespace UI
             Refresh();
         }
         
+        /// <summary>
+        /// No prefab is drawn here: a map without zones gets one per ZoneType but None, its button
+        /// named after the zone.
+        /// </summary>
+        private void BuildZones()
+        {
+            if (zones.Count > 0)
+                return;
+            foreach (ZoneType type in Enum.GetValues(typeof(ZoneType)))
+            {
+                if (type == ZoneType.None)
+                    continue;
+                var zone = new GameObject(type.ToString()).AddComponent<Zone>();
+                zone.transform.SetParent(transform, false);
+                zone.Type = type;
+                zone.transform.Find("button").name = type.ToString();
+                zones.Add(zone);
+            }
+        }
+
         public override void Refresh()
         {
             foreach (var zone in zones)

@@ -77,6 +77,7 @@ namespace UI
             Singleton<TutorialManager>.Instance.StartTutorial(Tutorial.TutorialType.UserSkills);
 
             this.controller = controller;
+            BuildTabs();
             foreach (var item in menuButtons)
                 item.Init(OnMenuButtonClick);
 
@@ -93,6 +94,30 @@ namespace UI
             // to pick the tab.
             Refresh();
             D2D.Send("openProfile");
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a window without tab buttons gets one per panel, clicked
+        /// through its own Button, and each panel takes in the rows and controls it shows.
+        /// </summary>
+        private void BuildTabs()
+        {
+            if (menuButtons.Count > 0)
+                return;
+            foreach (MenuButtonType type in new[] { MenuButtonType.Skills, MenuButtonType.Inventory, MenuButtonType.Settings })
+            {
+                UIMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMenuButton>();
+                tab.transform.SetParent(transform, false);
+                tab.Type = type;
+                DestroyImmediate(tab.transform.Find("button").gameObject);
+                menuButtons.Add(tab);
+            }
+            skillsTransform.SetParent(skillsPanel, false);
+            powerUpsGroup.transform.SetParent(inventoryPanel, false);
+            collectableItemsGroup.transform.SetParent(inventoryPanel, false);
+            logInToGPButtonText.transform.SetParent(logInToGPButton.transform, false);
+            foreach (Component item in new Component[] { soundMuteButton, userIdText, dataVersionText, clientVersionText, logInToGPButton, resetProgressButton, languageComboBox, feedBackButton })
+                item.transform.SetParent(settingsPanel, false);
         }
 
 		/// <summary>

@@ -48,6 +48,7 @@ namespace UI
         {
             this.controller = controller;
 
+            BuildTabs();
             InitFilters();
 
             // Listeners are removed first so calling Init more than once does not buy or open the
@@ -57,6 +58,29 @@ namespace UI
 
             Refresh();
             TutorialManager.Instance.StartTutorial(TutorialType.PhonePhotos);
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a window without tab buttons gets one per panel, clicked
+        /// through its own Button, and each panel takes in the list, filter and button it shows.
+        /// </summary>
+        private void BuildTabs()
+        {
+            if (menuButtons.Count > 0)
+                return;
+            foreach (MenuButtonType type in new[] { MenuButtonType.Photos, MenuButtonType.Messages, MenuButtonType.Girls })
+            {
+                UIMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMenuButton>();
+                tab.transform.SetParent(transform, false);
+                tab.Type = type;
+                DestroyImmediate(tab.transform.Find("button").gameObject);
+                menuButtons.Add(tab);
+            }
+            photoFilter.transform.SetParent(photosPanel, false);
+            updateGalleryButton.transform.SetParent(photosPanel, false);
+            photosContentTransform.SetParent(photosPanel, false);
+            messagesContentTransform.SetParent(messagesPanel, false);
+            girlsContentTransform.SetParent(girlsPanel, false);
         }
 
         private void InitFilters()

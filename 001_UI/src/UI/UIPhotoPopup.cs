@@ -58,6 +58,14 @@ namespace UI
 			closeButton.gameObject.SetActive(false);
 			callback = confirmCallback;
 
+			// No prefab is drawn here: a popup without photo slots gets the three it pages with.
+			while (photoContent.Count < 3)
+			{
+				UIPhotoContent slot = new GameObject("photoContent").AddComponent<UIPhotoContent>();
+				slot.transform.SetParent(transform, false);
+				photoContent.Add(slot);
+			}
+
 			if (info.type == NewPhotoPopupType.newPhoto)
 			{
 				outfitPhotoData.SetActive(false);
@@ -237,7 +245,7 @@ namespace UI
 						// A refused swipe onto a locked slot within the photo list offers more
 						// slots. Example: PhotoMaxCount 10, notShowedPhotoCount 3, index 6 gives 7
 						// >= 7, so buySlotsAction runs if index 7 exists.
-						if (info.isLockedExist &&
+						if (diff < 0 && info.isLockedExist &&
 						    currentPhotoIndex + 1 >= Singleton<MainInterface>.Instance.PlayerData.MainData.PhotoMaxCount - info.notShowedPhotoCount
 							&& currentPhotoIndex + 1 < photos.Count && info.buySlotsAction != null)
 						{

@@ -144,7 +144,7 @@ namespace UI {
           break;
 
         case QuestRewardType.Secret:
-          text = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("сomplete_all_tasks_reward");
+          text = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("complete_all_tasks_reward");
           break;
 
         case QuestRewardType.SoftCurrency:

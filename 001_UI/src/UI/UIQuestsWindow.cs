@@ -42,12 +42,32 @@ namespace UI {
 
       elements = new List<PoolQuestObject>();
 
+      BuildTabs();
       foreach (UIMenuButton button in menuButtons)
       {
         button.Init(OnMenuButtonClick);
       }
 
       Refresh();
+    }
+
+    /// <summary>
+    /// No prefab is drawn here: a window without tab buttons gets one per quest tab, clicked
+    /// through its own Button, and each panel takes in its list of quests.
+    /// </summary>
+    private void BuildTabs() {
+      if (menuButtons.Count > 0)
+        return;
+      foreach (MenuButtonType type in new[] { MenuButtonType.NormalQuests, MenuButtonType.DailyQuests, MenuButtonType.EventQuests }) {
+        UIMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMenuButton>();
+        tab.transform.SetParent(transform, false);
+        tab.Type = type;
+        DestroyImmediate(tab.transform.Find("button").gameObject);
+        menuButtons.Add(tab);
+      }
+      normalQuestsTransform.SetParent(normalQuestsPanel, false);
+      dailyQuestsTransform.SetParent(dailyQuestsPanel, false);
+      eventQuestsTransform.SetParent(eventQuestsPanel, false);
     }
 
     /// <summary>

@@ -144,6 +144,7 @@ namespace UI
             // This runs before any listener is attached, so the first transition is the unanimated
             // one.
             State = RateState.rate;
+            BuildStars();
             // Star buttons report their list index, 0 to Count-1. The list order must match the
             // visual order.
             stars.ForEach(star => star.onClick.AddListener(() => OnStarClicked(stars.IndexOf(star))));
@@ -187,6 +188,23 @@ namespace UI
             closeButton.onClick.AddListener(() => this.cancelCallback(this));
             shadow.onClick.AddListener(() => this.cancelCallback(this));
             input.onValueChanged.AddListener(s => confirmButton.interactable = !s.Trim().Equals(string.Empty));
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a popup without star buttons gets five in a row, star1 to
+        /// star5, under the stars transform.
+        /// </summary>
+        private void BuildStars()
+        {
+            if (stars.Count > 0)
+                return;
+            for (int i = 1; i <= 5; i++)
+            {
+                var star = new GameObject("star" + i).AddComponent<Image>().gameObject.AddComponent<Button>();
+                star.transform.SetParent(starsTransform, false);
+                star.GetComponent<Image>().sprite = starInactive;
+                stars.Add(star);
+            }
         }
 
         /// <summary>
@@ -249,7 +267,7 @@ namespace UI
                 // app leaves focus.
                 AsyncUtil.DelayerCall(openRequest, 0.12f);
                 
-                Singleton<NewServerManager>.Instance.SendEvent(new AnalyticSendRateMeData(){ stars = starsRate});
+                Singleton<NewServerManager>.Instance.SendEvent(new AnalyticSendRateMeData(){ stars = starsRate+1});
             }
         }
     }

@@ -108,7 +108,7 @@ namespace UI
                     // Picks the highest-Profit sprite of the same pack type whose Profit is
                     // strictly below the pack's. With tiers 0, 50 and 100 and a pack Profit of 50,
                     // tier 0 is chosen.
-                    baseImage.sprite = valueSprites.OrderByDescending(x => x.Profit).FirstOrDefault(x => x.Type == info.Type && x.Profit < info.Profit).Sprite;
+                    baseImage.sprite = valueSprites.OrderByDescending(x => x.Profit).FirstOrDefault(x => x.Type == info.Type && x.Profit < info.Profit)?.Sprite;
                     break;
                 case ShopPackPromoType.Discount:
                     baseMainTransform.gameObject.SetActive(false);
@@ -135,7 +135,7 @@ namespace UI
                     // Picks the sprite of the highest tier whose Profit is strictly below twice
                     // the pack's Profit, matching the doubled value shown. With tiers 0, 50 and
                     // 100 and a pack Profit of 40, the limit is 80 and tier 50 wins.
-                    discountImage.sprite = valueSprites.OrderByDescending(x => x.Profit).FirstOrDefault(x => x.Type == info.Type && x.Profit < info.Profit * 2).Sprite;
+                    discountImage.sprite = valueSprites.OrderByDescending(x => x.Profit).FirstOrDefault(x => x.Type == info.Type && x.Profit < info.Profit * 2)?.Sprite;
                     break;
                 case ShopPackPromoType.Multiple:
                     baseMainTransform.gameObject.SetActive(false);
@@ -174,7 +174,7 @@ namespace UI
                     {
                         priceValue.text = info.Price;
                     }
-                    multipleImage.sprite = valueSprites.OrderByDescending(x => x.Profit).FirstOrDefault(x => x.Type == info.Type && x.Profit < info.Profit).Sprite;
+                    multipleImage.sprite = valueSprites.OrderByDescending(x => x.Profit).FirstOrDefault(x => x.Type == info.Type && x.Profit < info.Profit)?.Sprite;
                     break;
             }
 

@@ -78,6 +78,7 @@ namespace UI
                 }
             }
             
+            BuildPromoLayout(shopPackInfo.ShopImage);
             if (salesPromos != null)
             {
                 foreach (var salesPromo in salesPromos)
@@ -133,6 +134,21 @@ namespace UI
             // once per Init.
             mainButton.onClick.RemoveAllListeners();
             mainButton.onClick.AddListener(OnButtonClick);
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a card without promo layouts gets one for its pack's image,
+        /// with a container for the item tiles.
+        /// </summary>
+        private void BuildPromoLayout(string promoImageKey)
+        {
+            if (salesPromos.Count > 0)
+                return;
+            RectTransform layout = new GameObject(promoImageKey).AddComponent<RectTransform>();
+            layout.SetParent(transform, false);
+            RectTransform items = new GameObject("items").AddComponent<RectTransform>();
+            items.SetParent(layout, false);
+            salesPromos.Add(new UISalesPromoInfo { PromoImageKey = promoImageKey, Transform = layout, ItemsTransform = items });
         }
 
         private void OnButtonClick()

@@ -40,8 +40,30 @@ namespace UI
 
         public void Init(Action<UIMenuButton> callback, UIShopViewDelegate shopViewDelegate)
         {
+            BuildTabs();
             menuButtons.ForEach(button => button.Init(callback));
             this.shopViewDelegate = shopViewDelegate;
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a view without tab buttons gets one per panel, clicked through
+        /// its own Button, and each panel takes in the container its cards go under.
+        /// </summary>
+        private void BuildTabs()
+        {
+            if (menuButtons.Count > 0)
+                return;
+            foreach (MenuButtonType type in new[] { MenuButtonType.Sales, MenuButtonType.Crystals, MenuButtonType.Cash })
+            {
+                UIMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMenuButton>();
+                tab.transform.SetParent(transform, false);
+                tab.Type = type;
+                DestroyImmediate(tab.transform.Find("button").gameObject);
+                menuButtons.Add(tab);
+            }
+            salesTransform.SetParent(salesPanel, false);
+            crystalsTransform.SetParent(crystalsPanel, false);
+            cashTransform.SetParent(cashPanel, false);
         }
 
         /// <summary>

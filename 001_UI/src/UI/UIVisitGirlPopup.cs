@@ -146,13 +146,13 @@ namespace UI
                     unlockZoneImage.sprite = (Sprite)ResourceManager.Instance.GetResource<BaseResourceData>($"zone_{(int)info.ZoneData.ZoneInfo.Id}_popup_image").GetResource();
                     unlockZonePanel.gameObject.SetActive(true);
                     rewardsPanel.SetActive(false);
-                    // The mall unlock text names no girl. Every other locked zone reads
-                    // info.SelectedGirl, so it must not be null there.
+                    // The mall unlock text names no girl. Every other locked zone names the girl
+                    // it unlocks; a zone that unlocks none shows no girl.
                     if (info.ZoneData.ZoneInfo.Id == ZoneType.Mall)
                     {
                         unlockZoneText.text = Locale.Get("location_mall_unlock");
                     }
-                    else
+                    else if (info.SelectedGirl != null)
                     {
                         unlockZoneText.text = String.Format(Locale.Get("location_and_girl_unlock"), Locale.Get(info.ZoneData.ZoneInfo.TitleKey), Locale.Get(info.SelectedGirl.Name));
                         SetUpGirlData(info.SelectedGirl.Id);

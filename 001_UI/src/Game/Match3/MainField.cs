@@ -31,7 +31,7 @@ namespace Game.Match3
 
         [SerializeField] private FieldCell fieldCellprefab;
         [SerializeField] private GemElement gemElementprefab;
-        [SerializeField] private Vector2 fieldSize;
+        [SerializeField] private Vector2 fieldSize = new Vector2(7, 8);
         [SerializeField] private Transform backgroundTransform;
         
         #endregion
@@ -1013,6 +1013,10 @@ namespace Game.Match3
             {
                 for (int i = 0; i < needToDestroyGems.Count; i++)
                 {
+                    // A queued gem already set off by another blast had its DelayedDestroy reset
+                    // when it went, so it is not destroyed a second time.
+                    if (!needToDestroyGems[i].DelayedDestroy)
+                        continue;
                     yield return DestroyGem(needToDestroyGems.ToArray()[i], true, true);
                     yield return new WaitForSeconds(0.1f);
                 }

@@ -59,6 +59,14 @@ namespace UI.Popups
         private MatchGameMode mode;
 
         /// <summary>
+        /// Gives a slot drawn without a prefab its power-up type, before Init.
+        /// </summary>
+        public void SetPowerUpType(PowerUpType type)
+        {
+            powerUpType = type;
+        }
+
+        /// <summary>
         /// If no item matches powerUpType, this returns before wiring the buttons or calling
         /// Refresh, so the slot stays inert and info stays null.
         /// </summary>

@@ -6,6 +6,7 @@ using Game.Match3;
 using Server;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -70,6 +71,7 @@ namespace UI.Popups
             // Game and FirstGame use the ordinary date title; every other mode counts as a
             // super date.
             title.text = string.Format(LocalizationManager.Instance.GetLocalizedText((mode == MatchGameMode.Game || mode == MatchGameMode.FirstGame) ? "date_with" : "super_date_with"));
+            DrawPowerUps();
             if (powerUps != null)
             {
                 foreach (UIPowerUpElement powerUp in powerUps)
@@ -94,6 +96,24 @@ namespace UI.Popups
             addCrystalsButton.onClick.AddListener(BuyHard);
             MainInterface.Instance.PlayerData.MainData.OnMainDataChanged += Refresh;
             Refresh();
+        }
+
+        /// <summary>
+        /// No prefab is drawn here: a popup without power-up slots gets one slot per power-up item.
+        /// </summary>
+        private void DrawPowerUps()
+        {
+            if (powerUps.Count > 0)
+            {
+                return;
+            }
+            foreach (ItemStaticData item in StaticData.Data.Items.Where(x => x.Type == ItemType.PowerUp))
+            {
+                UIPowerUpElement slot = new GameObject("powerUp_" + item.TitleKey).AddComponent<UIPowerUpElement>();
+                slot.transform.SetParent(transform, false);
+                slot.SetPowerUpType(item.PowerUpType);
+                powerUps.Add(slot);
+            }
         }
 
         private void Refresh()
