@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Animations;
 using Data;
 using Dialog;
 using Game.Match3;

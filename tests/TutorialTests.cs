@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Data;
-using Dialog;
 using Game.Match3;
 using GameServerStandIn;
 using Newtonsoft.Json.Linq;
@@ -54,14 +53,11 @@ public class TutorialTests
 
     static bool Lit(GemElement gem) => ((SpriteRenderer)typeof(GemElement).GetField("highlight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gem)).gameObject.activeInHierarchy;
 
-    /// <summary>Mia's dialog screen on the beach, as the map's visit popup opens it.</summary>
+    /// <summary>Mia's dialog screen: the map's beach, then Visit.</summary>
     static void VisitMia()
     {
-        var main = MainInterface.Instance.PlayerData.MainData;
-        main.SelectedGirl = StaticData.Data.Girls.First(g => g.Id == 1);
-        main.SelectedZone = MainInterface.Instance.PlayerData.ZonesData[ZoneType.Beach];
-        DialogGameplayManager.Instance.ShowDialogScreen();
-        Play.Wait();
+        Play.Tap("Beach");
+        Play.Tap("visitButton");
     }
 
     static void StartDate()

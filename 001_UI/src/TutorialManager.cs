@@ -75,7 +75,7 @@ public class TutorialManager : Singleton<TutorialManager> {
             }
             else {
                 if(currentTutorial == null) return;
-                if (currentTutorial.NextTutorial != TutorialType.None) {
+                if (currentTutorial.NextTutorial != TutorialType.None && currentTutorial.NextTutorial != type) {
                     StartTutorial(currentTutorial.NextTutorial);
                 }
             }

@@ -38,6 +38,8 @@ namespace Tutorial
             canvas.overrideSorting = true;
             // Sorting order 150 keeps the step above other canvases using lower orders.
             canvas.sortingOrder = 150;
+            // A returning player on the main menu has chosen no girl yet; the first girl reads the
+            // hint then.
             replica.Init(Core.Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl ?? Data.StaticData.Data.Girls[0]);
             replica.gameObject.SetActive(false);
         }
