@@ -22,7 +22,7 @@ public class CalendarTests
 
         QuestsScreen.TapNear("\"Day 3\"");
         Assert.True(QuestsScreen.SeenWithin("\"+1\""));
-        Assert.Equal(1, QuestsScreen.Actions("take_daily_reward"));
+        Assert.Equal(1, Play.Actions("take_daily_reward"));
         Assert.False(QuestsScreen.Shown<UICalendarPopup>());
         Assert.Empty(Engine.Exceptions);
     }
@@ -42,7 +42,7 @@ public class CalendarTests
         // Days before the next one are claimed: tapping them sends nothing.
         QuestsScreen.TapNear("\"Day 6\"");
         Play.Wait();
-        Assert.Equal(0, QuestsScreen.Actions("take_daily_reward"));
+        Assert.Equal(0, Play.Actions("take_daily_reward"));
         // Day 7 brings a girl: her popup opens.
         QuestsScreen.TapNear("\"Day 7\"");
         Assert.True(QuestsScreen.SeenWithin("A new girl!"));
@@ -54,7 +54,7 @@ public class CalendarTests
         Assert.True(QuestsScreen.Shown<UICalendarPopup>());
         QuestsScreen.TapNear("\"Day 3\"");
         Play.Wait();
-        Assert.Equal(0, QuestsScreen.Actions("take_daily_reward"));
+        Assert.Equal(0, Play.Actions("take_daily_reward"));
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -46,9 +46,6 @@ public class DialogTests
         Assert.True(Play.Screen.Tap(int.Parse(line.Split(' ')[0])));
     }
 
-    /// <summary>The game actions of <paramref name="type"/> sent to the server.</summary>
-    static int Sent(string type) => GameServer.Requests.Count(r => r.StartsWith("POST /api/action/") && r.Contains($"\"type\":\"{type}\""));
-
     /// <summary>Talks, answers right or wrong and waits for the talk to end; returns the soft currency the answer paid.</summary>
     static int Talk(bool right)
     {
@@ -113,7 +110,7 @@ public class DialogTests
         Assert.Equal(17, Main.EnergyCount);
         Assert.Equal(4, Main.SelectedGirl.CurrentEnergy);
         Play.Wait();
-        Assert.Equal(1, Sent("start_dialog"));
+        Assert.Equal(1, Play.Actions("start_dialog"));
 
         // The line is typed a letter at a time; a tap on the bubble shows all of it.
         string typed = Play.Lines().Single(l => l.Contains(" Text text ")).Split('"')[1];
@@ -144,15 +141,15 @@ public class DialogTests
         Play.Tap("talkButton");
         Assert.True(Shown<UIBuyEnergyPopup>());
         Play.Tap("buyButton");
-        Assert.Equal(1, Sent("refill_energy"));
-        Assert.Equal(0, Sent("start_dialog"));
+        Assert.Equal(1, Play.Actions("refill_energy"));
+        Assert.Equal(0, Play.Actions("start_dialog"));
 
         Main.EnergyCount = 0;
         Main.HardCurrency = 0;
         Play.Tap("talkButton");
         Play.Tap("buyButton");
         Assert.True(Shown<UICrystallShopPopup>());
-        Assert.Equal(1, Sent("refill_energy"));
+        Assert.Equal(1, Play.Actions("refill_energy"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -186,12 +183,12 @@ public class DialogTests
     {
         Visit("Square", () => GameServer.Profile["player_girl"]["3"]["current_energy"] = 0);
         Play.Tap("refillGirlEnergy");
-        Assert.Equal(1, Sent("refill_girl_energy"));
+        Assert.Equal(1, Play.Actions("refill_girl_energy"));
 
         StaticData.Data.Profile.SoftCurrency = 99;
         Play.Tap("refillGirlEnergy");
         Assert.True(Shown<UICrystallShopPopup>());
-        Assert.Equal(1, Sent("refill_girl_energy"));
+        Assert.Equal(1, Play.Actions("refill_girl_energy"));
         Play.Tap("closeButton");
 
         Play.AssertShows("Text outfitsValue \"2/4\"");
@@ -205,7 +202,7 @@ public class DialogTests
 
         Play.Tap("leftOutfitArrow");
         Assert.StartsWith("girl_3_full_standart", UnityEngine.Object.FindObjectsOfType<UIGirl>().Single().name);
-        Assert.Equal(2, Sent("save_outfit"));
+        Assert.Equal(2, Play.Actions("save_outfit"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -240,7 +237,7 @@ public class DialogTests
 
         Tab("affectionButton");
         Play.Tap("takeRewardButton");
-        Assert.Equal(1, Sent("take_affection_reward"));
+        Assert.Equal(1, Play.Actions("take_affection_reward"));
         Assert.True(Shown<UINewPhotoPopup>());
         Assert.Empty(Engine.Exceptions);
     }
@@ -252,7 +249,7 @@ public class DialogTests
         Play.Tap("backButton");
         Play.WaitFor("Lina: See you later!");
         Play.Tap("talkButton");
-        Assert.Equal(0, Sent("start_dialog"));
+        Assert.Equal(0, Play.Actions("start_dialog"));
 
         Play.WaitFor("Button Beach");
         Assert.False(Shown<UIDialogWindow>());
@@ -275,7 +272,7 @@ public class DialogTests
         Play.WaitFor("That was fun! Find me on the map tomorrow.");
 
         Play.WaitFor("Button Beach");
-        Assert.Equal(1, Sent("complete_girl_start_dialog"));
+        Assert.Equal(1, Play.Actions("complete_girl_start_dialog"));
         Assert.True(UnityEngine.Object.FindObjectOfType<UIMainMenuController>().IsShow);
         Assert.Empty(Engine.Exceptions);
     }

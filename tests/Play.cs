@@ -55,6 +55,9 @@ public static class Play
         Wait();
     }
 
+    /// <summary>The actions of this type sent to the server (not the analytics events of the same name).</summary>
+    public static int Actions(string type) => GameServer.Requests.Count(r => r.StartsWith("POST /api/action/") && r.Contains($"\"type\":\"{type}\""));
+
     /// <summary>The requests sent to the server whose text holds <paramref name="fragment"/>.</summary>
     public static int Sent(string fragment) => GameServer.Requests.Count(r => r.Contains(fragment));
 }

@@ -43,7 +43,6 @@ public class ProfileTests
         Play.Wait(6);
     }
 
-    static int Actions(string type) => GameServer.Requests.Count(r => r.StartsWith("POST /api/action/") && r.Contains($"\"type\":\"{type}\""));
 
     [Fact]
     public void ProfileOpensOnSkillsAndEachTabShowsItsPanel()
@@ -72,14 +71,14 @@ public class ProfileTests
 
         Play.Tap("upgradeButton");
 
-        Assert.Equal(1, Actions("upgrade_user_skill"));
+        Assert.Equal(1, Play.Actions("upgrade_user_skill"));
         Play.AssertShows("Text skillProgressText \"2/3\"");
 
         OpenProfile(() => GameServer.Profile["soft_currency_count"] = 50);
 
         Play.Tap("upgradeButton");
 
-        Assert.Equal(0, Actions("upgrade_user_skill"));
+        Assert.Equal(0, Play.Actions("upgrade_user_skill"));
         Play.AssertShows("Text skillProgressText \"1/3\"");
         Play.AssertShows("You need 250 more coins.");
         Assert.True(Object.FindObjectOfType<UICrystallShopPopup>() != null);
@@ -159,7 +158,7 @@ public class ProfileTests
         PlayGamesPlatform.DeclinesSignIn = false;
         Play.Tap("logInToGPButton");
 
-        Assert.Equal(1, Actions("link_google_play"));
+        Assert.Equal(1, Play.Actions("link_google_play"));
         Assert.Contains(GameServer.Requests, r => r.Contains(PlayGamesPlatform.LocalPlayerId) && r.Contains("link_google_play"));
         Play.AssertShows("Button logInToGPButton \"Google Play connected\" (disabled)");
         Assert.Empty(Engine.Exceptions);
@@ -176,7 +175,7 @@ public class ProfileTests
         Type("emailInput", "not an email");
         Play.Tap("confirmButton");
 
-        Assert.Equal(0, Actions("send_email"));
+        Assert.Equal(0, Play.Actions("send_email"));
         var emailInput = Object.FindObjectsOfType<InputField>().Single(field => field.name == "emailInput");
         Assert.True(emailInput.GetComponent<Outline>().enabled);
 
@@ -184,7 +183,7 @@ public class ProfileTests
         Assert.False(emailInput.GetComponent<Outline>().enabled);
         Play.Tap("confirmButton");
 
-        Assert.Equal(1, Actions("send_email"));
+        Assert.Equal(1, Play.Actions("send_email"));
         Assert.Contains(GameServer.Requests, r => r.Contains("The game is nice") && r.Contains("player@example.com"));
         Assert.False(Play.Shows("emailInput"));
         Assert.Empty(Engine.Exceptions);
@@ -204,7 +203,7 @@ public class ProfileTests
         Play.Tap("confirmButton");
         Play.Wait(120);
 
-        Assert.Equal(1, Actions("reset_progress"));
+        Assert.Equal(1, Play.Actions("reset_progress"));
         Assert.Equal(contents + 1, Play.Sent("GET /api/content/"));
         Assert.True(Play.Sent("GET /api/profile/") >= profiles + 2);
         Play.AssertShows("Progress reset.");

@@ -56,9 +56,6 @@ static class QuestsScreen
         return false;
     }
 
-    /// <summary>The actions of this type sent to the server (not the analytics events of the same name).</summary>
-    public static int Actions(string type) => GameServer.Requests.Count(r => r.StartsWith("POST /api/action/") && r.Contains($"\"type\":\"{type}\""));
-
     /// <summary>Sets a quest of the server's profile, as the server keeps it.</summary>
     public static void SetQuest(int questId, int state, int goalId, int progress)
     {

@@ -57,7 +57,7 @@ public class RateUsTests
         Type("Too hard");
         Play.Tap("confirmButton");
 
-        Assert.Equal(1, QuestsScreen.Actions("send_email"));
+        Assert.Equal(1, Play.Actions("send_email"));
         Assert.Equal(1, Play.Sent("⭐⭐\\nToo hard"));
         Assert.Equal(1, Play.Sent("stars\\\":2"));
         Play.Tap("confirmButton");
@@ -75,7 +75,7 @@ public class RateUsTests
         Win(5);
         Play.Tap("star5");
         Assert.StartsWith("market://details?id=", Application.LastOpenedUrl);
-        Assert.Equal(0, QuestsScreen.Actions("send_email"));
+        Assert.Equal(0, Play.Actions("send_email"));
         Assert.Equal(1, Play.Sent("stars\\\":5"));
         Play.Tap("confirmButton");
         Assert.False(QuestsScreen.Shown<UIRateUsPopup>());

@@ -179,16 +179,7 @@ namespace UnityEngine
                 if (typeof(Transform).IsAssignableFrom(type)) return go.m_Transform;
                 return go.AddComponent(type);
             }
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
-            {
-                var so = ScriptableObject.CreateInstance(type);
-                if (so != null) so.name = n;
-                return so;
-            }
-            if (type.IsAbstract || type == typeof(Object)) return null;
-            var o = (Object)SerializationRules.NewInstance(type);
-            o.name = n;
-            return o;
+            return Resources.Blank(type, n);
         }
 
         internal static GameObject NewPlaceholderObject(string n, int depth)
