@@ -1,6 +1,4 @@
 using System.Linq;
-using Data;
-using Dialog;
 using GameServerStandIn;
 using Server;
 using UI;
@@ -26,10 +24,9 @@ public class StartTests
     {
         Play.Boot(returning: true);
 
-        var profile = GameServer.Profile;
-        Assert.True(Play.Shows("Button Map") || Play.Shows("map"));
-        Assert.True(Play.Shows($"\"{StaticData.Data.Profile.SoftCurrency}\""));
-        Assert.True(Play.Shows($"\"{StaticData.Data.Profile.HardCurrency}\""));
+        Play.AssertShows("Button Map");
+        Play.AssertShows($"dollarsValue \"{GameServer.Profile["soft_currency_count"]}\"");
+        Play.AssertShows($"crystallValue \"{GameServer.Profile["hard_currency_count"]}\"");
         Assert.Empty(Engine.Exceptions);
     }
 
