@@ -60,10 +60,12 @@ public class TutorialTests
         Play.Tap("visitButton");
     }
 
-    static void StartDate()
+    /// <summary>Date, then Start; the board is dealt from <paramref name="seed"/>, as Match3Tests.Date does.</summary>
+    static void StartDate(int seed = 1)
     {
         VisitMia();
         Play.Tap("dateButton");
+        UnityEngine.Random.InitState(seed);
         Play.Tap("startButton");
         Play.WaitFor("Gem ");
         Play.Wait(120);
@@ -88,6 +90,9 @@ public class TutorialTests
     }
 
     static List<GemElement> Playable() => Gems().Where(g => g.Info.IsInteractable).ToList();
+
+    /// <summary>The playable gems of the four scoring colours: no hearts, whose chains score nothing and make no super gem.</summary>
+    static List<GemElement> Colours() => Playable().Where(g => g.Info.Type >= GemType.Red && g.Info.Type <= GemType.Purple).ToList();
 
     /// <summary>Drags the finger over the gems on the player's screen, then waits for the board to settle.</summary>
     static void Drag(IEnumerable<GemElement> gems, bool settle = true)
@@ -148,9 +153,9 @@ public class TutorialTests
         Boot(TutorialType.Match3DestroyFiveGems);
         StartDate();
 
-        for (int i = 0; i < 20 && Chain(6, Playable()) == null; i++)
+        for (int i = 0; i < 20 && Chain(6, Colours()) == null; i++)
             Drag(Chain(3, Playable()));
-        Drag(Chain(6, Playable()));
+        Drag(Chain(6, Colours()));
 
         Play.WaitFor("Text text \"A long chain made a column gem. Hit it to clear the column!\"");
         var column = Gems().Single(g => g.Info.Type == GemType.RemoveColumn);
