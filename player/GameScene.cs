@@ -3,10 +3,12 @@
 // listing one placeholder prefab per UIpopupType, then the MainInterface object, whose Awake starts
 // the game. The player and the tests boot the game through Load.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GameScene
 {
@@ -17,6 +19,12 @@ public static class GameScene
         Type[] gameTypes = typeof(UIManager).Assembly.GetTypes();
 
         var uiManager = new GameObject("UIManager").AddComponent<UIManager>();
+        // The wait indicator and the lock: an image each, hidden until the game shows them.
+        foreach (var indicator in new[] { "serverWaiting", "lockedSprite" }.Select(name => (GameObject)Field(uiManager, name).GetValue(uiManager)))
+        {
+            indicator.AddComponent<Image>();
+            indicator.SetActive(false);
+        }
         var popupManager = new GameObject("PopupManager").AddComponent<UIPopupManager>();
         popupManager.transform.SetParent(uiManager.transform, false);
         uiManager.PopupManager = popupManager;
@@ -35,7 +43,10 @@ public static class GameScene
             string name = Normalize("UI" + popupType);
             Type popupClass = gameTypes.First(t => typeof(UIBasePopup).IsAssignableFrom(t) && Normalize(t.Name) == name);
             var prefab = Prefab("UI" + popupType);
-            return new UIPopupInfo { Name = popupType.ToString(), Type = popupType, PopupPrefab = (UIBasePopup)prefab.AddComponent(popupClass) };
+            var popup = (UIBasePopup)prefab.AddComponent(popupClass);
+            if (popup is UIPhotoPopup)
+                Set(popup, "photoContent", PhotoSlots(prefab.transform));
+            return new UIPopupInfo { Name = popupType.ToString(), Type = popupType, PopupPrefab = popup };
         }).ToList();
         Set(popupManager, "popupsData", popups);
 
@@ -50,16 +61,25 @@ public static class GameScene
     // A prefab nobody drew: outside the scene until it is instantiated.
     static GameObject Prefab(string name) => Resources.Load<GameObject>(name);
 
-    static void Set(object target, string field, object value)
+    // The photo popup's three slots that it pages with: each slot moves as a whole (the popup moves
+    // a slot's own transform and the slot its mainTransform by the same offsets), so mainTransform is the slot's own.
+    static List<UIPhotoContent> PhotoSlots(Transform popup) => Enumerable.Range(0, 3).Select(_ =>
+    {
+        var slot = new GameObject("photoContent").AddComponent<UIPhotoContent>();
+        slot.transform.SetParent(popup, false);
+        Set(slot, "mainTransform", slot.transform);
+        return slot;
+    }).ToList();
+
+    static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+    static FieldInfo Field(object target, string field)
     {
         for (var type = target.GetType(); type != null; type = type.BaseType)
         {
             var info = type.GetField(field, Fields | BindingFlags.DeclaredOnly);
             if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
+                return info;
         }
         throw new MissingFieldException(target.GetType().Name, field);
     }

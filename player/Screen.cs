@@ -47,7 +47,7 @@ public class PlayerScreen
         if (button != null)
         {
             var label = go.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
-            return $"Button {go.name}{(label != null ? $" \"{label}\"" : "")}{(button.interactable ? "" : " (disabled)")}";
+            return $"Button {go.name}{(label != null ? $" \"{label}\"" : "")}{(Clickable(button) ? "" : " (disabled)")}";
         }
         var input = Find<InputField>(go);
         if (input != null)
@@ -64,6 +64,9 @@ public class PlayerScreen
         return null;
     }
 
+    // As in Unity, a button answers a click only while it is interactable and its component is active and enabled.
+    static bool Clickable(Button button) => button.interactable && button.isActiveAndEnabled;
+
     // GetComponent on a placeholder adds what it is asked for, so the screen only looks.
     static T Find<T>(GameObject go) => go == null ? default : go.GetComponents<T>().FirstOrDefault();
 
@@ -72,25 +75,35 @@ public class PlayerScreen
     public bool Tap(int number)
     {
         var button = Find<Button>(At(number));
-        if (button == null || !button.interactable)
+        if (button == null || !Clickable(button))
             return false;
         button.onClick.Invoke();
         return true;
     }
 
-    /// <summary>Presses on the first object, moves over the others and lets go, a frame a step.</summary>
+    /// <summary>
+    /// Presses on the first object, moves over the others and lets go over the last, a frame a step: the
+    /// objects get Unity's OnMouseDown, OnMouseEnter and OnMouseUp, and Unity's mouse follows the
+    /// positions they were listed at, for the screens that read Input.
+    /// </summary>
     public void Drag(IList<int> numbers)
     {
         var first = At(numbers[0]);
         if (first == null)
             return;
+        var others = numbers.Skip(1).Select(At).Where(g => g != null).ToList();
+        var positions = others.Select(go => go.transform.position).ToList();
+        Input.PressMouse(0, first.transform.position);
         first.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Engine.RunFrame();
-        foreach (var go in numbers.Skip(1).Select(At).Where(g => g != null))
+        for (int i = 0; i < others.Count; i++)
         {
-            go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+            Input.mousePosition = positions[i];
+            if (others[i] != null)
+                others[i].SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
             Engine.RunFrame();
         }
+        Input.ReleaseMouse(0, Input.mousePosition);
         first.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
     }
 

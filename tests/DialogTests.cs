@@ -62,13 +62,6 @@ public class DialogTests
     }
 
     /// <summary>Opens a tab of the girl menu through its button.</summary>
-    static void Tab(string name)
-    {
-        var lines = Play.Lines();
-        Assert.True(Play.Screen.Tap(lines.FindIndex(l => l.Contains($"Button {name}")) + 1));
-        Play.Wait();
-    }
-
     static bool Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy);
 
     static IEnumerable<string> Sprites(Component root) => root.GetComponentsInChildren<Image>(true).Where(i => i.sprite != null).Select(i => i.sprite.name);
@@ -213,12 +206,12 @@ public class DialogTests
         Play.Tap("menuButton");
         Play.AssertShows("Text datesValue \"3/10\"");
 
-        Tab("personalityButton");
+        Play.Tap("personalityButton");
         Play.AssertShows("Text description \"I love strawberry cake.\"");
         Play.AssertShows("Text description \"???\"");
 
         // Red needs 2 roses of the 4 owned; Purple needs 4 chocolates of 2, so 2 * 3 crystals.
-        Tab("skillsButton");
+        Play.Tap("skillsButton");
         Play.AssertShows("Text title \"Purple gem\"");
         Play.AssertShows("Text upgradeButtonForCrystalsText \"6\"");
         Play.Tap("upgradeButtonForCrystals");
@@ -226,7 +219,7 @@ public class DialogTests
         Play.Tap("upgradeButton");
         Assert.Equal(1, Play.Sent("\"gem_id\":1,\"is_force\":false"));
 
-        Tab("giftsButton");
+        Play.Tap("giftsButton");
         var necklace = Main.SelectedGirl.Gifts.Single(g => g.Id == 32);
         var buy = Play.Lines().Single(l => l.EndsWith(" Button buyButton"));
         Assert.True(Play.Screen.Tap(int.Parse(buy.Split(' ')[0])));
@@ -235,7 +228,7 @@ public class DialogTests
         Assert.Equal(1, Play.Sent("\"gift_id\":32"));
         Assert.DoesNotContain(Play.Lines(), l => l.Contains("Button buyButton") && !l.EndsWith("(disabled)"));
 
-        Tab("affectionButton");
+        Play.Tap("affectionButton");
         Play.Tap("takeRewardButton");
         Assert.Equal(1, Play.Actions("take_affection_reward"));
         Assert.True(Shown<UINewPhotoPopup>());

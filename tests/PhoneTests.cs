@@ -31,6 +31,15 @@ public class PhoneTests
         Play.Wait();
     }
 
+    /// <summary>The player's drag from the popup's photo <paramref name="from"/> to <paramref name="to"/>, counted in the screen's order of its three slots (at first left, centre, right).</summary>
+    static void DragPhotos(int from, int to)
+    {
+        var lines = Play.Lines();
+        var photos = lines.Where(l => l.Contains(" Image image")).Take(3).Select(l => int.Parse(l.Split(' ')[0])).ToList();
+        Play.Screen.Drag(new[] { photos[from], photos[to] });
+        Play.Wait();
+    }
+
     /// <summary>A finger pressed at <paramref name="from"/>, moved to <paramref name="to"/> and lifted, a frame a step.</summary>
     static void Swipe(Vector3 from, Vector3 to)
     {
@@ -91,9 +100,10 @@ public class PhoneTests
         TapAfter("updateGalleryButton", "button");
         Play.AssertShows("messageText \"Lina: A photo for you!\"");
 
-        Swipe(new Vector3(900, 900), new Vector3(100, 900));
+        DragPhotos(2, 0);
         Play.AssertShows("messageText \"Mia: A photo for you!\"");
-        Swipe(new Vector3(100, 900), new Vector3(900, 900));
+        // The slots have turned: the second now stands left, the first right.
+        DragPhotos(1, 0);
         Play.AssertShows("messageText \"Lina: A photo for you!\"");
 
         Swipe(new Vector3(500, 1500), new Vector3(500, 500));
@@ -107,9 +117,9 @@ public class PhoneTests
         OpenPhone(GalleryOfOne);
         TapAfter("updateGalleryButton", "button");
 
-        Swipe(new Vector3(100, 900), new Vector3(900, 900));
+        DragPhotos(1, 2);
         Assert.False(Play.Shows("priceText"));
-        Swipe(new Vector3(900, 900), new Vector3(100, 900));
+        DragPhotos(2, 0);
         Play.AssertShows("priceText \"9\"");
         Play.Tap("closeButton");
         Play.AssertShows("messageText \"Lina: A photo for you!\"");

@@ -100,6 +100,21 @@ public class QuestsTests
     }
 
     [Fact]
+    public void AnEmptyTabIsSwitchedOffAndATapOnItKeepsTheNormalQuests()
+    {
+        Play.Boot(returning: true, setup: () => ((JObject)GameServer.Profile["player_quest"]).Remove("5"));
+        QuestsScreen.ClosePopups();
+        Play.Tap("Button Quest");
+
+        var tab = Play.Lines().Single(l => l.Contains(" Button EventQuests"));
+        Assert.EndsWith("(disabled)", tab);
+        Assert.False(Play.Screen.Tap(int.Parse(tab.Split(' ')[0])));
+        Play.Wait();
+        Play.AssertShows("Talk to the girls 3 times");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TakeSendsTakeQuestRewardShowsTheRewardsAndTheNextQuestComes()
     {
         Play.Boot(returning: true);

@@ -63,14 +63,18 @@ public class StartTests
     [Fact]
     public void EachRequestRaisesTheWaitIndicatorUntilItsAnswer()
     {
-        int requests = 0, responses = 0;
         Play.Boot(frames: 0);
-        NewServerManager.Instance.OnServerRequest += () => requests++;
-        NewServerManager.Instance.OnServerResponse += () => responses++;
-        Play.Wait(600);
+        Assert.False(Play.Shows("Image lockedSprite"));
+        int shown = 0;
+        for (int frame = 0; frame < 600; frame++)
+        {
+            Play.Wait(1);
+            if (Play.Shows("Image serverWaiting"))
+                shown++;
+        }
 
-        Assert.True(requests > 3);
-        Assert.Equal(requests, responses);
+        Assert.True(shown > 3);
+        Assert.False(Play.Shows("Image serverWaiting"));
         Assert.Equal(ServerManagerStatus.DataLoaded, NewServerManager.Instance.Status);
     }
 }

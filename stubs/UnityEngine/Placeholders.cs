@@ -91,7 +91,8 @@ namespace UnityEngine
     /// child GameObject, art (Sprite, AudioClip, Material...) gets a blank instance. Null strings
     /// become "", null lists/arrays become empty, null [Serializable] data gets an instance.
     /// Public fields whose type is one of the game's own components are left alone (the game
-    /// sets those at run time); [SerializeField] ones always get a placeholder. Depth is bounded.
+    /// sets those at run time); [SerializeField] ones always get a placeholder. A field whose type
+    /// the component requires ([RequireComponent]) holds the object's own one. Depth is bounded.
     /// </summary>
     internal static class Placeholders
     {
@@ -101,6 +102,11 @@ namespace UnityEngine
         internal static void Fill(Component c)
         {
             var go = c.m_GameObject;
+            // A field of a type that the component requires holds the object's own component (AddComponent has added it).
+            foreach (RequireComponent req in c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var f in SerializationRules.SerializedFields(c.GetType()))
+                    if (ReferenceEquals(f.GetValue(c), null) && Array.Exists(new[] { req.m_Type0, req.m_Type1, req.m_Type2 }, t => t != null && f.FieldType.IsAssignableFrom(t)))
+                        f.SetValue(c, go.GetComponent(f.FieldType));
             FillFields(c, c.GetType(), go, go.m_PlaceholderDepth, 0, true);
         }
 

@@ -58,14 +58,6 @@ namespace UI
 			closeButton.gameObject.SetActive(false);
 			callback = confirmCallback;
 
-			// No prefab is drawn here: a popup without photo slots gets the three it pages with.
-			while (photoContent.Count < 3)
-			{
-				UIPhotoContent slot = new GameObject("photoContent").AddComponent<UIPhotoContent>();
-				slot.transform.SetParent(transform, false);
-				photoContent.Add(slot);
-			}
-
 			if (info.type == NewPhotoPopupType.newPhoto)
 			{
 				outfitPhotoData.SetActive(false);

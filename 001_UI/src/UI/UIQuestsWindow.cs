@@ -62,7 +62,6 @@ namespace UI {
         UIMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMenuButton>();
         tab.transform.SetParent(transform, false);
         tab.Type = type;
-        DestroyImmediate(tab.transform.Find("button").gameObject);
         menuButtons.Add(tab);
       }
       normalQuestsTransform.SetParent(normalQuestsPanel, false);
