@@ -33,12 +33,15 @@ public class StartTests
     [Fact]
     public void OfflineStartShowsTheInternetPopupAndGoesOnWhenBackOnline()
     {
-        Play.Boot(setup: () => Application.internetReachability = NetworkReachability.NotReachable, frames: 60);
+        Play.Boot(setup: () => Application.OfflineSeconds = 5, frames: 60);
 
-        Play.AssertShows("check_internet_connection");
+        Play.AssertShows("Text title \"Warning\"");
+        Play.AssertShows("Text descriptionText \"Check your internet connection.\"");
+        Play.Tap("confirmButton");
+        Play.AssertShows("Check your internet connection.");
         Assert.Equal(0, Play.Sent("/api/version/"));
 
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Play.Wait(300);
         Play.Tap("confirmButton");
         Play.Wait(600);
 
@@ -51,6 +54,7 @@ public class StartTests
     {
         Play.Boot(setup: () => GameServer.ClientVersion = "99.0.0", frames: 120);
 
+        Play.AssertShows("Text descriptionText \"A new version is out. Please update the game.\"");
         Assert.Equal(0, Play.Sent("/api/session/"));
         Play.Tap("confirmButton");
         Assert.Contains("play.google.com", Application.LastOpenedUrl);

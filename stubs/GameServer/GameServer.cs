@@ -40,9 +40,10 @@ namespace GameServerStandIn
 
         /// <summary>
         /// The lowest client version the server accepts; null answers UnityEngine.Application.version,
-        /// so the client is never older. A test may set an older or newer one. Reset clears it.
+        /// so the client is never older. Starts from the environment variable GAME_CLIENT_VERSION; a
+        /// test may set an older or newer one. Reset restores it.
         /// </summary>
-        public static string ClientVersion;
+        public static string ClientVersion = Environment.GetEnvironmentVariable("GAME_CLIENT_VERSION");
 
         /// <summary>What the server was sent, one entry a request: "POST /api/action/ {json}".</summary>
         public static List<string> Requests = new List<string>();
@@ -83,7 +84,7 @@ namespace GameServerStandIn
         {
             Requests.Clear();
             profile = null;
-            ClientVersion = null;
+            ClientVersion = Environment.GetEnvironmentVariable("GAME_CLIENT_VERSION");
             sessions = 0;
             gachaCursor = 0;
         }

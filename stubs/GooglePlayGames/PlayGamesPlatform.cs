@@ -186,8 +186,13 @@ namespace GooglePlayGames
         public const string LocalPlayerId = "g-local-player-1";
         public const string LocalPlayerName = "Player";
 
-        /// <summary>A setting a test may change: while true the player declines the sign-in, so it fails. A reset clears it.</summary>
-        public static bool DeclinesSignIn;
+        /// <summary>
+        /// While true the player declines the sign-in, so it fails. Starts from the environment variable
+        /// GAME_SIGN_IN=declined; a test may change it, a reset restores it.
+        /// </summary>
+        public static bool DeclinesSignIn = EnvironmentDeclines();
+
+        private static bool EnvironmentDeclines() => string.Equals(Environment.GetEnvironmentVariable("GAME_SIGN_IN"), "declined", StringComparison.OrdinalIgnoreCase);
 
         private static PlayGamesPlatform instance;
         private static PlayGamesClientConfiguration configuration = PlayGamesClientConfiguration.DefaultConfiguration;
@@ -221,7 +226,7 @@ namespace GooglePlayGames
                             if (Social.Active is PlayGamesPlatform)
                                 Social.Active = null;
                             instance = null;
-                            DeclinesSignIn = false;
+                            DeclinesSignIn = EnvironmentDeclines();
                             configuration = PlayGamesClientConfiguration.DefaultConfiguration;
                         };
                     }

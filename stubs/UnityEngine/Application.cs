@@ -24,8 +24,25 @@ namespace UnityEngine
 
         /// <summary>The client version the game reports (a test may change it).</summary>
         public static string version { get; set; } = DefaultVersion;
-        /// <summary>Reachability the game sees (a test may change it).</summary>
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>Reachability the game sees (a test may change it): none during the first OfflineSeconds of simulated time.</summary>
+        public static NetworkReachability internetReachability
+        {
+            get { return Time.unscaledTime < OfflineSeconds ? NetworkReachability.NotReachable : s_Reachability; }
+            set { s_Reachability = value; }
+        }
+        private static NetworkReachability s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>
+        /// Seconds of simulated time from the start during which the network is unreachable: the
+        /// environment variable GAME_OFFLINE_SECONDS (0 when unset); a test may change it, a reset restores it.
+        /// </summary>
+        public static float OfflineSeconds = EnvironmentOfflineSeconds();
+
+        private static float EnvironmentOfflineSeconds()
+        {
+            float seconds;
+            return float.TryParse(Environment.GetEnvironmentVariable("GAME_OFFLINE_SECONDS"), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) ? seconds : 0f;
+        }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string identifier { get; set; } = "com.example.datingmatch3";
         public static string productName { get; set; } = "DatingMatch3";
@@ -69,6 +86,7 @@ namespace UnityEngine
         {
             version = DefaultVersion;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            OfflineSeconds = EnvironmentOfflineSeconds();
             platform = RuntimePlatform.Android;
             targetFrameRate = -1;
             runInBackground = false;

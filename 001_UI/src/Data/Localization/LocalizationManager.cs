@@ -10,8 +10,9 @@ namespace Data.Localization
 {
     /// <summary>
     /// Holds the localisation strings of every language and the language the player chose. The
-    /// strings come from the server (UpdateLocalization); until they arrive, and for any key they
-    /// lack, a lookup returns the key itself, so a missing string shows up instead of failing.
+    /// strings come from the server (UpdateLocalization); until they arrive the game has the few it
+    /// ships (Resources/Localization.json: the start's popups and the splash), and for any key
+    /// they lack, a lookup returns the key itself, so a missing string shows up instead of failing.
     /// The server content is a JSON object with one table per language, named after
     /// LocalizationLanguage or by its two-letter code: {"English": {"key": "text"}, "ru": {...}}.
     /// </summary>
@@ -28,6 +29,11 @@ namespace Data.Localization
         private const float UPDATE_TIMEOUT = 30f;
 
         private const LocalizationLanguage DEFAULT_LANGUAGE = LocalizationLanguage.English;
+
+        /// <summary>
+        /// The resource of the strings shown before the server's arrive, in the server's form.
+        /// </summary>
+        private const string SHIPPED_STRINGS = "Localization";
 
         private Dictionary<LocalizationLanguage, Dictionary<string, string>> strings =
             new Dictionary<LocalizationLanguage, Dictionary<string, string>>();
@@ -47,12 +53,19 @@ namespace Data.Localization
 
         /// <summary>
         /// Restores the language saved by ChangeLocalizationLanguage (English when none was saved
-        /// or the saved value is unknown). The string tables start empty.
+        /// or the saved value is unknown). The string tables start with the shipped strings; the
+        /// server's tables replace them.
         /// </summary>
         public void Init()
         {
             strings = new Dictionary<LocalizationLanguage, Dictionary<string, string>>();
             current = DEFAULT_LANGUAGE;
+
+            TextAsset shipped = Resources.Load<TextAsset>(SHIPPED_STRINGS);
+            if (shipped != null)
+            {
+                ApplyContent(shipped.text);
+            }
 
             if (PlayerPrefs.HasKey(LANGUAGE_PREFS_KEY))
             {
