@@ -61,7 +61,6 @@ public class DialogTests
         return paid;
     }
 
-    /// <summary>Opens a tab of the girl menu through its button.</summary>
     static bool Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Any(c => c.gameObject.activeInHierarchy);
 
     static IEnumerable<string> Sprites(Component root) => root.GetComponentsInChildren<Image>(true).Where(i => i.sprite != null).Select(i => i.sprite.name);
@@ -99,6 +98,7 @@ public class DialogTests
         DialogGameplayManager.Instance.OnDialogStageStarted += stage => log.Add(stage.Type.ToString());
         UnityEngine.Object.FindObjectsOfType<UIGirl>().Single().OnEmotionEnded += emotion => log.Add("emotion " + emotion.Type);
 
+        UnityEngine.Random.InitState(1);
         Press("talkButton");
         Assert.Equal(17, Main.EnergyCount);
         Assert.Equal(4, Main.SelectedGirl.CurrentEnergy);
@@ -112,6 +112,7 @@ public class DialogTests
         Assert.StartsWith(typed, full);
         Assert.True(typed.Length < full.Length);
 
+        Play.WaitFor("Text text \"Mia: Do you like the sea?\"");
         Assert.Equal(30, Answer(right: true));
         for (int i = 0; i < 1200 && !log.Contains("EndDialog"); i++)
             Engine.RunFrame();
@@ -253,8 +254,12 @@ public class DialogTests
     [Fact]
     public void NewPlayerPlaysTheFirstScenarioThroughItsMatchToTheMap()
     {
-        Play.Boot();
-        Play.AssertShows("Text girlName \"Lina\"");
+        Play.Boot(frames: 60);
+        Play.WaitFor("Text girlName \"Lina\"");
+        // Each line follows the one before on the same bubble: her line, the player's reply, her question.
+        Play.WaitFor("Text text \"Oh! Sorry, I did not see you there.\"");
+        Play.WaitFor("Text text \"No problem. I am the one who bumped into you.\"");
+        Play.WaitFor("Text text \"So... are you new in town?\"");
         Answer(right: true);
 
         Play.WaitFor(" Gem ");

@@ -243,14 +243,15 @@ namespace UI
                         completeDelayedCall = DOVirtual.DelayedCall(delayToComplete, () =>
                         {
                             // Runs whether or not the box hides; only deactivation depends on
-                            // needHide.
-                            if (fullCompleteCallback != null) fullCompleteCallback(info);
-
+                            // needHide. The box hides first, so a next line that the callback
+                            // starts on it stays shown.
                             if(needHide)
                             {
                                 gameObject.SetActive(false);
                                 ChangeState(PrintingState.Hidden);
                             }
+
+                            if (fullCompleteCallback != null) fullCompleteCallback(info);
                         });
                     });
 
