@@ -224,6 +224,8 @@ public class Match3Tests
         Drag(FindChain());
 
         Assert.Equal(1, Play.Sent("\"is_win\":true"));
+        // The gold cell: the win's 120 soft currency, which the video doubles.
+        Play.AssertShows("Text count \"120\"");
         Play.AssertShows("Text adsButtonText \"X2\"");
         Play.AssertShows("Text winGirlReplica");
         Play.Tap("adsButton");
@@ -257,6 +259,7 @@ public class Match3Tests
         Lose();
 
         Assert.Equal(1, Play.Sent("\"is_win\":false"));
+        Play.AssertShows("Text count \"20\"");
         Play.AssertShows("Text adsButtonText \"4\"");
         Play.Tap("adsButton");
         Assert.Equal(1, Play.Sent("{\"value\":4},\"type\":\"add_energy\""));
@@ -377,8 +380,8 @@ public class Match3Tests
         Drag((1, 2), (1, 3), (1, 4));
         Assert.Equal(60 + 15 + 30, Match.Score);
 
-        // The power-up against the unfavourite colour scores blue in full.
-        Main.SelectedPowerUp = PowerUpType.DisableUnfavoriteGem;
+        // The power-up against the unfavourite colour scores blue in full, chosen alone or with another.
+        Main.SelectedPowerUp = PowerUpType.DisableUnfavoriteGem | PowerUpType.PowerUp250Points;
         Paint("BBB....");
         Drag((0, 0), (0, 1), (0, 2));
         Assert.Equal(105 + 30, Match.Score);

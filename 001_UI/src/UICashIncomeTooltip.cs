@@ -13,8 +13,8 @@ public class UICashIncomeTooltip : MonoBehaviour, IToolTip {
     [SerializeField] private Text incomeValue;
     [SerializeField] private Image incomeIcon;
     [SerializeField] private Image background;
-    [SerializeField] private float lifeTime;
-    [SerializeField] private float positionOffset;
+    [SerializeField] private float lifeTime = 2f;
+    [SerializeField] private float positionOffset = 100f;
     [SerializeField] private Text messageText;
 
     private Tween destroyDelayedCall;

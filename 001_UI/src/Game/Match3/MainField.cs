@@ -784,7 +784,7 @@ namespace Game.Match3
                 baseValue = gem.Info.BaseValue * 2;
             else if (gem.Info.Type == girl.UnfavoriteGem)
             {
-                if (Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedPowerUp != PowerUpType.DisableUnfavoriteGem)
+                if ((Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedPowerUp & PowerUpType.DisableUnfavoriteGem) != PowerUpType.DisableUnfavoriteGem)
                 {
                     baseValue = gem.Info.BaseValue / 2;
                 }
