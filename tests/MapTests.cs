@@ -126,6 +126,10 @@ public class MapTests
         Assert.True(Object.FindObjectOfType<UIDialogWindow>() != null);
         Assert.Equal(1, MainInterface.Instance.PlayerData.MainData.SelectedGirl.Id);
         Assert.Equal(ZoneType.Beach, MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.Id);
+        // With the map hidden, no zone's warning goes on jumping.
+        int logged = Debug.Lines.Count;
+        Play.Wait(240);
+        Assert.DoesNotContain(Debug.Lines.Skip(logged), l => l.StartsWith("[Error]"));
 
         BootToMap();
         Play.Tap("Button Mall");

@@ -240,6 +240,7 @@ namespace Map
         private void OnDestroy()
         {
             highlightFlashing.Kill();
+            jumpAnimation?.Kill();
             profitTimer.OnTimerComplete -= OnTimerComplete;
         }
 
