@@ -43,6 +43,7 @@ namespace UnityEngine
             float seconds;
             return float.TryParse(Environment.GetEnvironmentVariable("GAME_OFFLINE_SECONDS"), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) ? seconds : 0f;
         }
+
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string identifier { get; set; } = "com.example.datingmatch3";
         public static string productName { get; set; } = "DatingMatch3";
