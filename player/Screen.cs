@@ -2,6 +2,7 @@
 // buttons, input fields, gems), each with a number, and acts on them by that number.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Game.Match3;
 using UnityEngine;
@@ -42,7 +43,7 @@ public class PlayerScreen
     {
         var gem = Find<GemElement>(go);
         if (gem != null)
-            return $"Gem {go.name} ({gem.Row},{gem.Column}) {gem.GemColor} {gem.Info?.Type}";
+            return $"Gem {go.name} ({gem.Row},{gem.Column}) {gem.GemColor} {gem.Info?.Type}{(Shown(gem, "highlight") ? " lit" : "")}{(Shown(gem.Cell, "complimentSprite") ? " compliment" : "")}";
         var button = Find<Button>(go);
         if (button != null)
         {
@@ -66,6 +67,9 @@ public class PlayerScreen
 
     // As in Unity, a button answers a click only while it is interactable and its component is active and enabled.
     static bool Clickable(Button button) => button.interactable && button.isActiveAndEnabled;
+
+    // Whether the sprite that the component keeps in a private field shows: a gem's tutorial highlight, its cell's compliment.
+    static bool Shown(Component owner, string field) => owner != null && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(owner) is Component sprite && sprite != null && sprite.gameObject.activeInHierarchy;
 
     // GetComponent on a placeholder adds what it is asked for, so the screen only looks.
     static T Find<T>(GameObject go) => go == null ? default : go.GetComponents<T>().FirstOrDefault();

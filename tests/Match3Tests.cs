@@ -183,6 +183,31 @@ public class Match3Tests
     }
 
     [Fact]
+    public void ComplimentShowsOnACellAndAChainThroughItScoresItsColourGemsTwice()
+    {
+        VisitGirl();
+        Play.Tap("dateButton");
+        TapPowerUp("power_up_4", "buyItemButton");
+        Assert.Equal(PowerUpType.Compliment, Main.SelectedPowerUp);
+        UnityEngine.Random.InitState(1);
+        Play.Tap("startButton");
+        Play.WaitFor(" Gem ");
+        Play.Wait(120);
+
+        var line = Play.Lines().Single(l => l.EndsWith(" compliment"));
+        var gem = Gems().Single(g => line.Contains($" ({g.Row},{g.Column}) "));
+        var next = Neighbours(gem).First();
+        var path = new[] { gem, next, Neighbours(next).First(n => n != gem) }.Select(g => (g.Row, g.Column)).ToArray();
+        // Green is neither Mia's favourite nor her unfavourite: 10 a gem, 20 through the compliment.
+        Paint(Enumerable.Range(0, 8).Select(r => new string(Enumerable.Range(0, 7).Select(c => path.Contains((r, c)) ? 'G' : '.').ToArray())).ToArray());
+        Drag(path);
+
+        Assert.Equal(60, Match.Score);
+        Assert.False(Play.Shows(" compliment"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void OutOfTurnsOffersFiveTurnsForCrystalsOneForAVideoOrGivingUp()
     {
         StartDate();

@@ -51,7 +51,8 @@ public class TutorialTests
 
     static int Completed(TutorialType type) => Play.Sent($"{{\"tutorial_step_id\":{(int)type}}},\"type\":\"complete_tutorial_step\"");
 
-    static bool Lit(GemElement gem) => ((SpriteRenderer)typeof(GemElement).GetField("highlight", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gem)).gameObject.activeInHierarchy;
+    /// <summary>Whether the gem's line on the player's screen reads lit: its tutorial highlight shows.</summary>
+    static bool Lit(GemElement gem) => Play.Shows($"({gem.Row},{gem.Column}) {gem.GemColor} {gem.Info.Type} lit");
 
     /// <summary>Mia's dialog screen: the map's beach, then Visit.</summary>
     static void VisitMia()
