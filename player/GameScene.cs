@@ -73,7 +73,7 @@ public static class GameScene
 
     static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
-    static FieldInfo Field(object target, string field)
+    internal static FieldInfo Field(object target, string field)
     {
         for (var type = target.GetType(); type != null; type = type.BaseType)
         {

@@ -2,7 +2,6 @@
 // buttons, input fields, gems), each with a number, and acts on them by that number.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Game.Match3;
 using UnityEngine;
@@ -69,7 +68,7 @@ public class PlayerScreen
     static bool Clickable(Button button) => button.interactable && button.isActiveAndEnabled;
 
     // Whether the sprite that the component keeps in a private field shows: a gem's tutorial highlight, its cell's compliment.
-    static bool Shown(Component owner, string field) => owner != null && owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(owner) is Component sprite && sprite != null && sprite.gameObject.activeInHierarchy;
+    static bool Shown(Component owner, string field) => owner != null && GameScene.Field(owner, field).GetValue(owner) is Component sprite && sprite != null && sprite.gameObject.activeInHierarchy;
 
     // GetComponent on a placeholder adds what it is asked for, so the screen only looks.
     static T Find<T>(GameObject go) => go == null ? default : go.GetComponents<T>().FirstOrDefault();

@@ -185,15 +185,7 @@ public class Match3Tests
     [Fact]
     public void ComplimentShowsOnACellAndAChainThroughItScoresItsColourGemsTwice()
     {
-        VisitGirl();
-        Play.Tap("dateButton");
-        TapPowerUp("power_up_4", "buyItemButton");
-        Assert.Equal(PowerUpType.Compliment, Main.SelectedPowerUp);
-        UnityEngine.Random.InitState(1);
-        Play.Tap("startButton");
-        Play.WaitFor(" Gem ");
-        Play.Wait(120);
-
+        StartDate(setup: () => Main.SelectedPowerUp = PowerUpType.Compliment);
         var line = Play.Lines().Single(l => l.EndsWith(" compliment"));
         var gem = Gems().Single(g => line.Contains($" ({g.Row},{g.Column}) "));
         var next = Neighbours(gem).First();
