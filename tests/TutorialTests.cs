@@ -194,6 +194,23 @@ public class TutorialTests
     }
 
     [Fact]
+    public void ATypeMissingFromTheDatabaseNeitherHoldsNorBreaksTheTutorialsAfterIt()
+    {
+        Boot(TutorialType.PhonePhotos, TutorialType.PhoneMessages);
+        TutorialManager.Instance.StartTutorial(TutorialType.Match3GemHighlight);
+        Assert.False(TutorialManager.Instance.IsTutorialActive);
+        Play.Tap("Phone");
+
+        Play.WaitFor("Text text \"Her photos are kept here.\"");
+        TutorialManager.Instance.StartTutorial(TutorialType.Match3GemHighlight);
+        ReadHint("Her photos are kept here.");
+        Press("Messages");
+        ReadHint("Her messages come here.");
+        Assert.Equal(1, Completed(TutorialType.PhoneMessages));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ProfileTutorialsRunOnTheSkillsAndTheInventoryTabs()
     {
         Boot(TutorialType.UserSkills, TutorialType.Inventory);

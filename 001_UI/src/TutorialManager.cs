@@ -81,12 +81,15 @@ public class TutorialManager : Singleton<TutorialManager> {
             }
             return;
         }
+        // A type missing from the database neither runs nor waits in the queue.
+        if (GetTutorial(type) == null) return;
         if (IsTutorialActive) {
             tutorialQueue.Enqueue(GetTutorial(type));
             return;
         }
-        // Subscribed on every start, but SendTutorialFullComplete unsubscribes one copy per call,
-        // so extra copies can each report Finish.
+        // Subscribed at most once, however many tutorials start, so full completion reports
+        // Finish once.
+        OnTutorialFullComplete -= SendTutorialFullComplete;
         OnTutorialFullComplete += SendTutorialFullComplete;
         // The tutorial is marked complete as soon as it starts, so a later request for it takes
         // the skip branch above.

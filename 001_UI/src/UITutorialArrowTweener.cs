@@ -26,9 +26,9 @@ public class UITutorialArrowTweener : MonoBehaviour
         }
 
         // Each loop of the delayed call, with yoyo over 999 loops, fires PlayAnimation once,
-        // starting one up-and-down jump per animationTimeOffset period. The final true makes it
-        // ignore Time.timeScale.
-        this.animation = DOVirtual.DelayedCall(this.animationTimeOffset, this.PlayAnimation, true)
+        // starting one up-and-down jump per animationTimeOffset period. The final false keeps it
+        // on Time.timeScale, as the jump's tweens and waits are.
+        this.animation = DOVirtual.DelayedCall(this.animationTimeOffset, this.PlayAnimation, false)
             .SetLoops(999, LoopType.Yoyo);
 
         this.rectT = GetComponent<RectTransform>();

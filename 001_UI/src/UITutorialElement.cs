@@ -16,6 +16,7 @@ public class UITutorialElement : MonoBehaviour
     private TutorialStageType tutorialStageType;
 
     private Canvas canvas;
+    private bool canvasAdded;
     private int sortingOrder;
 
     private void Awake()
@@ -93,6 +94,7 @@ public class UITutorialElement : MonoBehaviour
                 // A Canvas is added when absent, and overrideSorting is what lets this element
                 // sort apart from its parent canvas.
                 this.canvas = this.gameObject.AddComponent<Canvas>();
+                this.canvasAdded = true;
             }
 
             this.canvas.overrideSorting = true;
@@ -114,8 +116,11 @@ public class UITutorialElement : MonoBehaviour
                 this.highlight.SetActive(false);
             }
 
-            // Destroys the canvas even if it was on the object beforehand rather than added here.
-            GameObject.Destroy(this.canvas);
+            // Only a canvas added here is destroyed; one the object had beforehand stays.
+            if (this.canvasAdded)
+            {
+                GameObject.Destroy(this.canvas);
+            }
         }
     }
     private void OnTutorialStageStarted(TutorialStage stage)
@@ -126,6 +131,7 @@ public class UITutorialElement : MonoBehaviour
             if (this.canvas == null)
             {
                 this.canvas = this.gameObject.AddComponent<Canvas>();
+                this.canvasAdded = true;
             }
 
             this.canvas.overrideSorting = true;
@@ -147,7 +153,10 @@ public class UITutorialElement : MonoBehaviour
                 this.highlight.SetActive(false);
             }
 
-            GameObject.Destroy(this.canvas);
+            if (this.canvasAdded)
+            {
+                GameObject.Destroy(this.canvas);
+            }
         }
     }
 

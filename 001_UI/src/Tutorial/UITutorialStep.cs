@@ -54,8 +54,8 @@ namespace Tutorial
             {
                 DG.Tweening.DOVirtual.DelayedCall(currentTutorialText == 0 ? stage.textAppearOffset : 0f, delegate
                 {
-                    // The replica is first shown on the second line; the first line is printed
-                    // while it stays hidden.
+                    // StartPrinting shows the replica for every line, the first one included,
+                    // after Init has hidden it.
                     if (currentTutorialText > 0)
                     {
                         replica.gameObject.SetActive(true);
