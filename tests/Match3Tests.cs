@@ -233,6 +233,20 @@ public class Match3Tests
     }
 
     [Fact]
+    public void ExtraTurnsBoughtCountTheirPriceTowardsSpendingCrystals()
+    {
+        // The daily quest's goal counts crystals spent.
+        StartDate(() => StaticData.Data.Quests.First(q => q.Id == 51).Goals[0].Type = QuestGoalType.SpendHardCurrency);
+        Match.TurnsLeft = 1;
+        Drag(FindChain());
+        Play.Tap("buyButton");
+
+        Assert.Equal(1, Play.Sent("buy_extra_turns"));
+        Assert.Equal(1, Play.Sent("\"goal_id\":5101,\"goal_progress\":9"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void WinningShowsTheResultWhoseVideoDoublesTheGoldThenGoesToTheMap()
     {
         StartDate();

@@ -258,4 +258,80 @@ public class QuestsTests
         Assert.Equal(0, newQuests);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void APhotoRewardMissingFromThePhotosStillOpensItsTooltip()
+    {
+        Play.Boot(returning: true, setup: () => QuestsScreen.SetQuest(4, 1, 401, 0));
+        StaticData.Data.Quests.First(q => q.Id == 4).Rewards[0].IntParameter = 999;
+        QuestsScreen.ClosePopups();
+        Play.Tap("Button Quest");
+
+        QuestsScreen.TapNear("Get a new photo", below: true);
+        Play.Wait(6);
+        Play.AssertShows("Text mainText");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheEventTabStaysShownWhenItRefreshesWithNoDailyQuests()
+    {
+        Play.Boot(returning: true, setup: () =>
+        {
+            var quests = (JObject)GameServer.Profile["player_quest"];
+            quests.Remove("2");
+            quests.Remove("3");
+            quests.Remove("4");
+        });
+        QuestsScreen.ClosePopups();
+        Play.Tap("Button Quest");
+        Play.Tap("EventQuests");
+
+        QuestManager.Instance.UpdateQuestProgress(QuestGoalType.CollectItem, 1, 104);
+        Play.Wait();
+        Assert.Equal(1, Play.Sent("\"goal_id\":7101"));
+        Assert.Equal(MenuButtonType.EventQuests, UnityEngine.Object.FindObjectOfType<UIQuestsController>().MenuButtonType);
+        Play.AssertShows("Collect 5 pumpkins");
+        Assert.False(Play.Shows("Talk to the girls"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ARefusedQuestRewardUnlocksTheScreen()
+    {
+        Play.Boot(returning: true, setup: () => GameServer.RefusedAction = "take_quest_reward");
+        QuestsScreen.ClosePopups();
+        Play.Tap("Button Quest");
+
+        QuestsScreen.TapNear("Talk to the girls 3 times");
+        Play.Wait();
+        Assert.Equal(1, Play.Actions("take_quest_reward"));
+        Assert.False(Play.Shows("lockedSprite"));
+        Play.AssertShows("Button takeRewardButton");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AffectionRewardRefusedUnlocksTheScreenAndOneWithoutRewardsIsTaken()
+    {
+        Play.Boot(returning: true, setup: () => GameServer.RefusedAction = "take_affection_reward");
+        QuestsScreen.ClosePopups();
+        Play.Tap("Button Square");
+        Play.Tap("visitButton");
+        Play.Wait(300);
+        MainInterface.Instance.PlayerData.MainData.SelectedGirl.Affections.ForEach(a => a.Rewards = null);
+        Play.Tap("menuButton");
+        Play.Tap("affectionButton");
+
+        Play.Tap("takeRewardButton");
+        Assert.Equal(1, Play.Actions("take_affection_reward"));
+        Assert.False(Play.Shows("lockedSprite"));
+
+        GameServer.RefusedAction = null;
+        Play.Tap("takeRewardButton");
+        Assert.Equal(2, Play.Actions("take_affection_reward"));
+        Assert.False(Play.Shows("lockedSprite"));
+        Assert.False(QuestsScreen.Shown<UINewPhotoPopup>());
+        Assert.Empty(Engine.Exceptions);
+    }
 }

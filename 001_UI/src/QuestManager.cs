@@ -362,7 +362,7 @@ public class QuestManager : Singleton<QuestManager>
 
                             openShopAction = () =>
                             {
-                                TooltipManager.Instance.ShowFloatingTooltip(string.Format(Locale.Get("not_enough_crystalls_description"),
+                                TooltipManager.Instance.ShowFloatingTooltip(string.Format(Locale.Get("not_enough_cash_description"),
                                     buyData.price - MainInterface.Instance.PlayerData.MainData.SoftCurrency), 6.0f);
 
                                 UIManager.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Cash, 1,

@@ -101,7 +101,7 @@ public class UIAffectionElement : MonoBehaviour
                     {
                         // Only the first outfit reward opens a popup. Other reward types need no
                         // follow-up here.
-                        var reward = info.Rewards.FirstOrDefault(r => r.Type == ItemType.Outfit);
+                        var reward = info.Rewards?.FirstOrDefault(r => r.Type == ItemType.Outfit);
 
                         if (reward != null)
                         {

@@ -13,9 +13,10 @@ namespace GameServerStandIn
     /// <summary>
     /// Answers the paths the game calls: /api/version/, /api/session/, /api/content/, /api/profile/,
     /// /api/localization/, /api/action/ and /api/log/. It applies no game rules: every action
-    /// answers error_code 0 with the reply shape the client reads, and the data the client shows
-    /// from a reply (a match's rewards, gacha rewards, a video reward, the next quest id) comes
-    /// from content.json. The profile does not change by itself; a test may change Profile.
+    /// but RefusedAction answers error_code 0 with the reply shape the client reads, and the data
+    /// the client shows from a reply (a match's rewards, gacha rewards, a video reward, the next
+    /// quest id) comes from content.json. The profile does not change by itself; a test may
+    /// change Profile.
     /// </summary>
     public static class GameServer
     {
@@ -44,6 +45,12 @@ namespace GameServerStandIn
         /// test may set an older or newer one. Reset restores it.
         /// </summary>
         public static string ClientVersion = Environment.GetEnvironmentVariable("GAME_CLIENT_VERSION");
+
+        /// <summary>
+        /// The action type (item.type) that the server refuses with error_code 1; null refuses
+        /// none. Tests only; Reset clears it.
+        /// </summary>
+        public static string RefusedAction;
 
         /// <summary>What the server was sent, one entry a request: "POST /api/action/ {json}".</summary>
         public static List<string> Requests = new List<string>();
@@ -77,14 +84,15 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Forgets the requests, the sessions and the changes to the profile; the choice of player
-        /// (ReturningPlayer) stays.
+        /// Forgets the requests, the sessions, the changes to the profile and the refused action;
+        /// the choice of player (ReturningPlayer) stays.
         /// </summary>
         public static void Reset()
         {
             Requests.Clear();
             profile = null;
             ClientVersion = Environment.GetEnvironmentVariable("GAME_CLIENT_VERSION");
+            RefusedAction = null;
             sessions = 0;
             gachaCursor = 0;
         }
@@ -212,6 +220,11 @@ namespace GameServerStandIn
             JObject item = request["item"] as JObject ?? new JObject();
             type = (string)item["type"];
             JObject data = item["data"] as JObject ?? new JObject();
+
+            if (type != null && type == RefusedAction)
+            {
+                return new JObject { ["error_code"] = 1 };
+            }
 
             switch (type)
             {

@@ -794,8 +794,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The handler stores the nickname locally but does not invoke `callback`, so callers
-        /// should not wait on it.
+        /// The handler stores the nickname locally, without a profile reload, then invokes
+        /// `callback`.
         /// </summary>
         public void UpdateNickname(string nickname, Action callback = null)
         {
@@ -1378,8 +1378,9 @@ namespace Server
         }
 
         /// <summary>
-        /// The lock is released only after the profile reload, just before the callback. The
-        /// callback receives the new quest id the server returned, which may be null.
+        /// On success the lock is released only after the profile reload, just before the
+        /// callback; on an error code at once, with no callback. The callback receives the new
+        /// quest id the server returned, which may be null.
         /// </summary>
         public void TakeQuestReward(int questId, bool isForce, System.Action<int?> callback = null)
         {
@@ -1408,6 +1409,10 @@ namespace Server
                                 Singleton<UIManager>.Instance.LockUI(false);
                                 callback?.Invoke(response.item.new_quest_id);
                             });
+                        }
+                        else
+                        {
+                            Singleton<UIManager>.Instance.LockUI(false);
                         }
                     }));
             });
@@ -1515,7 +1520,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The lock is released only inside the success handler, after the profile reload.
+        /// On success the lock is released inside the handler, after the profile reload; on an
+        /// error code at once, with no callback.
         /// </summary>
         public void TakeAffectionReward(int affectionId, Action callback = null)
         {
@@ -1543,6 +1549,10 @@ namespace Server
                                 Singleton<UIManager>.Instance.LockUI(false);
                                 callback?.Invoke();
                             });
+                        }
+                        else
+                        {
+                            Singleton<UIManager>.Instance.LockUI(false);
                         }
                     }));
             });
@@ -2009,6 +2019,7 @@ namespace Server
         private void UpdateNicknameEventHandler(ServerActionResponse response, string nickname, Action callback = null)
         {
             MainInterface.Instance.PlayerData.MainData.Nickname = nickname;
+            callback?.Invoke();
         }
 
         private void AddEnergyEventHandler(ServerAddEnergyResponse response, Action callback = null)
@@ -2079,7 +2090,7 @@ namespace Server
             MainInterface.Instance.PlayerData.Match3Data.BuyTurnsPower = power + 1;
             GetProfile(false, () =>
             {
-                int cost = (int)(StaticData.Data.Consts.ExtraMovesCost * Math.Pow(1.5, power) - MainInterface.Instance.PlayerData.MainData.HardCurrency);
+                int cost = (int)(StaticData.Data.Consts.ExtraMovesCost * Math.Pow(1.5, power));
                 Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendHardCurrency, cost);
                 callback?.Invoke();
             });
@@ -2538,6 +2549,7 @@ namespace Server
             {
                 Debug.LogError("Json parsing error " + path + " : " + www.downloadHandler.text);
             }
+            www.Dispose();
 
             if (response != null && callback != null)
             {
@@ -2552,7 +2564,7 @@ namespace Server
         /// </summary>
         public IEnumerator ServerGetCoroutineNew<Response>(string token, string path, Action<Response> callback, bool fullUpdate = true) where Response : ServerBaseResponse
         {
-            UnityWebRequest www = UnityWebRequest.Get(URL + path);
+            UnityWebRequest www;
             if (!fullUpdate)
             {
                 www = string.IsNullOrEmpty(token) ? UnityWebRequest.Get(URL + path) : UnityWebRequest.Get(URL + path + "&key=" + token);
@@ -2572,6 +2584,7 @@ namespace Server
             // Unlike the POST variant, a parse failure here is not caught. It ends the coroutine
             // with an exception, and the callback does not run.
             response = JsonConvert.DeserializeObject<Response>(www.downloadHandler.text);
+            www.Dispose();
 
             if (response != null && callback != null)
             {

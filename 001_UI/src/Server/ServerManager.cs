@@ -23,7 +23,7 @@ namespace Server
     public class ServerManager : Singleton<ServerManager>
     {
         #region Constants
-        private const string PROD_URL = "http://203.0.113.10:8081/";
+        private const string PROD_URL = "https://203.0.113.10:8081/";
         private const string LOCAL_URL = "http://192.168.119.165:8885/";
         #endregion
 
@@ -116,6 +116,7 @@ namespace Server
             yield return www.isDone;
 
             ServerVoidData data = JsonConvert.DeserializeObject<ServerVoidData>(www.downloadHandler.text);
+            www.Dispose();
 
             if (data.errcode != 0)
             {
@@ -740,7 +741,7 @@ namespace Server
                 {
                     platform = SystemInfo.operatingSystem,
                     ref_link = referrer,
-                    ip = Network.player.ipAddress,
+                    ip = Network.player.externalIP,
                     client_version = Application.version,
                     device = SystemInfo.deviceModel,
                     nickname = GooglePlayManager.Instance.IsAuth ? UnityEngine.Social.localUser.userName : string.Empty
@@ -1251,6 +1252,18 @@ namespace Server
 
             ServerProfile data = JsonConvert.DeserializeObject<ServerProfile>(www.downloadHandler.text);
 
+            // A request that failed or timed out leaves no body: the player is told, and the
+            // request is sent again when the popup closes, so the loading goes on.
+            if (data == null)
+            {
+                UIManager.Instance.PopupManager.ShowPopup(UIpopupType.InformPopup, new InformPopupInfo()
+                {
+                    TitleKey = "warning",
+                    DescriptionKey = "server_connection_problem"
+                }, 1, (confirmP) => StartCoroutine(GetProfileCoroutine(token, callback)), (cancelP) => StartCoroutine(GetProfileCoroutine(token, callback)));
+                yield break;
+            }
+
             if (data.errcode != 0)
             {
                 Debug.LogError("Server error in GetProfileCoroutine with code " + data.errcode);
@@ -1271,6 +1284,18 @@ namespace Server
             yield return www.isDone;
 
             ServerStatic data = JsonConvert.DeserializeObject<ServerStatic>(www.downloadHandler.text);
+
+            // A request that failed or timed out leaves no body: the player is told, and the
+            // request is sent again when the popup closes, so the loading goes on.
+            if (data == null)
+            {
+                UIManager.Instance.PopupManager.ShowPopup(UIpopupType.InformPopup, new InformPopupInfo()
+                {
+                    TitleKey = "warning",
+                    DescriptionKey = "server_connection_problem"
+                }, 1, (confirmP) => StartCoroutine(GetStaticDataCoroutine(token, callback)), (cancelP) => StartCoroutine(GetStaticDataCoroutine(token, callback)));
+                yield break;
+            }
 
             if (data.errcode != 0)
             {
@@ -1350,6 +1375,18 @@ namespace Server
 
             ServerUpdateProfile data = JsonConvert.DeserializeObject<ServerUpdateProfile>(www.downloadHandler.text);
             
+            // A request that failed or timed out leaves no body: the player is told, and the
+            // request is sent again when the popup closes, so the loading goes on.
+            if (data == null)
+            {
+                UIManager.Instance.PopupManager.ShowPopup(UIpopupType.InformPopup, new InformPopupInfo()
+                {
+                    TitleKey = "warning",
+                    DescriptionKey = "server_connection_problem"
+                }, 1, (confirmP) => StartCoroutine(UpdateProfileCoroutine(token, callback)), (cancelP) => StartCoroutine(UpdateProfileCoroutine(token, callback)));
+                yield break;
+            }
+
             if (data.errcode != 0)
             {
                 Debug.LogError("Server error in UpdateProfileCoroutine with code " + data.errcode);
@@ -1492,8 +1529,7 @@ namespace Server
             {
                 Debug.LogError("Server error in UpdateSoftCurrencyCoroutine with code " + data.errcode);
             }
-
-            if (callback != null)
+            else if (callback != null)
             {
                 callback(data);
             }
@@ -1618,8 +1654,7 @@ namespace Server
             {
                 Debug.LogError("Server error in UpdateHardCurrencyCoroutine with code " + data.errcode);
             }
-
-            if (callback != null)
+            else if (callback != null)
             {
                 callback(data);
             }
@@ -1732,7 +1767,7 @@ namespace Server
         
         private IEnumerator UpdateNickNameCoroutine(ServerToken token, string nickName, Action<ServerVoidData> callback)
         {
-            UnityWebRequest www = UnityWebRequest.Put(URL + "/profile/update/nickname/" + nickName + "?token=" + token.token, "?token=" + token.token);
+            UnityWebRequest www = UnityWebRequest.Put(URL + "/profile/update/nickname/" + Uri.EscapeDataString(nickName) + "?token=" + token.token, "?token=" + token.token);
 
             yield return www.SendWebRequest();
 

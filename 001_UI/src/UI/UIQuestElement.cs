@@ -66,9 +66,8 @@ namespace UI
             
             InitRewards(info.Rewards);
 
-            // With no goals, or a GoalValue of 0, this is a float divide by 0, giving NaN or
-            // infinity, which reaches SetProgress.
-            questProgressBar.SetProgress((float)(info.Goals.Count > 0 ? info.Goals[0].CurrentProgress: 0) / (info.Goals.Count > 0 ? info.Goals[0].GoalValue: 0));
+            // With no goals, or a GoalValue of 0, the bar shows empty.
+            questProgressBar.SetProgress(info.Goals.Count > 0 && info.Goals[0].GoalValue > 0 ? (float)info.Goals[0].CurrentProgress / info.Goals[0].GoalValue : 0);
         }
 
         public void SetNewLabel(int id)
@@ -112,9 +111,8 @@ namespace UI
                                     {
                                         if (MainInterface.Instance.PlayerData.MainData.HardCurrency >= skipCost)
                                         {
-                                            // Unlike the direct path, a skip completed after the
-                                            // shop sends no skip analytics event.
                                             QuestManager.Instance.TakeQuestReward(info.Id, true);
+                                            NewServerManager.Instance.SendEvent<AnalyticSkipQuestData>(new AnalyticSkipQuestData{quest_id = info.Id, s_crystals = skipCost});
                                         }
                                         else
                                         {

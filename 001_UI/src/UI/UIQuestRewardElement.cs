@@ -130,9 +130,10 @@ namespace UI {
           GirlStaticData ownerGirl = null;
 
           // Every message carrying this photo is scanned and the last one with a known girl sets
-          // the text, so with several owners the later message wins.
+          // the text, so with several owners the later message wins. A photo missing from the
+          // static data keeps the fallback key.
           foreach (var message in StaticData.Data.Messages) {
-            if (message.PhotoId == photo.Id) {
+            if (photo != null && message.PhotoId == photo.Id) {
               ownerGirl = StaticData.Data.Girls.FirstOrDefault(x => x.Id == message.GirlId);
 
               if (ownerGirl != null) {

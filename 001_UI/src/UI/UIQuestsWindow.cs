@@ -145,7 +145,7 @@ namespace UI {
 
       UIMenuButton button = menuButtons.FirstOrDefault(x => x.Type == MenuButtonType.DailyQuests);
 
-      // An empty tab is disabled and, if it was still enabled, the view falls back to the normal
+      // An empty tab is disabled and, if it was the one shown, the view falls back to the normal
       // tab.
       if (quests.Count == 0) {
         dailyQuestsTransform.gameObject.SetActive(false);
@@ -153,7 +153,8 @@ namespace UI {
         if (button != null && button.State != MenuButtonState.Inactive)
         {
           button.SetState(MenuButtonState.Inactive);
-          SetPanels(MenuButtonType.NormalQuests);
+          if (controller.MenuButtonType == MenuButtonType.DailyQuests)
+            SetPanels(MenuButtonType.NormalQuests);
         }
         return;
       }
@@ -187,7 +188,8 @@ namespace UI {
         if (button != null && button.State != MenuButtonState.Inactive)
         {
           button.SetState(MenuButtonState.Inactive);
-          SetPanels(MenuButtonType.NormalQuests);
+          if (controller.MenuButtonType == MenuButtonType.EventQuests)
+            SetPanels(MenuButtonType.NormalQuests);
         }
         return;
       }
