@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Data;
 using GameServerStandIn;
+using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using UnityEngine.UI;
@@ -75,6 +76,17 @@ public class PhoneTests
         Assert.Equal(1, Count("Image lockedShadow"));
         Filter("Animated");
         Assert.Equal(0, Count("Image photo"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AGirlsFilterLeavesOutThePhotosOfAGirlWhoseIdStartsWithHers()
+    {
+        // Photo 101 is of a girl with id 10; Mia's id is 1.
+        OpenPhone(() => GameServer.Profile["player_photo"]["3"] = new JObject { ["photo_id"] = 101, ["getting_order"] = 3, ["is_favourite"] = false });
+        Assert.Equal(3, Count("Image photo"));
+        Filter("Mia");
+        Assert.Equal(1, Count("Image photo"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -175,6 +187,16 @@ public class PhoneTests
         Play.Tap("visitButton");
         Play.AssertShows("Button talkButton");
         Play.AssertShows("girlName \"Lina\"");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void GirlsTabShowsTheSleepBackgroundOfAGirlWhoIsNotAvailable()
+    {
+        OpenPhone(() => GameServer.Profile["player_girl"]["3"]["available_status"] = (int)GirlState.NotAvaliable);
+        Play.Tap("Girls");
+        var lines = Play.Lines();
+        Assert.Contains("Image zoneBackground", lines[lines.FindIndex(l => l.Contains("girlName \"Lina\"")) - 1]);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -48,7 +48,7 @@ public class UIGirlElement : MonoBehaviour {
 
         girlOpenConditions.gameObject.SetActive(girl.State == GirlState.Locked);
 
-        zoneBackground.gameObject.SetActive(girl.State != GirlState.NotAvaliable);
+        zoneBackground.gameObject.SetActive(true);
 
         // Locked girls still use their zone background, so zone must be non-null for every state
         // except NotAvaliable.

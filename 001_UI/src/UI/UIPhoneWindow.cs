@@ -101,7 +101,7 @@ namespace UI
             // ToList.
             var girlsOpenedPhotos = Data.StaticData.Data.Girls
                 .OrderBy(girl => girl.Id)
-                .Where(girl => openedPhotos.FirstOrDefault(p => p.IconPhotoResId.Contains(string.Format("girl_{0}",girl.Id)))!=null)
+                .Where(girl => openedPhotos.FirstOrDefault(p => p.IconPhotoResId.Contains(string.Format("girl_{0}_",girl.Id)))!=null)
                 .Select(girl => 
                 {
                     // Appended in the same order as the option labels, so dropdown index 3 + n
@@ -178,7 +178,7 @@ namespace UI
                     // Dropdown indices 0..2 are fixed (all, favourites, animated); index 3 and up
                     // map to photoFiltersOrder[value - 3], so girl filters must be added after
                     // those three options in the same order.
-                    if (photoFilter.value > 2 && !item.IconPhotoResId.Contains(string.Format("girl_{0}",photoFiltersOrder[photoFilter.value - 3])))
+                    if (photoFilter.value > 2 && !item.IconPhotoResId.Contains(string.Format("girl_{0}_",photoFiltersOrder[photoFilter.value - 3])))
                     {
                         // Filtered-out photos still advance writtenPhotos so lock state stays tied
                         // to the unfiltered position; only those inside the PhotoMaxCount slots
@@ -421,7 +421,7 @@ namespace UI
         private void OnPhotoClick(Data.PhotoStaticData info, bool isLocked)
         {
             var girl = Data.StaticData.Data.Girls
-                        .FirstOrDefault(x => info.IconPhotoResId.Contains(string.Format("girl_{0}", x.Id)));
+                        .FirstOrDefault(x => info.IconPhotoResId.Contains(string.Format("girl_{0}_", x.Id)));
 
             if (isLocked)
             {
@@ -458,7 +458,7 @@ namespace UI
             {
                 UpdateGallerySize();
 
-                if (girl != null)
+                if (girl != null && photo != null)
                     D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl", Data.Localization.Locale.GetDefault(girl.Name)), "photoId", photo.Id), "from", "message"), "openPhotoLocked");
                 return;
             }
