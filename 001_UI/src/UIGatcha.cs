@@ -186,6 +186,7 @@ public class UIGatcha : MonoBehaviour
     private void OnDestroy()
     {
         highlightFlashing.Kill();
+        jumpAnimation?.Kill();
         gatchaTimer.OnTimerComplete -= OnTimerComplete;
     }
 

@@ -37,6 +37,7 @@ public class UIGatchaGroupTooltip : MonoBehaviour, IToolTip
 
     private Tweener appearTweener;
     private Tweener resizeTweener;
+    private Tween showRewardsCall;
 
     private GatchaRewardType rewardGroup;
     private List<UIGatchaRewardItem> rewardElements;
@@ -95,7 +96,7 @@ public class UIGatchaGroupTooltip : MonoBehaviour, IToolTip
 
             // The delay equals the resize duration, so rewards fade in once the background is full
             // size.
-            DOVirtual.DelayedCall(0.15f, () => 
+            showRewardsCall = DOVirtual.DelayedCall(0.15f, () => 
             {
                 foreach (var elem in rewardElements)
                 {
@@ -186,6 +187,13 @@ public class UIGatchaGroupTooltip : MonoBehaviour, IToolTip
     private void OnCloseButtonClick()
     {
         Destroy(this.gameObject);
+    }
+
+    private void OnDestroy()
+    {
+        appearTweener?.Kill();
+        resizeTweener?.Kill();
+        showRewardsCall?.Kill();
     }
 
     public void Show()

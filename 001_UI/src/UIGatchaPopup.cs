@@ -229,11 +229,10 @@ public class UIGatchaPopup : UIBasePopup {
         }
 
         foreach (ServerRollGatchaResponseReward reward in rewards) {
-            UIGatchaRewardItem rewardElement = Instantiate(rewardPrefab, rewardsTransform, false);
-            // A reward whose id is missing from the static table still gets an item created, but
-            // it is not initialised, shown or tracked in the elements list.
+            // A reward whose id is missing from the static table gets no item.
             GatchaRewardInfo rewardInfo = StaticData.Data.GatchaRewards.FirstOrDefault(x => x.Id == reward.reward_id);
             if (rewardInfo != null) {
+                UIGatchaRewardItem rewardElement = Instantiate(rewardPrefab, rewardsTransform, false);
                 rewardElement.Init(rewardInfo, false);
                 rewardElement.Show(0.5f);
                 elements.Add(rewardElement);

@@ -29,9 +29,8 @@ public class UIGatchaRewardItem : MonoBehaviour
     private GatchaRewardInfo info;
     
     /// <summary>
-    /// Safe to call again on a reused cell because all optional icons are turned off first, but
-    /// each call adds another click listener, so repeated Init makes a click show the tooltip more
-    /// than once.
+    /// Safe to call again on a reused cell because all optional icons are turned off first and the
+    /// click listener is removed before it is added.
     /// </summary>
     public void Init(GatchaRewardInfo info, bool isGained = false)
     {
@@ -103,6 +102,7 @@ public class UIGatchaRewardItem : MonoBehaviour
                 break;
         }
         
+        button.onClick.RemoveListener(OnButtonClick);
         button.onClick.AddListener(OnButtonClick);
         
         // Gained and not-gained states differ only in the check icon and the frame sprite.
