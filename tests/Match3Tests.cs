@@ -107,7 +107,7 @@ public class Match3Tests
         VisitGirl();
         Play.Tap("dateButton");
 
-        Play.AssertShows("Text title \"Date\"");
+        Play.AssertShows("Text title \"Date with Mia\"");
         Play.AssertShows($"Text hardCurrencyValue \"{Main.HardCurrency}\"");
         Play.AssertShows($"Text softCurrencyValue \"{Main.SoftCurrency}\"");
         Assert.Equal(Main.SelectedZone.ZoneInfo.ZoneRewards.Count, UnityEngine.Object.FindObjectsOfType<RewardElement>().Count(r => r.gameObject.activeInHierarchy));
@@ -123,6 +123,25 @@ public class Match3Tests
         Play.AssertShows("Text passionLevelProgressText \"0/20\"");
         Play.AssertShows("Image girlImage");
         Play.AssertShows("Button backButton");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void StartPopupInitAgainShowsEachRewardOnceAndAClickCallsBackOnce()
+    {
+        VisitGirl();
+        Play.Tap("dateButton");
+        // The same popup is set up once more.
+        var popup = UnityEngine.Object.FindObjectOfType<UI.Popups.UIStartMatchPopup>();
+        int starts = 0;
+        popup.Init(1, new UI.Popups.StartMatchPopupData(MatchGameMode.Game), p => starts++, null);
+        Play.Wait();
+
+        Assert.Equal(Main.SelectedZone.ZoneInfo.ZoneRewards.Count, UnityEngine.Object.FindObjectsOfType<RewardElement>().Count(r => r.gameObject.activeInHierarchy));
+        TapPowerUp("power_up_0", "activatePowerUpButton");
+        Assert.Equal(PowerUpType.PowerUp250Points, Main.SelectedPowerUp);
+        Play.Tap("startButton");
+        Assert.Equal(1, starts);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -179,6 +198,23 @@ public class Match3Tests
         Assert.Equal(1, Play.Sent("{\"item_id\":201,\"count\":1},\"type\":\"use_item\""));
         Assert.Equal(new[] { PowerUpType.PowerUp250Points, PowerUpType.DisableUnfavoriteGem, PowerUpType.AdsPowerUp }, Match.PowerUps.Keys);
         Assert.Contains(Gems(), g => g.Info.Type == GemType.PowerUp250Points && g.Row < 4);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PowerUpSlotWhoseItemTheContentLacksStaysInertWhenTheChoiceChanges()
+    {
+        // The content has no video power-up, but the popup holds its slot, as a prefab's would.
+        VisitGirl();
+        StaticData.Data.Items.RemoveAll(i => i.PowerUpType == PowerUpType.AdsPowerUp);
+        Play.Tap("dateButton");
+        var slot = new GameObject("powerUp_ads_power_up").AddComponent<UI.Popups.UIPowerUpElement>();
+        slot.transform.SetParent(UnityEngine.Object.FindObjectOfType<UI.Popups.UIStartMatchPopup>().transform, false);
+        slot.SetPowerUpType(PowerUpType.AdsPowerUp);
+        slot.Init(MatchGameMode.Game);
+
+        TapPowerUp("power_up_0", "activatePowerUpButton");
+        Assert.Equal(PowerUpType.PowerUp250Points, Main.SelectedPowerUp);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -340,7 +376,7 @@ public class Match3Tests
         Play.Tap("unlockItemButton");
         Assert.Equal(1, Play.Sent("\"is_force\":false},\"type\":\"open_girl_super_game\""));
         Play.Tap("startMatchButton");
-        Play.AssertShows("Text title \"Super date\"");
+        Play.AssertShows("Text title \"Super date with Mia\"");
         UnityEngine.Random.InitState(1);
         Play.Tap("startButton");
         Play.WaitFor(" Gem ");
@@ -380,6 +416,44 @@ public class Match3Tests
         int score = Match.Score;
         Drag((0, 0), (1, 0), (1, 1), (1, 2), (1, 3));
         Assert.Equal(score + 20 + 20 + 10 + 10 + 10, Match.Score);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    /// <summary>Three of <paramref name="gems"/> in an order where each is the neighbour of the one before.</summary>
+    static (int, int)[] Path(List<GemElement> gems)
+    {
+        foreach (var a in gems)
+            foreach (var b in Neighbours(a).Where(gems.Contains))
+                foreach (var c in Neighbours(b).Where(n => n != a && gems.Contains(n)))
+                    return new[] { (a.Row, a.Column), (b.Row, b.Column), (c.Row, c.Column) };
+        throw new InvalidOperationException("no path through the gems");
+    }
+
+    [Fact]
+    public void GemsOfTheTutorialsChainComeBackNoLongerTouchableWhileTheBoardIsNot()
+    {
+        VisitGirl(setup: () => ((JObject)GameServer.Profile["player_tutorial_step"]).Properties()
+            .Where(s => (int)s.Value["tutorial_step"] == (int)Tutorial.TutorialType.Match3StartMatch).ToList().ForEach(s => s.Remove()));
+        Date();
+        // The tutorial's two hints, each tapped once printed; then it lights a chain, the only one to play.
+        for (int i = 0; i < 2; i++)
+        {
+            Play.Wait(300);
+            Play.Tap("Button button");
+        }
+        Play.WaitFor(" lit");
+        var path = Path(Gems().Where(g => Play.Shows($" ({g.Row},{g.Column}) {g.GemColor} {g.Info.Type} lit")).ToList());
+        var chain = path.Select(p => At(p.Item1, p.Item2)).ToList();
+        Drag(path);
+        Assert.All(chain, g => Assert.True(g.gameObject.activeInHierarchy));
+
+        // The tutorial's gems come back from the pool; the board takes no touches, as while a popup shows.
+        foreach (var gem in chain)
+            gem.Init(StaticData.Data.Gems.First(x => x.Type == GemType.Red).Copy());
+        Match.Interactable = false;
+        int turns = Match.TurnsLeft;
+        Drag(Path(chain));
+        Assert.Equal(turns, Match.TurnsLeft);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -86,6 +86,7 @@ namespace Game.Match3
             CurrentState = GemState.None;
             transform.localPosition = Vector3.zero;
             transform.localRotation = Quaternion.identity;
+            transform.localScale = Vector3.one;
 
             // One entry per GemLocation, each starting null, so lookups by any location find a key
             // and need no ContainsKey check.
@@ -237,6 +238,7 @@ namespace Game.Match3
             StopAllCoroutines();
             DelayedDestroy = false;
             IsAnimationLocked = false;
+            stayTutorialHighlight = false;
             // Zero scale keeps the icon hidden until Appear grows it back to SCALE.
             icon.transform.localScale = Vector3.zero;
         }

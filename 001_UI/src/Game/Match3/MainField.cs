@@ -133,6 +133,11 @@ namespace Game.Match3
             cells = new Dictionary<Vector2, FieldCell>();
             linkedGems = new List<GemElement>();
             gemsPool = new List<GemElement>();
+
+            // The power-up gems went with the board, so they may spawn again on the next one.
+            powerUpsOnField = PowerUpType.None;
+            if (powerUps != null && powerUps.ContainsKey(PowerUpType.RainbowGem))
+                powerUps[PowerUpType.RainbowGem].IsActive = false;
         }  
 
         public void EndGame()
@@ -1873,6 +1878,9 @@ namespace Game.Match3
             Gem gem = null;
             foreach (var gemInfo in gemsInfo)
             {
+                if (CheckPowerUpOnField(gemInfo.Type, false))
+                    continue;
+
                 if ((gemInfo.Type == GemType.PowerUp250Points ||
                      gemInfo.Type == GemType.PowerUp500Points ||
                      gemInfo.Type == GemType.PowerUp750Points ||
@@ -1886,9 +1894,7 @@ namespace Game.Match3
                     gemInfo.Type == GemType.PowerUp750Points ||
                     gemInfo.Type == GemType.AdsPowerUp)
                 {
-                    // Unlike the first pass, this loop keeps power-ups that are already on the
-                    // field and only drops their Flirt bonus. Because of this, the running totals
-                    // can differ from maxValue.
+                    // As in the first pass, so the running totals end at maxValue.
                     if (!CheckPowerUpOnField(gemInfo.Type, false))
                     {
                         var flirtSkill = StaticData.Data.GetUserSkill(UserSkillType.Flirt);
@@ -1899,9 +1905,9 @@ namespace Game.Match3
                     }
                 }
 
-                // Both ends of the range are inclusive. A value equal to the boundary matches the
-                // earlier gem, since the loop breaks on the first hit.
-                if (gemWeight + currentValue >= randomValue && currentValue <= randomValue)
+                // The range is [currentValue, currentValue + gemWeight): a value equal to the
+                // upper boundary goes to the next gem, and a gem of weight 0 is never picked.
+                if (gemWeight + currentValue > randomValue && currentValue <= randomValue)
                 {
                     gem = gemInfo;
                     // A power-up is picked only if it was not already on the field;

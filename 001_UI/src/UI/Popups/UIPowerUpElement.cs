@@ -100,7 +100,10 @@ namespace UI.Popups
 
             icon.sprite = (Sprite)ResourceManager.Instance.GetResource<BaseResourceData>(info.IconResourceId).GetResource();
             activeCell.gameObject.SetActive(value: false);
+            // Listeners are cleared first so repeated Init calls do not toggle or buy twice on one click.
+            buyItemButton.onClick.RemoveAllListeners();
             buyItemButton.onClick.AddListener(OnBuyItemButtonClick);
+            activatePowerUpButton.onClick.RemoveAllListeners();
             activatePowerUpButton.onClick.AddListener(OnPowerUpActivateButtonClick);
             if (userSkillStaticData != null)
             {
@@ -184,7 +187,8 @@ namespace UI.Popups
 
         private void Refresh()
         {
-            if (base.gameObject == null)
+            // A slot that no item matched, or that is not initialised yet, has nothing to show.
+            if (base.gameObject == null || info == null)
             {
                 return;
             }

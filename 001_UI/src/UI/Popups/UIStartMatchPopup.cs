@@ -70,7 +70,7 @@ namespace UI.Popups
             GirlStaticData selectedGirl = MainInterface.Instance.PlayerData.MainData.SelectedGirl;
             // Game and FirstGame use the ordinary date title; every other mode counts as a
             // super date.
-            title.text = string.Format(LocalizationManager.Instance.GetLocalizedText((mode == MatchGameMode.Game || mode == MatchGameMode.FirstGame) ? "date_with" : "super_date_with"));
+            title.text = string.Format(LocalizationManager.Instance.GetLocalizedText((mode == MatchGameMode.Game || mode == MatchGameMode.FirstGame) ? "date_with" : "super_date_with"), LocalizationManager.Instance.GetLocalizedText(selectedGirl.Name));
             DrawPowerUps();
             if (powerUps != null)
             {
@@ -80,20 +80,28 @@ namespace UI.Popups
                 }
             }
 
+            // The elements of an earlier Init are removed first, so each zone reward shows once.
+            foreach (Transform reward in rewardsTransform)
+            {
+                Destroy(reward.gameObject);
+            }
+
             foreach (ZoneReward zoneReward in MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.ZoneRewards)
             {
-                // A reward element is created for each zone reward on every Init; none are cleared
-                // beforehand.
                 UnityEngine.Object.Instantiate(rewardPrefab, rewardsTransform, worldPositionStays: false).Init(zoneReward);
             }
 
+            // Listeners are cleared first so repeated Init calls do not stack callbacks or shop
+            // openings.
+            startButton.onClick.RemoveAllListeners();
             startButton.onClick.AddListener(OnStartButtonClick);
+            closeButton.onClick.RemoveAllListeners();
             closeButton.onClick.AddListener(OnCloseButtonClick);
-            // Listeners are cleared first so repeated Init calls do not stack shop openings.
             addDollarsButton.onClick.RemoveAllListeners();
             addDollarsButton.onClick.AddListener(BuySoft);
             addCrystalsButton.onClick.RemoveAllListeners();
             addCrystalsButton.onClick.AddListener(BuyHard);
+            MainInterface.Instance.PlayerData.MainData.OnMainDataChanged -= Refresh;
             MainInterface.Instance.PlayerData.MainData.OnMainDataChanged += Refresh;
             Refresh();
         }
