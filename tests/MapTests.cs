@@ -3,6 +3,7 @@ using System.Linq;
 using Data;
 using GameServerStandIn;
 using Map;
+using Sound;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -223,6 +224,39 @@ public class MapTests
         Play.AssertShows("incomeValue \"+50\"");
         Play.AssertShows("timerText \"04:59\"");
         Assert.False(Shown(ZoneType.Square, "profitComplete"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AProfileWithNoSuperDatingItemListStillPlacesTheGirls()
+    {
+        BootToMap(() => GameServer.Profile.Remove("player_super_dating_item"));
+
+        Assert.Equal(new[] { 1 }, MapGameplayManager.Instance.GetGirlsAtZone(ZoneType.Beach).ToArray());
+        Assert.Equal(1, GirlsShownAt(ZoneType.Square));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AZoneTapSoundWithAnOffsetStartsAfterItAndStaysPausedWhenPaused()
+    {
+        BootToMap();
+        SoundResourceData tap = ResourceManager.Instance.GetResource<SoundResourceData>("tap_1");
+        tap.Offset = 1f;
+        var line = Play.Lines().First(l => l.EndsWith("Button Beach"));
+        Assert.True(Play.Screen.Tap(int.Parse(line.Split(' ')[0])));
+        Play.Wait(1);
+        var sound = SoundManager.Instance.GetComponentsInChildren<SoundSource>().Single(s => s.StartTimestamp > Time.time);
+
+        Play.Wait(30);
+        Assert.False(sound.source.isPlaying);
+        Play.Wait(36);
+        Assert.True(sound.source.isPlaying);
+
+        sound.Pause();
+        Play.Wait(6);
+        Assert.False(sound.source.isPlaying);
+        Assert.False(sound.IsFree);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -38,11 +38,11 @@ namespace Data
             // This throws if the entry and the "quest_secret_reward" fallback are both missing. If
             // the bundle load returns null, UpdateResources skips the override.
             downloadedResourceDatabase = (ResourceDatabase) GetResource<BaseResourceData>("main_resource_database").GetResource();
-            // The emotion database is read before the downloaded overrides are applied, so it
-            // always comes from the built-in entry, never a downloaded one.
-            emotionDatabase = (EmotionsDatabase)GetResource<BaseResourceData>("emotion_database").GetResource();
-            // Runs last so downloaded entries replace built-in entries that share the same Id.
+            // Downloaded entries replace built-in entries that share the same Id.
             UpdateResources();
+            // The emotion database is read after the downloaded overrides are applied, so a
+            // downloaded entry replaces the built-in one.
+            emotionDatabase = (EmotionsDatabase)GetResource<BaseResourceData>("emotion_database").GetResource();
  
         }
 

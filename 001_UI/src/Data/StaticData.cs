@@ -1005,13 +1005,16 @@ namespace Data
                                 // against the unlock flags. Those flags are only refreshed later
                                 // in this call, so the result reflects the earlier state.
                                 int checkedItems = 0;
-                                foreach(var item in p.player_super_dating_item.Where(x=>x.Value.girl_id == girl.Id && x.Value.level == sdd.Level))
+                                if(p.player_super_dating_item != null)
                                 {
-                                    foreach(var itemToUnlock in sdd.ItemsToUnlock)
+                                    foreach(var item in p.player_super_dating_item.Where(x=>x.Value.girl_id == girl.Id && x.Value.level == sdd.Level))
                                     {
-                                        if(itemToUnlock.ItemsId == item.Value.item_id && itemToUnlock.Unlocked == true)
+                                        foreach(var itemToUnlock in sdd.ItemsToUnlock)
                                         {
-                                            ++checkedItems;
+                                            if(itemToUnlock.ItemsId == item.Value.item_id && itemToUnlock.Unlocked == true)
+                                            {
+                                                ++checkedItems;
+                                            }
                                         }
                                     }
                                 }

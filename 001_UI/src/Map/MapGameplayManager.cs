@@ -310,10 +310,10 @@ namespace Map
                 var girlZoneData = girl.ZoneWeights.FirstOrDefault(x => x.ZoneType == zone.Key);
                 if (girlZoneData != null)
                 {
-                    // Both bounds are inclusive, so a rand that falls exactly on a boundary goes
-                    // to the earlier zone. With weights 3 and 5: rand 0 to 3 picks the first zone
-                    // and 4 to 7 the second.
-                    if (girlZoneData.Weight + lastWeight >= rand && lastWeight <= rand)
+                    // The upper bound is exclusive, so each zone gets as many values as its
+                    // weight. With weights 3 and 5: rand 0 to 2 picks the first zone and 3 to 7
+                    // the second; a zone of weight 0 is never picked.
+                    if (girlZoneData.Weight + lastWeight > rand && lastWeight <= rand)
                     {
                         return girlZoneData.ZoneType;
                     }

@@ -57,6 +57,9 @@ namespace Map
             
             Refresh(girls);
             
+            // A locked zone keeps its timer hidden, as Refresh has left it.
+            if (!Data.IsAvaliable) return;
+            
             profitComplete.gameObject.SetActive(false);
             profitTimer.gameObject.SetActive(true);
             profitTimer.StartTimer((int)Data.ProfitTimer);
@@ -242,6 +245,10 @@ namespace Map
             highlightFlashing.Kill();
             jumpAnimation?.Kill();
             profitTimer.OnTimerComplete -= OnTimerComplete;
+            if (Data != null)
+            {
+                Data.OnZoneTimerForceChanged -= RefreshTimer;
+            }
         }
 
         private void OnZoneClick()

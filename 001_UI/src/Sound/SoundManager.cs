@@ -132,11 +132,14 @@ namespace Sound
             {
                 ambientSoundSource.source.mute = !isOn;
             }
-            foreach (SoundSource soundSource in soundSources)
+            if (soundSources != null)
             {
-                if (soundSource != null && soundSource.source != null)
+                foreach (SoundSource soundSource in soundSources)
                 {
-                    soundSource.source.mute = !isOn;
+                    if (soundSource != null && soundSource.source != null)
+                    {
+                        soundSource.source.mute = !isOn;
+                    }
                 }
             }
             // The setting is stored even if no sources exist yet.

@@ -23,6 +23,7 @@ namespace Sound
         private SoundResourceData data;
 
         private bool isInited = false;
+        private bool isPaused = false;
         /// <summary>
         /// Safe to call repeatedly; reuses an assigned or attached AudioSource and only adds one
         /// when none exists.
@@ -64,6 +65,7 @@ namespace Sound
             catch (Exception e)
             {
                 Debug.LogErrorFormat("Exception in SoundManager.PlaySound with message = {0}", e.Message);
+                duration = 0;
             }
 
             source.loop = data.PlayMode == SoundPlaymode.Loop;
@@ -73,6 +75,7 @@ namespace Sound
             if (data.Offset <= 0)
             {
                 startTimestamp = Time.time;
+                source.Play();
             }
             else
             {
@@ -81,7 +84,7 @@ namespace Sound
 
             source.volume = data.Volume;
 
-            source.Play();
+            isPaused = false;
             IsFree = false;
         }
         public void Stop()
@@ -93,11 +96,12 @@ namespace Sound
         public void Pause()
         {
             source.Pause();
+            isPaused = true;
         }
 
         /// <summary>
-        /// Drives timing: stops non-looping sounds after duration and restarts a stopped source
-        /// while still inside its window.
+        /// Drives timing: stops non-looping sounds after duration and starts a stopped source
+        /// while inside its window, unless it is paused.
         /// </summary>
         void Update()
         {
@@ -111,15 +115,15 @@ namespace Sound
                         Stop();
                     }
                 }
-                else
+                else if (!isPaused)
                 {
-                    // A source that is not playing but inside its window is resumed, so a paused
-                    // sound restarts within the next frame.
+                    // A source that is not playing starts once its window opens, so a sound with
+                    // an offset waits for it, and is freed once the window has passed.
                     if (Time.time >= startTimestamp && Time.time <= startTimestamp + duration)
                     {
                         source.Play();
                     }
-                    else
+                    else if (Time.time > startTimestamp + duration)
                     {
                         Stop();
                     }
