@@ -123,6 +123,8 @@ public class DialogTests
         int emotionEnded = log.IndexOf("emotion Positive");
         Assert.True(emotionEnded > log.IndexOf("GirlQuestion") && emotionEnded < log.LastIndexOf("Dialog"));
         Assert.DoesNotContain(Play.Lines(), l => l.Contains(" Button answer_") || l.Contains(" Text text "));
+        // Her talking face on the next line loops until the line ends; the joy's last part does not end it.
+        Assert.DoesNotContain("emotion Talking", log);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -272,6 +274,63 @@ public class DialogTests
         Play.WaitFor("Button Beach");
         Assert.Equal(1, Play.Actions("complete_girl_start_dialog"));
         Assert.True(UnityEngine.Object.FindObjectOfType<UIMainMenuController>().IsShow);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALineStartedWhileTheLastOneHidesStaysOnScreen()
+    {
+        Visit("Square", () => GameServer.Profile["player_girl"]["3"]["available_status"] = (int)GirlState.Tired);
+        Press("dateButton");
+        Play.WaitFor("Lina: I'm too tired now...");
+        // A tap on the shown line hides it, and a date asked at once starts her line again.
+        Press("Button button");
+        Press("dateButton");
+        Play.WaitFor("Lina: I'm too tired now...");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // ---- the emotion rules ----
+
+    [Fact]
+    public void AStoppedEmotionDoesNotEndLater()
+    {
+        Visit("Beach");
+        var girl = UnityEngine.Object.FindObjectsOfType<UIGirl>().Single();
+        int ended = 0;
+        girl.OnEmotionEnded += emotion => ended++;
+
+        girl.PlayEmotion(Animations.EmotionType.Positive);
+        Play.Wait(15);
+        girl.StopEmotion();
+        Play.Wait(120);
+        Assert.Equal(0, ended);
+    }
+
+    [Fact]
+    public void AnEmotionStartsEveryStageOfItsNextOrder()
+    {
+        Visit("Beach");
+        var girl = UnityEngine.Object.FindObjectsOfType<UIGirl>().Single();
+        var positive = ResourceManager.Instance.GetEmotionDatabase().Emotions.First(e => e.Type == Animations.EmotionType.Positive && e.GirlId == Main.SelectedGirl.Id);
+        Animations.EmotionStage Stage(string title, int order, Animations.EmotionTargetType target) => new Animations.EmotionStage
+        {
+            Title = title, Order = order, TargetType = target, FrameRate = 4, DelayBetweenFrames = 0.1f, Sprite = positive.Stages[0].Sprite,
+            Duration = order == 0 ? Animations.EmotionDuration.Onse : Animations.EmotionDuration.StayFirstFrame
+        };
+        positive.Stages = new List<Animations.EmotionStage>
+        {
+            Stage("wink", 0, Animations.EmotionTargetType.Eye),
+            Stage("eyes", 1, Animations.EmotionTargetType.Eye),
+            Stage("smile", 1, Animations.EmotionTargetType.Mouth),
+            Stage("brows", 2, Animations.EmotionTargetType.Eyebrows)
+        };
+        var started = new List<string>();
+        UnityEngine.Object.FindObjectsOfType<Animations.EmotionsController>().Single().OnEmotionStageStarted += stage => started.Add(stage.Title);
+
+        girl.PlayEmotion(Animations.EmotionType.Positive);
+        Play.Wait(60);
+        Assert.Equal(new[] { "wink", "eyes", "smile" }, started);
         Assert.Empty(Engine.Exceptions);
     }
 

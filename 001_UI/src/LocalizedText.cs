@@ -23,7 +23,11 @@ public class LocalizedText : MonoBehaviour
 
     private void OnLocalizationLanguageChanged()
     {
-        SetLocalizationKey(localizationKey);
+        // As in OnEnable, an empty key leaves the authored text.
+        if (!string.IsNullOrEmpty(localizationKey))
+        {
+            SetLocalizationKey(localizationKey);
+        }
     }
 
     private void OnEnable()

@@ -45,6 +45,7 @@ namespace Animations
             this.info = info;
             animationTween.Kill();
             changeFrameTween.Kill();
+            completeDelayedCall.Kill();
 
             target.material.SetTextureOffset("_MainTex", new Vector2(0f, 0f));
             // With FrameRate 4 the visible width is 0.25, showing one frame at a time; FrameRate
@@ -73,6 +74,7 @@ namespace Animations
             this.State = EmotionState.Stopping;
             yield return StopEmotion();
             animationTween.Kill();
+            changeFrameTween.Kill();
             this.State = EmotionState.Stopped;
         }
 
@@ -112,6 +114,7 @@ namespace Animations
                 case EmotionDuration.Loop:
                     currentOffset = Vector2.zero;
                     target.material.SetTextureOffset("_MainTex", currentOffset);
+                    changeFrameTween.Kill();
                     changeFrameTween = DOVirtual.DelayedCall(info.DelayBetweenFrames, () => ChangeFrame(), true);
                     // A yoyo pass over FrameRate frames takes 2*FrameRate-2 steps, e.g. 6 steps
                     // for 4 frames.

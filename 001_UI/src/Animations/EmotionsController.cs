@@ -117,7 +117,7 @@ namespace Animations
         /// </summary>
         public void NextStage()
         {
-            var steps = currentEmotion.Stages.Where(x => x.Order == currentEmotionStage.Order + 1);
+            var steps = currentEmotion.Stages.Where(x => x.Order == currentEmotionStage.Order + 1).ToList();
 
             if (steps != null && steps.Count() > 0)
             {

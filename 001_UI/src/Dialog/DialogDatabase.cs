@@ -198,7 +198,7 @@ namespace Dialog
                 currentCount++;
                 if (currentCount > REPLICS_GROUP_LIMIT)
                 {
-                    currentCount = 0;
+                    currentCount = 1;
                     group = new DialogDataReplicGroup()
                     {
                         Replics = new List<ReplicInfo>()

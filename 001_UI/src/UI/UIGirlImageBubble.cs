@@ -56,12 +56,11 @@ namespace UI
             text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
             background.color = new Color(background.color.r, background.color.g, background.color.b, 0);
 
-            // Kill(true) completes the fade before killing it, leaving the alpha at the fade's
-            // target.
+            // Kill(false) stops the fade where it is, so the alpha stays at the zero set above.
             if (textTweener != null)
-                textTweener.Kill(true);
+                textTweener.Kill(false);
             if (imageTweener != null)
-                imageTweener.Kill(true);
+                imageTweener.Kill(false);
             if (showingDelayedCall != null)
                 showingDelayedCall.Kill();
 
@@ -93,11 +92,11 @@ namespace UI
                     if (textPrinter != null)
                         textPrinter.Kill();
                     text.text = string.Empty;
-                    // One character is added every 0.035 s; the loop count equals the line length
-                    // so the index never passes the end.
+                    // One character is added every 0.035 s; the loop count equals the line length,
+                    // and an empty line still runs one loop, which adds nothing.
                     textPrinter =  DOVirtual.DelayedCall(0.035f, () =>
                     {
-                        if (State == PrintingState.Printing)
+                        if (State == PrintingState.Printing && currentCharIndex < replic.Length)
                         {
                             text.text += replic[currentCharIndex];
                             currentCharIndex++;

@@ -42,6 +42,7 @@ namespace UI
         Tween completeDelayedCall;
         Tween showingDelayedCall;
         Tween fullTextDelayedCall;
+        Tween hideDelayedCall;
 
         int currentReplic;
         int currentCharIndex;
@@ -135,10 +136,10 @@ namespace UI
 
             // отобразить персонажа и фон
             if (textTweener != null)
-                textTweener.Kill(true);
+                textTweener.Kill(false);
 
             if (imageTweener != null)
-                imageTweener.Kill(true);
+                imageTweener.Kill(false);
 
             if (girlNameTweener != null)
                 girlNameTweener.Kill(false);
@@ -156,6 +157,9 @@ namespace UI
             // задерживаем чтобы наш диалог определенное время отображался
             if (completeDelayedCall != null)
                 completeDelayedCall.Kill(false);
+
+            if (hideDelayedCall != null)
+                hideDelayedCall.Kill(false);
         }
 
         /// <summary>
@@ -189,8 +193,9 @@ namespace UI
 
                     textPrinter = DOVirtual.DelayedCall(0.035f, () =>
                     {
-                        // Guards against a tick firing after State has already moved on.
-                        if (State == PrintingState.Printing)
+                        // Guards against a tick firing after State has already moved on, and
+                        // against the one loop that an empty line still runs.
+                        if (State == PrintingState.Printing && currentCharIndex < fullReplic.Length)
                         {
                             if (info.Type == ReplicType.UserDialog)
                             {
@@ -289,8 +294,8 @@ namespace UI
             if (girlName != null)
                 girlNameTweener = girlName.DOFade(0, delayToComplete);
 
-            // This call is not stored, so Clear cannot cancel it.
-            DOVirtual.DelayedCall(delayToComplete, () =>
+            // Stored so Clear can cancel it when a new line starts or the object is destroyed.
+            hideDelayedCall = DOVirtual.DelayedCall(delayToComplete, () =>
             {
                 gameObject.SetActive(false);
             });
