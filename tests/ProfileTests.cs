@@ -212,4 +212,21 @@ public class ProfileTests
         Assert.False(MainInterface.Instance.PlayerData.ZonesData[ZoneType.Beach].IsAvaliable);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void ATabLeftWhileItRisesShowsNoGlow()
+    {
+        OpenProfile();
+
+        // Phone, then Map at once: Phone is lowered before its raise settles.
+        var lines = Play.Lines();
+        foreach (var tab in new[] { "Phone", "Map" })
+            Assert.True(Play.Screen.Tap(int.Parse(lines.First(l => l.EndsWith(" Button " + tab)).Split(' ')[0])));
+        Play.Wait();
+
+        lines = Play.Lines();
+        var glowing = lines.Where(l => l.EndsWith(" Image glow")).Select(glow => lines.Take(lines.IndexOf(glow)).Last(l => l.Contains(" Button ")).Split(' ')[2]);
+        Assert.Equal(new[] { "Map" }, glowing);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

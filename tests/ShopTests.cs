@@ -182,6 +182,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void PromoPopupLeftOpenKeepsCountingDownPastItsFirstThreeHours()
+    {
+        Play.Boot(returning: true, setup: () => GameServer.Profile["player_promo"]["1"]["time_to_end"] = 20000);
+        Play.Wait(10000 * 60);
+
+        int seconds = PromoPopupSecondsLeft();
+        Play.Wait(120);
+
+        Assert.Equal(seconds - 2, PromoPopupSecondsLeft());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void NewPackPromoConfirmBuysItsPack()
     {
         Play.Boot(returning: true, setup: () => GameServer.Profile["player_promo"] = JObject.Parse("{\"2\": {\"promo_id\": 2, \"time_to_end\": 3600}}"));
@@ -191,6 +204,20 @@ public class ShopTests
 
         Assert.Single(GameServer.Requests, r => r.Contains("\"pay_start\"") && r.Contains("pack_one_time_offer"));
         Assert.Equal(0, Play.Sent("check_google_purchase"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void WithoutTheStoreTheDiscountPackShowsItsConfiguredPriceAndTwiceIt()
+    {
+        BootToMainMenu();
+        Shop.ShopManager.Instance.Reset(); // no store connection: no store products
+
+        Play.Tap("addCrystalsButton");
+
+        Assert.Equal(new[] { "20 crystals", "120 crystals", "130 crystals" }, Texts("value"));
+        Assert.Equal(new[] { "$2", "5", "$10" }, Texts("priceValue"));
+        Assert.Equal(new[] { "10" }, Texts("discountOldPriceValue"));
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -117,6 +117,9 @@ public class RewardElement : MonoBehaviour
     /// Показать всплывающую подсказку с описанием
     /// </summary>
     void OnButtonClick() {
+        if (this.item == null) {
+            return;
+        }
         TooltipManager.Instance.ShowTooltip(LocalizationManager.Instance.GetLocalizedText(this.item.TitleKey), this.GetComponent<RectTransform>());
     }
 }

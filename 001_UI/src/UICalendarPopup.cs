@@ -87,10 +87,11 @@ public class UICalendarPopup : UI.UIBasePopup {
 						break;
 				}
 
-				// Refresh runs before the close so the cells show the claimed state.
+				// Refresh runs before the close so the cells show the claimed state; it has already
+				// closed the popup when the calendar is no longer available.
 				Refresh();
 
-				if (cancelCallback != null)
+				if (cancelCallback != null && Data.StaticData.Data.Profile.IsCalendarAvaliable)
 				{
 					cancelCallback(this);
 				}

@@ -48,6 +48,7 @@ public class UICrystallShopPopup : UIBasePopup, UIShopViewDelegate
         Refresh();
 
         closeButton.onClick.AddListener(OnCancel);
+        shadowButton.onClick.AddListener(OnCancel);
     }
 
     public bool IsButtonActive(MenuButtonType type)

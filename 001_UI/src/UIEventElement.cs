@@ -48,9 +48,9 @@ public class UIEventElement : MonoBehaviour
 
         icon.sprite = (Sprite)ResourceManager.Instance.GetResource<BaseResourceData>(info.IconURL).GetResource();
 
-        // A one-second delayed call looped 9999 times acts as a repeating ticker, independent of
+        // A one-second delayed call looped without end acts as a repeating ticker, independent of
         // frame rate.
-        timerDelayedCall = DOVirtual.DelayedCall(1f, UpdateTimer).SetLoops(9999, LoopType.Yoyo);
+        timerDelayedCall = DOVirtual.DelayedCall(1f, UpdateTimer).SetLoops(-1, LoopType.Yoyo);
 
         // An event that has already ended is hidden right after setup.
         gameObject.SetActive(this.info.TimeToEnd > 0);

@@ -39,9 +39,12 @@ public class UIItemToUnlockElement : MonoBehaviour
             unlockButtonText.text = LocalizationManager.Instance.GetLocalizedText("unlock");
         }
         
-        // Item is not null-checked here, so an ItemsId missing from static data throws here even
-        // though the icon step above guards for it. Shown as owned/required, for example "2/5".
-        itemCountText.text = $"{item.Count}/{info.Count}";
+        // Shown as owned/required, for example "2/5"; an ItemsId missing from static data leaves
+        // the count as it was, as the icon step above does.
+        if (item != null)
+        {
+            itemCountText.text = $"{item.Count}/{info.Count}";
+        }
 
         // Each Init adds another listener, so re-initialising a row makes one click call the
         // callback more than once.

@@ -102,9 +102,13 @@ public class UIItemToUnlockElementNew : MonoBehaviour
     private void OnItemClick()
     {
         var item = StaticData.Data.Items.FirstOrDefault(x => x.Id == info.ItemsId);
+        // An unknown ItemsId has no title or zones to show.
+        if (item == null)
+        {
+            return;
+        }
         
-        // Lists the zones whose rewards include this item. Item is not null-checked, so an unknown
-        // ItemsId throws here.
+        // Lists the zones whose rewards include this item.
         var tooltipString = StaticData.Data.Zones.Where(zone => zone.ZoneRewards.FirstOrDefault(reward => reward.ItemId == item.Id) != null).ToList().GetStringForTooltip();
         
         // When no zone drops the item, the tooltip shows only the item title with no trailing

@@ -46,8 +46,10 @@ public class UIMainMenuButton : MonoBehaviour
 
     public void SetState(UIMenuButtonState state)
     {
+        currentState = state;
+
         // Lowering hides the label and glow immediately. Selecting shows them only after the icon
-        // has settled.
+        // has settled, unless the tab was lowered in the meantime.
         if (state == UIMenuButtonState.NotSelected)
         {
             icon.transform.DOLocalMoveY(defaultPosition, 0.1f);
@@ -62,9 +64,13 @@ public class UIMainMenuButton : MonoBehaviour
             var tween = icon.transform.DOLocalMoveY(offset * 1.2f, 0.1f);
             tween.onComplete = () =>
             {
+                if (currentState != UIMenuButtonState.Selected)
+                    return;
                 tween = icon.transform.DOLocalMoveY(offset, 0.05f);
                 tween.onComplete = () =>
                 {
+                    if (currentState != UIMenuButtonState.Selected)
+                        return;
                     text.gameObject.SetActive(true);
                     glow.gameObject.SetActive(true);
                 };

@@ -250,10 +250,11 @@ namespace UI
         private void OnUpgradeButtonClick()
         {
             // The item is looked up again so the count check uses the value at click time, not the
-            // value from the last Refresh.
+            // value from the last Refresh. A level already raised by an earlier click, before the
+            // server callback refreshes the panel, is not bought again.
             item = StaticData.Data.Items.FirstOrDefault(x => x.Id == nextUpgradeLevel.ItemId);
             
-            if (item != null && item.Count >= nextUpgradeLevel.ItemCounts)
+            if (item != null && item.Count >= nextUpgradeLevel.ItemCounts && currentUpgrade.CurrentUpgradeLevel < nextUpgradeLevel.UpgradeLevel)
             {
                 // Items and level change locally before the server call; the callback only does
                 // feedback, analytics, quests and Refresh.
@@ -302,6 +303,11 @@ namespace UI
         
         private void OnUpgradeButtonForCrystals()
         {
+            // A level already raised by an earlier click, before the server callback refreshes
+            // the panel, is not bought again.
+            if (currentUpgrade.CurrentUpgradeLevel >= nextUpgradeLevel.UpgradeLevel)
+                return;
+
             item = StaticData.Data.Items.FirstOrDefault(x => x.Id == nextUpgradeLevel.ItemId);
             
             var hardCurrency = StaticData.Data.Profile.HardCurrency;

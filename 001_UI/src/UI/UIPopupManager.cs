@@ -116,11 +116,11 @@ namespace UI {
         }
 
         /// <summary>
-        /// Clears every entry but destroys only the top popup's object.
+        /// Destroys every popup's object and clears the entries.
         /// </summary>
         public void HideAll() {
             if (currentPopups.Count > 0) {
-                Destroy(currentPopups[0].PopupPrefab.gameObject);
+                currentPopups.ForEach(popup => Destroy(popup.PopupPrefab.gameObject));
                 currentPopups.Clear();
                 container.gameObject.SetActive(false);
             }

@@ -52,9 +52,9 @@ namespace UI
 
             icon.sprite = ResourceManager.Instance.GetResource<BaseResourceData>(info.IconURL).GetResource() as Sprite;
             
-            // A one-second delayed call looped many times acts as a repeating tick; the true flag
+            // A one-second delayed call looped without end acts as a repeating tick; the true flag
             // makes it ignore Time.timeScale.
-            timerDelayedCall = DOVirtual.DelayedCall(1.0f, UpdateTimer, true).SetLoops(9999, LoopType.Yoyo);
+            timerDelayedCall = DOVirtual.DelayedCall(1.0f, UpdateTimer, true).SetLoops(-1, LoopType.Yoyo);
         }
 
         

@@ -62,16 +62,16 @@ namespace UI
 
             image.sprite = (Sprite)Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>(info.ImageURL).GetResource();
 
-            // A one-second delayed call looped 9999 times ticks the timer about once per second.
+            // A one-second delayed call looped without end ticks the timer about once per second.
             // It keeps running until the popup is destroyed.
             call = DOVirtual.DelayedCall(1f, UpdateTimer)
-                .SetLoops(9999, LoopType.Yoyo);
+                .SetLoops(-1, LoopType.Yoyo);
         }
 
         private void UpdateTimer()
         {
-            // Each tick removes exactly one second, whatever time has really passed.
-            timerValue -= 1;
+            // Each tick removes exactly one second, whatever time has really passed, down to zero.
+            timerValue = Math.Max(timerValue - 1, 0);
 
             var timeH = timerValue / 60 / 60;
             var timeM = (timerValue / 60) % 60;

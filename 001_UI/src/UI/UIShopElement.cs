@@ -125,10 +125,10 @@ namespace UI
                     }
                     else
                     {
-                        // Without a store product, info.Price is parsed as a number so it can be
-                        // doubled, and the result is shown without a currency code. "1.99" gives
-                        // 1.99 and an old price of 3.98.
-                        var price = Convert.ToSingle(info.Price);
+                        // Without a store product, info.Price is parsed as a number, its dollar
+                        // sign dropped, so it can be doubled, and the result is shown without a
+                        // currency code. "$1.99" gives 1.99 and an old price of 3.98.
+                        var price = Convert.ToSingle(info.Price.Replace("$", ""));
                         priceValue.text = price.ToString();
                         discountOldPriceValue.text = (price * 2).ToString();
                     }
