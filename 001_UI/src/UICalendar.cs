@@ -36,8 +36,8 @@ public class UICalendar : MonoBehaviour
 		mainButton.onClick.RemoveAllListeners();
 		mainButton.onClick.AddListener(OnCalendarClick);
 		
-		// Ticks once a second, ignoring Time.timeScale, for up to 9999 loops.
-		timerDelayedCall = DOVirtual.DelayedCall(1f, UpdateTimer, true).SetLoops(9999, LoopType.Yoyo);
+		// Ticks once a second, ignoring Time.timeScale, looped without end.
+		timerDelayedCall = DOVirtual.DelayedCall(1f, UpdateTimer, true).SetLoops(-1, LoopType.Yoyo);
 	}
 
 	public void Refresh()
