@@ -257,6 +257,49 @@ public class Match3Tests
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void ResultPopupKeepsOneGirlWhenTheMainDataChanges()
+    {
+        StartDate();
+        Match.Score = Match.GoalScore - 1;
+        Drag(FindChain());
+        var popup = UnityEngine.Object.FindObjectOfType<UI.Popups.UIMatch3ResultPopup>();
+        Main.InvokeDataChanged();
+        Play.Wait();
+
+        Assert.Equal(1, popup.transform.Find("girlTransform").childCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ResultWithoutTheServersItemShowsThePopupThatGoesToTheMap()
+    {
+        StartDate();
+        // The server's answer to the lost match comes without its item.
+        typeof(Match3GameplayManager).GetMethod("OnCompleteGame", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(Match3GameplayManager.Instance, new object[] { new Server.ServerCompleteGameResponse(), false, false });
+        Play.Wait();
+        Play.Tap("closeButton");
+
+        Play.AssertShows("Text titleText \"You lost\"");
+        Play.Tap("confirmButton");
+        Assert.True(UnityEngine.Object.FindObjectOfType<UIMainMenuController>().IsShow);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ResultWithoutZoneRewardsClosesOnConfirm()
+    {
+        VisitGirl();
+        bool confirmed = false;
+        UIManager.Instance.PopupManager.ShowPopup(UIpopupType.Match3ResultPopup, new UI.Popups.Match3ResultPopupInfo { IsWin = true, Mode = MatchGameMode.Game, Girl = Main.SelectedGirl }, 1, p => confirmed = true);
+        Play.Wait();
+
+        Play.Tap("confirmButton");
+        Assert.True(confirmed);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     /// <summary>Spends the last turn on a chain and gives up in the extra moves popup, then closes the tips after a loss.</summary>
     static void Lose()
     {
@@ -292,6 +335,30 @@ public class Match3Tests
         Play.Tap("confirmButton");
         Assert.True(UnityEngine.Object.FindObjectOfType<UIMainMenuController>().IsShow);
         Assert.Equal(0, PlayerPrefs.GetInt("winsKey", 0));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void LossVideoRefusedAtTheLimitLeavesNoHandlerForTheNextLoss()
+    {
+        StartDate();
+        var refills = Ads.AdsManager.Instance.GetLoseRefillTimeData();
+        for (int i = 0; i < 3; i++)
+            refills.increase();
+        Lose();
+        Play.Tap("adsButton");
+        Play.Tap("confirmButton");
+
+        // A new day: the refills count again from zero.
+        refills.Reset();
+        DialogGameplayManager.Instance.ShowDialogScreen();
+        Play.Wait();
+        Date();
+        Lose();
+        Play.Tap("adsButton");
+
+        Assert.Equal(1, Play.Actions("add_energy"));
+        Assert.Equal(1, refills.refillCount);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -420,6 +487,24 @@ public class Match3Tests
         Assert.Equal(345, Match.Score);
         Assert.Equal(1, Match.PassionLevel.Level);
         Play.AssertShows("Text passionLevelProgressText \"21/30\"");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DestroyedGemsValueShowsInTheGemsColour()
+    {
+        StartDate();
+        Paint("RRRBBBG");
+        var colours = new List<Color>();
+        Drag(0, (0, 0), (0, 1), (0, 2));
+        for (int i = 0; i < 300; i++)
+        {
+            Engine.RunFrame();
+            colours.AddRange(UnityEngine.Object.FindObjectsOfType<UIGemRewardText>().Select(t => t.transform.Find("text").GetComponent<UnityEngine.UI.Text>().color));
+        }
+
+        Assert.Contains(Color.red, colours);
+        Assert.DoesNotContain(Color.white, colours);
         Assert.Empty(Engine.Exceptions);
     }
 

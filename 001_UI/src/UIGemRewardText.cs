@@ -23,7 +23,7 @@ public class UIGemRewardText : MonoBehaviour
 
     public void Init(int value, Color color)
     {
-        text.color = Color.white;
+        text.color = color;
         // Positive values get a plus sign, for example "+5". Zero and negatives print as they are.
         text.text = value > 0 ? string.Format("+{0}", value) : value.ToString();
 

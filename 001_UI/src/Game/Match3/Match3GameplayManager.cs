@@ -457,7 +457,7 @@ namespace Game.Match3
             MessageStaticData message = null;
             // The first server message that maps to a girl-photo message is used. Any later ones
             // are ignored here.
-            if (response.item.messages != null)
+            if (response.item != null && response.item.messages != null)
             {
                 foreach (var msg in response.item.messages)
                 {
@@ -474,7 +474,7 @@ namespace Game.Match3
                 new ZoneReward()
                 {
                     ItemId = 0,
-                    Count = (int)response.item.soft
+                    Count = response.item == null ? 0 : (int)response.item.soft
                 }
             };
 
@@ -484,12 +484,12 @@ namespace Game.Match3
             {
                 Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.ExtraTutorialPopup, null, 1);
             }
-            if (girl != null && response.item != null)
+            if (girl != null)
             {
-                if (response.item.items == null)
+                if (response.item == null || response.item.items == null)
                 {
                     // Without items, only the soft-currency reward is shown.
-                    ShowResultPopup(girl, rewards, (int)response.item.soft, message == null ? -1 : message.Id);
+                    ShowResultPopup(girl, rewards, response.item == null ? 0 : (int)response.item.soft, message == null ? -1 : message.Id);
                 }
                 else
                 {

@@ -91,6 +91,7 @@ namespace UI.Popups
 
         private Match3ResultPopupInfo info;
         private List<RewardElement> rewards;
+        private GameObject girl;
         public bool IsAdsConfirm { get; private set; }
 
         private LoseRefillTimeData loseRefillTimeData;
@@ -123,9 +124,12 @@ namespace UI.Popups
             {
                 var girlResPath = string.Format("empty_girl_{0}_full_standart", info.Girl.Id);
                 var girlPrefab = ResourceManager.Instance.GetResource<BaseResourceData>(girlResPath).GetResource() as GameObject;
-                // Every Refresh adds another girl instance under girlTransform; earlier ones are
-                // not removed.
-                var girl = Instantiate(girlPrefab, girlTransform, false);
+                // Every Refresh replaces the girl instance under girlTransform.
+                if (girl != null)
+                {
+                    Destroy(girl);
+                }
+                girl = Instantiate(girlPrefab, girlTransform, false);
             }
 
 
@@ -145,6 +149,7 @@ namespace UI.Popups
                 adsButtonText.text = "X2";
                 CurrencyForAdText.text = LocalizationManager.Instance.GetLocalizedText(GOLD_LOCAL_KEY);
                 onAdButtonEnergyImage.gameObject.SetActive(false);
+                titleText.text = LocalizationManager.Instance.GetLocalizedText(WIN_TITLE_KEY);
 
                 if (!string.IsNullOrEmpty(info.newPhotoRes))
                 {
@@ -226,7 +231,7 @@ namespace UI.Popups
             {
                 // CurrentDate counts filled hearts, e.g. 2 with five hearts gives two full and
                 // three empty.
-                if (i < info.Girl.CurrentDate)
+                if (info.Girl != null && i < info.Girl.CurrentDate)
                 {
                     hearts[i].sprite = ResourceManager.Instance.GetResource<BaseResourceData>(HEART_FULL).GetResource() as Sprite;
                 }
@@ -238,7 +243,7 @@ namespace UI.Popups
 
             for (int i = 0; i < stars.Count; i++)
             {
-                if (i < info.Girl.CurrentSuperDate)
+                if (info.Girl != null && i < info.Girl.CurrentSuperDate)
                 {
                     stars[i].sprite = ResourceManager.Instance.GetResource<BaseResourceData>("full_star").GetResource() as Sprite;
                 }
@@ -252,6 +257,7 @@ namespace UI.Popups
         private void OnDestroy()
         {
             MainInterface.Instance.PlayerData.MainData.OnMainDataChanged -= Refresh;
+            AdsManager.Instance.onAdsShowed -= OnAdsShowen;
         }
 
         private void OnDisable()
@@ -264,7 +270,7 @@ namespace UI.Popups
             MainInterface.Instance.PlayerData.MainData.OnMainDataChanged -= Refresh;
 
             // ItemId 0 marks the gold reward; its count is shown as an income tooltip.
-            var money = info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
+            var money = info.ZoneRewards == null ? null : info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
             if (money != null)
             {
                 TooltipManager.Instance.ShowIncomeTooltip(IncomeTooltipType.Value, money.Count.ToString(),
@@ -332,7 +338,7 @@ namespace UI.Popups
             }
             else if (type == AdsManager.AdsRewardType.additionalCurrency)
             {
-                var money = info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
+                var money = info.ZoneRewards == null ? null : info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
                 if (money != null) {
                     NewServerManager.Instance.AddAdditionalCurrencyForWinAndAds(
                         softWalue: money.Count, 
