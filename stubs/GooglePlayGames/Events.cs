@@ -1,6 +1,6 @@
 // Stand-in for the Google Play Games plugin's response status and event record
 // (GooglePlayGames.BasicApi, GooglePlayGames.BasicApi.Events): the types the game's own Events API
-// file (001_UI/src/GooglePlayGames/BasicApi/Events/EventApi.cs) names. The stand-in has no events.
+// file (game/GooglePlayGames/BasicApi/Events/EventApi.cs) names. The stand-in has no events.
 namespace GooglePlayGames.BasicApi
 {
     /// <summary>How a Play Games call went; positive values are successes, negative ones failures.</summary>
