@@ -25,7 +25,7 @@ namespace UI
     {
       get
       {
-        return (UIBaseWindow) this.window;
+        return this.window;
       }
     }
 
@@ -57,14 +57,14 @@ namespace UI
       // This must be paired with the -= in OnHideWindow. Both sides build a delegate from the same
       // instance and method, so removal matches; if the window instance changes in between, the
       // handler stays attached.
-      Singleton<MainInterface>.Instance.PlayerData.MainData.OnMainDataChanged += new Action(this.window.Refresh);
+      Singleton<MainInterface>.Instance.PlayerData.MainData.OnMainDataChanged += this.window.Refresh;
       Singleton<SoundManager>.Instance.PlayMusic("map_theme");
       Singleton<SoundManager>.Instance.PlayAmbient("map_amb");
     }
 
     public override void OnHideWindow()
     {
-      Singleton<MainInterface>.Instance.PlayerData.MainData.OnMainDataChanged -= new Action(this.window.Refresh);
+      Singleton<MainInterface>.Instance.PlayerData.MainData.OnMainDataChanged -= this.window.Refresh;
       Singleton<SoundManager>.Instance.ClearAmbient();
     }
 
@@ -81,7 +81,7 @@ namespace UI
       {
         if (zone.Data.ZoneInfo.Id == Data.ZoneType.Mall)
         {
-          Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.GatchaPopup, (object) null, 1, (Action<UIBasePopup>) null, (Action<UIBasePopup>) null, new int?());
+          Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.GatchaPopup, null, 1, null, null, null);
         }
         else
         {
@@ -92,12 +92,10 @@ namespace UI
             List<int> girlsAtZone = Singleton<MapGameplayManager>.Instance.GetGirlsAtZone(zone.Type);
             if (girlsAtZone != null)
             {
-              int girlId = girlsAtZone.FirstOrDefault<int>();
-              girl = ((IEnumerable<GirlStaticData>) Data.StaticData.Data.Girls).FirstOrDefault<GirlStaticData>((Func<GirlStaticData, bool>) (x => x.Id == girlId));
+              int girlId = girlsAtZone.FirstOrDefault();
+              girl = Data.StaticData.Data.Girls.FirstOrDefault(x => x.Id == girlId);
             }
           }
-          UIPopupManager popupManager = Singleton<UIManager>.Instance.PopupManager;
-          UIpopupType popupType = UIpopupType.VisitGirlPopup;
           VisitGirlPopupInfo info = new VisitGirlPopupInfo();
           info.Type = this.CheckZoneAvaliability(zone);
           info.ZoneData = data;
@@ -106,35 +104,27 @@ namespace UI
           info.Girls = Singleton<MapGameplayManager>.Instance.GetGirlsAtZone(zone.Type);
           info.SelectedGirl = girl;
           info.From = UIMainMenuButtonType.Map;
-          int num = 1;
           // The dialog screen opens only when the visit popup is confirmed.
-          Action<UIBasePopup> action = (Action<UIBasePopup>) (p => Singleton<DialogGameplayManager>.Instance.ShowDialogScreen());
-          popupManager.ShowPopup(popupType, (object) info, num, action, (Action<UIBasePopup>) null, new int?());
+          Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.VisitGirlPopup, info, 1, p => Singleton<DialogGameplayManager>.Instance.ShowDialogScreen(), null, null);
         }
       }
       else
       {
         // The girl this zone unlocks, or null when the zone unlocks none or the id matches no
         // static girl.
-        GirlStaticData girlToUnlock = data.ZoneInfo.UnlockedGirl.HasValue ? ((IEnumerable<GirlStaticData>) Data.StaticData.Data.Girls).FirstOrDefault<GirlStaticData>((Func<GirlStaticData, bool>) (x =>
-        {
-          int id = x.Id;
-          int? unlockedGirl = data.ZoneInfo.UnlockedGirl;
-          int valueOrDefault = unlockedGirl.GetValueOrDefault();
-          return id == valueOrDefault & unlockedGirl.HasValue;
-        })) : (GirlStaticData) null;
+        GirlStaticData girlToUnlock = data.ZoneInfo.UnlockedGirl.HasValue ? Data.StaticData.Data.Girls.FirstOrDefault(x => x.Id == data.ZoneInfo.UnlockedGirl) : null;
         Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.VisitGirlPopup, new VisitGirlPopupInfo()
         {
           Type = VisitGirlPopupType.Locked,
           SelectedGirl = girlToUnlock,
           ZoneData = data,
           From = UIMainMenuButtonType.Map
-        }, 1, (Action<UIBasePopup>) (confirm =>
+        }, 1, confirm =>
         {
           Singleton<SoundManager>.Instance.PlaySound("zone_unlock");
           // The map is rebuilt only after the server confirms the unlock, so a failed request
           // leaves the zone locked in the UI.
-          Singleton<NewServerManager>.Instance.UnlockZone((int) data.ZoneInfo.Id, (Action) (() =>
+          Singleton<NewServerManager>.Instance.UnlockZone((int) data.ZoneInfo.Id, () =>
           {
             if (girlToUnlock != null)
             {
@@ -142,7 +132,7 @@ namespace UI
               this.window.GetUIMap().Refresh();
               // This popup goes through Singleton<UIPopupManager> instead of
               // UIManager.PopupManager, at priority 2.
-              Singleton<UIPopupManager>.Instance.ShowPopup(UIpopupType.NewGirlPopup, (object) girlToUnlock, 2, (Action<UIBasePopup>) null, (Action<UIBasePopup>) null, new int?());
+              Singleton<UIPopupManager>.Instance.ShowPopup(UIpopupType.NewGirlPopup, girlToUnlock, 2, null, null, null);
             }
             else
             {
@@ -151,8 +141,8 @@ namespace UI
             }
             // The map is refreshed here once more after either branch has already refreshed it.
             this.window.GetUIMap().Refresh();
-          }));
-        }), (Action<UIBasePopup>) null, new int?());
+          });
+        }, null, null);
       }
     }
 
@@ -163,7 +153,7 @@ namespace UI
     /// </summary>
     public void OnPromoClick(PromoInfo info)
     {
-      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.PromoPopup, (object) info, 1, (Action<UIBasePopup>) (confirm =>
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.PromoPopup, info, 1, confirm =>
       {
         int? originShopPack;
         switch (info.Type)
@@ -175,27 +165,26 @@ namespace UI
           case PromoType.NewPack:
             // This throws if Positions is empty, because FirstOrDefault returns null for a
             // reference type. If no pack has the id, BuyProduct gets a null pack.
-            originShopPack = ((IEnumerable<PromoPosition>) info.Positions).FirstOrDefault<PromoPosition>().OriginShopPack;
+            originShopPack = info.Positions.FirstOrDefault().OriginShopPack;
             if (originShopPack.HasValue)
             {
               int shopPackId = originShopPack.Value;
-              Singleton<ShopManager>.Instance.BuyProduct(((IEnumerable<ShopPackInfo>) Data.StaticData.Data.ShopPacks).FirstOrDefault<ShopPackInfo>((Func<ShopPackInfo, bool>) (x => x.Id == shopPackId)), (Action<bool>) null);
+              Singleton<ShopManager>.Instance.BuyProduct(Data.StaticData.Data.ShopPacks.FirstOrDefault(x => x.Id == shopPackId), null);
               break;
             }
-            UnityEngine.Debug.LogErrorFormat("ShopPacks does not have id {0}", (object) originShopPack);
+            UnityEngine.Debug.LogErrorFormat("ShopPacks does not have id {0}", originShopPack);
             break;
         }
-        Singleton<NewServerManager>.Instance.SendEvent<AnalyticUsePromoData>(new AnalyticUsePromoData()
+        Singleton<NewServerManager>.Instance.SendEvent(new AnalyticUsePromoData()
         {
           promo_name = info.Type.ToString()
         });
-      }), (Action<UIBasePopup>) (cancel =>
+      }, cancel =>
       {
         AnalyticCancelPromoData data = new AnalyticCancelPromoData();
-        string str = info.Type.ToString();
-        data.promo_name = str;
-        Singleton<NewServerManager>.Instance.SendEvent<AnalyticCancelPromoData>(data);
-      }), new int?());
+        data.promo_name = info.Type.ToString();
+        Singleton<NewServerManager>.Instance.SendEvent(data);
+      }, null);
     }
 
     /// <summary>
@@ -203,12 +192,7 @@ namespace UI
     /// </summary>
     public void OnEventClick(EventInfo info)
     {
-      UIPopupManager popupManager = Singleton<UIManager>.Instance.PopupManager;
-      UIpopupType popupType = UIpopupType.EventPopup;
-      EventInfo info1 = info;
-      int num = 1;
-      Action<UIBasePopup> action = (Action<UIBasePopup>) (confirm => Singleton<UIManager>.Instance.ShowWindow<UIQuestsController>((object) UI.MenuButtonType.EventQuests));
-      popupManager.ShowPopup(popupType, (object) info1, num, action, (Action<UIBasePopup>) null, new int?());
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.EventPopup, info, 1, confirm => Singleton<UIManager>.Instance.ShowWindow<UIQuestsController>(UI.MenuButtonType.EventQuests), null, null);
     }
 
     private VisitGirlPopupType CheckZoneAvaliability(Zone zone)

@@ -29,7 +29,7 @@ namespace UI
     private UIMapWindow mapWindow;
     [Header("TopPanel")]
     [SerializeField]
-    private List<UIMainMenuWindow.UIDayTimeSpriteAssociator> dayTimeSprites;
+    private List<UIDayTimeSpriteAssociator> dayTimeSprites;
     [SerializeField]
     private Text dayText;
     [SerializeField]
@@ -89,31 +89,31 @@ namespace UI
       this.controller = controller;
       this.BuildTabs();
       this.addDollarsButton.onClick.RemoveAllListeners();
-      this.addDollarsButton.onClick.AddListener(new UnityAction(this.OnAddDollarsButtonClick));
+      this.addDollarsButton.onClick.AddListener(this.OnAddDollarsButtonClick);
       this.addCrystalsButton.onClick.RemoveAllListeners();
-      this.addCrystalsButton.onClick.AddListener(new UnityAction(this.OnAddCrystalsButtonClick));
+      this.addCrystalsButton.onClick.AddListener(this.OnAddCrystalsButtonClick);
       this.addEnergyButton.onClick.RemoveAllListeners();
-      this.addEnergyButton.onClick.AddListener(new UnityAction(this.OnAddEnergyButtonClick));
-      this.calendar.Init(new Action(this.OnCalendarButtonClick));
-      this.polPromo.Init(new Action(this.OnPolButtonClick));
+      this.addEnergyButton.onClick.AddListener(this.OnAddEnergyButtonClick);
+      this.calendar.Init(this.OnCalendarButtonClick);
+      this.polPromo.Init(this.OnPolButtonClick);
       this.SetButton(controller.MenuButtonType);
       this.SetupAds(controller.MenuButtonType);
       this.adsButton.onClick.RemoveAllListeners();
-      this.adsButton.onClick.AddListener(new UnityAction(this.ShowRewardedVideo));
+      this.adsButton.onClick.AddListener(this.ShowRewardedVideo);
       // These are removed in OnDestroy. If Init runs more than once on the same instance, the
       // handlers get added twice.
-      Singleton<AdsManager>.Instance.onAdsReady += new Action<bool>(this.OnAdsReadyHandler);
-      Singleton<AdsManager>.Instance.onAdsShowed += new Action<bool, AdsManager.AdsRewardType>(this.OnAdsShowedHandler);
+      Singleton<AdsManager>.Instance.onAdsReady += this.OnAdsReadyHandler;
+      Singleton<AdsManager>.Instance.onAdsShowed += this.OnAdsShowedHandler;
       if (this.dayTimeSprites != null && this.dayTimeSprites.Count > 0)
       {
-        UIMainMenuWindow.UIDayTimeSpriteAssociator spriteAssociator = this.dayTimeSprites.FirstOrDefault<UIMainMenuWindow.UIDayTimeSpriteAssociator>((Func<UIMainMenuWindow.UIDayTimeSpriteAssociator, bool>) (x => x.DateTime == Singleton<MainInterface>.Instance.PlayerData.MainData.DayTime));
+        UIDayTimeSpriteAssociator spriteAssociator = this.dayTimeSprites.FirstOrDefault(x => x.DateTime == Singleton<MainInterface>.Instance.PlayerData.MainData.DayTime);
         if (spriteAssociator != null)
           this.dayIcon.sprite = spriteAssociator.Sprite;
       }
-      this.dayText.text = Locale.Get("day") + " " + (object) Singleton<MainInterface>.Instance.PlayerData.MainData.Day;
+      this.dayText.text = Locale.Get("day") + " " + Singleton<MainInterface>.Instance.PlayerData.MainData.Day;
       // The one-second ad cooldown loop lives on this MonoBehaviour and stops when it is destroyed
       // or disabled.
-      AsyncUtil.Execute(this.AdsTimer(), (MonoBehaviour) this, (Action) null);
+      AsyncUtil.Execute(this.AdsTimer(), this, null);
       // This can undo the readiness just set by SetupAds. The coroutine and OnAdsReadyHandler set
       // it again later.
       this.IsAdsReady = false;
@@ -132,13 +132,13 @@ namespace UI
       foreach (UIMainMenuButtonType type in Enum.GetValues(typeof (UIMainMenuButtonType)))
       {
         UIMainMenuButton tab = new GameObject(type.ToString()).AddComponent<UIMainMenuButton>();
-        tab.transform.SetParent((Transform) this.transform, false);
+        tab.transform.SetParent(this.transform, false);
         tab.Type = type;
         tab.transform.Find("button").name = type.ToString();
         this.menuButtons.Add(tab);
       }
       foreach (DayTimeType dayTime in Enum.GetValues(typeof (DayTimeType)))
-        this.dayTimeSprites.Add(new UIMainMenuWindow.UIDayTimeSpriteAssociator()
+        this.dayTimeSprites.Add(new UIDayTimeSpriteAssociator()
         {
           DateTime = dayTime,
           Sprite = Resources.Load<Sprite>(dayTime.ToString())
@@ -154,7 +154,7 @@ namespace UI
       ProfileStaticData profile = Data.StaticData.Data.Profile;
       this.dollarsValue.text = profile.SoftCurrency.ToString();
       this.crystallValue.text = profile.HardCurrency.ToString();
-      this.energyValue.text = string.Format("{0}/{1}", (object) profile.CurrentEnergy, (object) Data.StaticData.Data.Consts.MaxEnergyCount);
+      this.energyValue.text = string.Format("{0}/{1}", profile.CurrentEnergy, Data.StaticData.Data.Consts.MaxEnergyCount);
       // With CurrentEnergy 30 and MaxEnergyCount 100 the bar shows 0.3. The add-energy button is
       // hidden once energy reaches the maximum.
       this.energyProgressBar.SetProgress((float) profile.CurrentEnergy / (float) Data.StaticData.Data.Consts.MaxEnergyCount);
@@ -171,12 +171,12 @@ namespace UI
 
     private void OnCalendarButtonClick()
     {
-      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CalendarPopup, (object) null, 1, (Action<UIBasePopup>) null, (Action<UIBasePopup>) null, new int?());
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CalendarPopup, null, 1, null, null, null);
     }
 
     private void OnPolButtonClick()
     {
-      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.PolPopup, (object) null, 1, (Action<UIBasePopup>) null, (Action<UIBasePopup>) null, new int?());
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.PolPopup, null, 1, null, null, null);
     }
 
     /// <summary>
@@ -188,27 +188,27 @@ namespace UI
       if (this.promoElements != null && this.promoElements.Count > 0)
       {
         foreach (UIPromoElement promoElement in this.promoElements)
-          UnityEngine.Object.Destroy((UnityEngine.Object) promoElement.gameObject);
+          UnityEngine.Object.Destroy(promoElement.gameObject);
         this.promoElements.Clear();
       }
       this.promoElements = new List<UIPromoElement>();
-      foreach (PromoInfo info in ((IEnumerable<PromoInfo>) Data.StaticData.Data.Promo).Where<PromoInfo>((Func<PromoInfo, bool>) (x => x.IsActive)))
+      foreach (PromoInfo info in Data.StaticData.Data.Promo.Where(x => x.IsActive))
       {
-        UIPromoElement uiPromoElement = UnityEngine.Object.Instantiate<UIPromoElement>(this.promoPrefab, (Transform) this.promoAndEventTransform, false);
-        uiPromoElement.Init(info, new Action<PromoInfo>(this.controller.OnPromoClick));
+        UIPromoElement uiPromoElement = UnityEngine.Object.Instantiate(this.promoPrefab, this.promoAndEventTransform, false);
+        uiPromoElement.Init(info, this.controller.OnPromoClick);
         this.promoElements.Add(uiPromoElement);
       }
       if (this.eventElements != null && this.eventElements.Count > 0)
       {
         foreach (UIEventElement eventElement in this.eventElements)
-          UnityEngine.Object.Destroy((UnityEngine.Object) eventElement.gameObject);
+          UnityEngine.Object.Destroy(eventElement.gameObject);
         this.eventElements.Clear();
       }
       this.eventElements = new List<UIEventElement>();
-      foreach (EventInfo info in ((IEnumerable<EventInfo>) Data.StaticData.Data.Events).Where<EventInfo>((Func<EventInfo, bool>) (x => x.IsActive)))
+      foreach (EventInfo info in Data.StaticData.Data.Events.Where(x => x.IsActive))
       {
-        UIEventElement eventElement = UnityEngine.Object.Instantiate<UIEventElement>(this.eventPrefab, (Transform) this.promoAndEventTransform, false);
-        eventElement.Init(info, new Action<EventInfo>(this.controller.OnEventClick));
+        UIEventElement eventElement = UnityEngine.Object.Instantiate(this.eventPrefab, this.promoAndEventTransform, false);
+        eventElement.Init(info, this.controller.OnEventClick);
         this.eventElements.Add(eventElement);
       }
       // The automatic promo popup is held back while the map tutorial is running.
@@ -228,22 +228,22 @@ namespace UI
       // The calendar pops up on its own only when the "ShowCalendarPopup" pref is 1 and a reward
       // is claimable. The pref is then cleared, so it shows at most once until something sets it
       // back to 1.
-      bool flag = ((IEnumerable<DailyRewardInfo>) Data.StaticData.Data.DailyRewards).Count<DailyRewardInfo>((Func<DailyRewardInfo, bool>) (x => x.State == DailyRewardState.ReadyForClaim)) > 0 && Data.StaticData.Data.Profile.IsCalendarAvaliable;
-      if (PlayerPrefs.GetInt("ShowCalendarPopup") != 1 || !flag)
+      bool canClaimReward = Data.StaticData.Data.DailyRewards.Count(x => x.State == DailyRewardState.ReadyForClaim) > 0 && Data.StaticData.Data.Profile.IsCalendarAvaliable;
+      if (PlayerPrefs.GetInt("ShowCalendarPopup") != 1 || !canClaimReward)
         return;
       PlayerPrefs.SetInt("ShowCalendarPopup", 0);
-      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CalendarPopup, (object) null, 1, (Action<UIBasePopup>) null, (Action<UIBasePopup>) null, new int?());
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CalendarPopup, null, 1, null, null, null);
     }
 
     private void ShowPromoOrEventsPopup()
     {
       // The active promo with the lowest Priority value is the one that auto-shows. It is gated by
       // the "ShowPromoPopup" pref the same way the calendar is gated.
-      PromoInfo activePromo = ((IEnumerable<PromoInfo>) ((IEnumerable<PromoInfo>) Data.StaticData.Data.Promo).Where<PromoInfo>((Func<PromoInfo, bool>) (x => x.IsActive)).OrderBy<PromoInfo, int>((Func<PromoInfo, int>) (x => x.Priority))).FirstOrDefault<PromoInfo>();
+      PromoInfo activePromo = Data.StaticData.Data.Promo.Where(x => x.IsActive).OrderBy(x => x.Priority).FirstOrDefault();
       if (activePromo == null || PlayerPrefs.GetInt("ShowPromoPopup") != 1)
         return;
       PlayerPrefs.SetInt("ShowPromoPopup", 0);
-      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.PromoPopup, (object) activePromo, 2, (Action<UIBasePopup>) (confirm =>
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.PromoPopup, activePromo, 2, confirm =>
       {
         int? originShopPack;
         switch (activePromo.Type)
@@ -252,30 +252,29 @@ namespace UI
           case PromoType.Multiplier:
             // Unlike OnPromoClick, this opens the shop window directly and leaves the menu buttons
             // and the ad button as they were.
-            Singleton<UIManager>.Instance.ShowWindow<UIShopController>((object) MenuButtonType.Crystals, (object) true);
+            Singleton<UIManager>.Instance.ShowWindow<UIShopController>(MenuButtonType.Crystals, true);
             break;
           case PromoType.NewPack:
-            originShopPack = ((IEnumerable<PromoPosition>) activePromo.Positions).FirstOrDefault<PromoPosition>().OriginShopPack;
+            originShopPack = activePromo.Positions.FirstOrDefault().OriginShopPack;
             if (originShopPack.HasValue)
             {
               int shopPackId = originShopPack.Value;
-              Singleton<ShopManager>.Instance.BuyProduct(((IEnumerable<ShopPackInfo>) Data.StaticData.Data.ShopPacks).FirstOrDefault<ShopPackInfo>((Func<ShopPackInfo, bool>) (x => x.Id == shopPackId)), (Action<bool>) null);
+              Singleton<ShopManager>.Instance.BuyProduct(Data.StaticData.Data.ShopPacks.FirstOrDefault(x => x.Id == shopPackId), null);
               break;
             }
-            UnityEngine.Debug.LogErrorFormat("ShopPacks does not have id {0}", (object) originShopPack);
+            UnityEngine.Debug.LogErrorFormat("ShopPacks does not have id {0}", originShopPack);
             break;
         }
-        Singleton<NewServerManager>.Instance.SendEvent<AnalyticUsePromoData>(new AnalyticUsePromoData()
+        Singleton<NewServerManager>.Instance.SendEvent(new AnalyticUsePromoData()
         {
           promo_name = activePromo.Type.ToString()
         });
-      }), (Action<UIBasePopup>) (cancel =>
+      }, cancel =>
       {
         AnalyticCancelPromoData data = new AnalyticCancelPromoData();
-        string str = activePromo.Type.ToString();
-        data.promo_name = str;
-        Singleton<NewServerManager>.Instance.SendEvent<AnalyticCancelPromoData>(data);
-      }), new int?());
+        data.promo_name = activePromo.Type.ToString();
+        Singleton<NewServerManager>.Instance.SendEvent(data);
+      }, null);
     }
 
     private void ShowRewardedVideo()
@@ -347,7 +346,7 @@ namespace UI
           TimeSpan time = TimeSpan.FromSeconds((double) (timeData.GetNextTime() - DateDimeUtil.ConvertToUnixTimestamp(DateTime.UtcNow)));
           this.adsTimer.text = TimeSpanUtil.GetString(time);
         }
-        yield return (object) new WaitForSeconds(1f);
+        yield return new WaitForSeconds(1f);
       }
     }
 
@@ -368,7 +367,7 @@ namespace UI
     {
       foreach (UIMainMenuButton menuButton in this.menuButtons)
       {
-        menuButton.Init(new Action<UIMainMenuButton>(this.OnMenuButtonClick));
+        menuButton.Init(this.OnMenuButtonClick);
         // Buttons that don't match are not reset here, because they start out unselected.
         if (menuButton.Type == type)
           menuButton.SetState(UIMenuButtonState.Selected);
@@ -387,19 +386,19 @@ namespace UI
           break;
         case UIMainMenuButtonType.Phone:
           Singleton<SoundManager>.Instance.PlaySound("tap_phone");
-          Singleton<UIManager>.Instance.ShowWindow<UIPhoneController>((object) MenuButtonType.Photos);
+          Singleton<UIManager>.Instance.ShowWindow<UIPhoneController>(MenuButtonType.Photos);
           break;
         case UIMainMenuButtonType.Shop:
           Singleton<SoundManager>.Instance.PlaySound("tap_shop");
-          Singleton<UIManager>.Instance.ShowWindow<UIShopController>((object) MenuButtonType.Sales);
+          Singleton<UIManager>.Instance.ShowWindow<UIShopController>(MenuButtonType.Sales);
           break;
         case UIMainMenuButtonType.Profile:
           Singleton<SoundManager>.Instance.PlaySound("tap_book");
-          Singleton<UIManager>.Instance.ShowWindow<UIPersonalController>((object) MenuButtonType.Skills);
+          Singleton<UIManager>.Instance.ShowWindow<UIPersonalController>(MenuButtonType.Skills);
           break;
         case UIMainMenuButtonType.Quest:
           Singleton<SoundManager>.Instance.PlaySound("tap_quest");
-          Singleton<UIManager>.Instance.ShowWindow<UIQuestsController>((object) MenuButtonType.NormalQuests);
+          Singleton<UIManager>.Instance.ShowWindow<UIQuestsController>(MenuButtonType.NormalQuests);
           break;
       }
     }
@@ -428,21 +427,21 @@ namespace UI
       // A devtodev custom event is sent when the buy-energy popup is shown, with the source
       // "addEnergyButton".
       D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "addEnergyButton"), "showBuyEnergy");
-      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.BuyEnergyPopup, (object) new BuyPopupInfo()
+      Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.BuyEnergyPopup, new BuyPopupInfo()
       {
         TitleKey = "buy_energy",
         DescriptionKey = "buy_energy_short_description",
         Cost = Data.StaticData.Data.Consts.EnergyRefillCost
-      }, 1, (Action<UIBasePopup>) (confirmP =>
+      }, 1, confirmP =>
       {
         // Ad-based refills are handled inside the popup itself, so only the crystal purchase goes
         // on from here.
         if (((UIBuyEnergyPopup) confirmP).IsAdsConfirm)
           return;
-        Action buyAction = (Action) (() => Singleton<NewServerManager>.Instance.RefillEnergy((Action) (() =>
+        Action buyAction = () => Singleton<NewServerManager>.Instance.RefillEnergy(() =>
         {
           D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "addEnergyButton"), "buyEnergy");
-        })));
+        });
         // The crystal balance is checked against MainData, while Refresh shows the Profile values.
         if (mainData.HardCurrency >= Data.StaticData.Data.Consts.EnergyRefillCost)
         {
@@ -450,24 +449,24 @@ namespace UI
         }
         else
         {
-          Action openShopAction = (Action) null;
+          Action openShopAction = null;
           // This is declared first and assigned after so the lambda can call itself. Each time the
           // crystal shop closes with too few crystals, the shop reopens until the balance is
           // enough. The tooltip shows the shortfall, for example cost 10 and 4 held gives 6.
-          openShopAction = (Action) (() =>
+          openShopAction = () =>
           {
-            Singleton<TooltipManager>.Instance.ShowFloatingTooltip(string.Format(Locale.Get("not_enough_crystalls_description"), (object) (Data.StaticData.Data.Consts.EnergyRefillCost - mainData.HardCurrency)), 6f);
-            Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, (object) MenuButtonType.Crystals, 1, (Action<UIBasePopup>) (shopP =>
+            Singleton<TooltipManager>.Instance.ShowFloatingTooltip(string.Format(Locale.Get("not_enough_crystalls_description"), Data.StaticData.Data.Consts.EnergyRefillCost - mainData.HardCurrency), 6f);
+            Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.CrystallShopPopup, MenuButtonType.Crystals, 1, shopP =>
             {
               if (mainData.HardCurrency >= Data.StaticData.Data.Consts.EnergyRefillCost)
                 buyAction();
               else
                 openShopAction();
-            }), (Action<UIBasePopup>) null, new int?());
-          });
+            }, null, null);
+          };
           openShopAction();
         }
-      }), (Action<UIBasePopup>) null, new int?());
+      }, null, null);
     }
 
     /// <summary>
@@ -477,8 +476,8 @@ namespace UI
     public void OpenShop(MenuButtonType type)
     {
       this.SetupAds(UIMainMenuButtonType.Shop);
-      this.menuButtons.ForEach((Action<UIMainMenuButton>) (button => button.SetState(button.Type == UIMainMenuButtonType.Shop ? UIMenuButtonState.Selected : UIMenuButtonState.NotSelected)));
-      Singleton<UIManager>.Instance.ShowWindow<UIShopController>((object) type, (object) true);
+      this.menuButtons.ForEach(button => button.SetState(button.Type == UIMainMenuButtonType.Shop ? UIMenuButtonState.Selected : UIMenuButtonState.NotSelected));
+      Singleton<UIManager>.Instance.ShowWindow<UIShopController>(type, true);
     }
 
     /// <summary>
@@ -493,7 +492,7 @@ namespace UI
       switch (btn.Type)
       {
         case UIMainMenuButtonType.Phone:
-          Singleton<UIManager>.Instance.ShowWindow<UIPhoneController>((object) MenuButtonType.Photos);
+          Singleton<UIManager>.Instance.ShowWindow<UIPhoneController>(MenuButtonType.Photos);
           break;
         case UIMainMenuButtonType.Map:
           Singleton<MapGameplayManager>.Instance.UpdateMap();
@@ -504,13 +503,13 @@ namespace UI
           Singleton<UIManager>.Instance.HideWindow<UIDialogController>();
           break;
         case UIMainMenuButtonType.Profile:
-          Singleton<UIManager>.Instance.ShowWindow<UIPersonalController>((object) MenuButtonType.Skills);
+          Singleton<UIManager>.Instance.ShowWindow<UIPersonalController>(MenuButtonType.Skills);
           break;
         case UIMainMenuButtonType.Shop:
-          Singleton<UIManager>.Instance.ShowWindow<UIShopController>((object) MenuButtonType.Sales);
+          Singleton<UIManager>.Instance.ShowWindow<UIShopController>(MenuButtonType.Sales);
           break;
         case UIMainMenuButtonType.Quest:
-          Singleton<UIManager>.Instance.ShowWindow<UIQuestsController>((object) MenuButtonType.NormalQuests);
+          Singleton<UIManager>.Instance.ShowWindow<UIQuestsController>(MenuButtonType.NormalQuests);
           break;
       }
       this.SetupAds(btn.Type);
@@ -518,8 +517,8 @@ namespace UI
 
     private void OnDestroy()
     {
-      Singleton<AdsManager>.Instance.onAdsReady -= new Action<bool>(this.OnAdsReadyHandler);
-      Singleton<AdsManager>.Instance.onAdsShowed -= new Action<bool, AdsManager.AdsRewardType>(this.OnAdsShowedHandler);
+      Singleton<AdsManager>.Instance.onAdsReady -= this.OnAdsReadyHandler;
+      Singleton<AdsManager>.Instance.onAdsShowed -= this.OnAdsShowedHandler;
       this.StopAllCoroutines();
     }
 
