@@ -42,17 +42,17 @@ public class FacebookManager : Singleton<FacebookManager>
 				}
 
 				Debug.Log("facebook deeplink is: " + url);
-				string[] str = url.Split('/');
-				string[] fbStr = new string[3] { "utm_campaign", "utm_content", "bnid" };
+				string[] segments = url.Split('/');
+				string[] keys = new string[3] { "utm_campaign", "utm_content", "bnid" };
 
 				string referrer = "";
 
 				// Pairs URL path segments with the keys from the end backwards: for ".../a/b/c/d"
 				// the result is "utm_campaign=b&utm_content=c&bnid=d". Stops when either array
 				// runs out.
-				for (int j = (str.Length - 1), i = (fbStr.Length - 1); j >= 0;)
+				for (int j = (segments.Length - 1), i = (keys.Length - 1); j >= 0;)
 				{
-					referrer = string.Format("{0}={1}", fbStr[i], str[j]) + referrer;
+					referrer = string.Format("{0}={1}", keys[i], segments[j]) + referrer;
 					if (i == 0 || j == 0)
 						break;
 					referrer = "&" + referrer;

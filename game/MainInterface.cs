@@ -64,7 +64,7 @@ public class MainInterface : Singleton<MainInterface>
     {
         // Runs only after the bundles for this user group finish loading; the content and managers
         // below depend on them.
-        Action action = () =>
+        Action onBundlesLoaded = () =>
         {
             UIManager.Instance.RefreshWindow<UISplashScreenController>(new SplashScreenData()
             {
@@ -92,7 +92,7 @@ public class MainInterface : Singleton<MainInterface>
                 AssetBundleManager.Instance.LoadBundlesByTrigger(response.item.is_new_user ?
                                                                     AssetBundleDownloadTriggerType.RegisterNewUser :
                                                                     AssetBundleDownloadTriggerType.LoginUser, ""),
-                action);
+                onBundlesLoaded);
 
 
         NewServerManager.Instance.SendEvent(new AnalyticStartLoadingResourceData());
@@ -125,11 +125,6 @@ public class MainInterface : Singleton<MainInterface>
 
     private void CheckClientVersion(Action success)
     {
-        Action callback = () =>
-        {
-            success?.Invoke();
-        };
-
         // Handlers are added before GetClientVersion so connect and data-loaded events are not
         // missed.
         NewServerManager.Instance.Init();
@@ -142,7 +137,7 @@ public class MainInterface : Singleton<MainInterface>
             try
             {
                 string[] versions = version.Split('.');
-                string[] dVersions = Application.version.Split('.');
+                string[] clientVersions = Application.version.Split('.');
 
                 bool clientVersionHigher = true;
                 // Compares major.minor.patch numerically; equal versions count as acceptable.
@@ -151,7 +146,7 @@ public class MainInterface : Singleton<MainInterface>
                 for (int i = 0; i < 3; i++)
                 {
                     int serverPart = Convert.ToInt32(versions[i]);
-                    int clientPart = Convert.ToInt32(dVersions[i]);
+                    int clientPart = Convert.ToInt32(clientVersions[i]);
                     if (serverPart != clientPart)
                     {
                         clientVersionHigher = serverPart < clientPart;
@@ -182,7 +177,7 @@ public class MainInterface : Singleton<MainInterface>
                 }
                 else
                 {
-                    callback();
+                    success?.Invoke();
                 }
             }
             catch (Exception)

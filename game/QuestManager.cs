@@ -50,7 +50,7 @@ public class QuestManager : Singleton<QuestManager>
 
                     // Quest 35 ends the chain. It shows the ending popup and returns, so its
                     // rewards are never animated and OnNewQuestTaken is not raised.
-                    if (quest.Id == 35)
+                    if (quest.Id == StaticConsts.COMPLETE_ALL_QUESTS_QUEST_ID)
                     {
                         // если завершили последнее задание, показываем сообщение что это последнее
                         UIPopupManager.Instance.ShowPopup(UIpopupType.InformPopup, new InformPopupInfo { TitleKey = "quests_ending_title", DescriptionKey = "quests_ending_description" }, 1);
@@ -217,11 +217,11 @@ public class QuestManager : Singleton<QuestManager>
                 break;
         }
 
-        var sprite = ResourceManager.Instance.GetResource<BaseResourceData>(resourceName);
-        if (sprite == null)
+        var resource = ResourceManager.Instance.GetResource<BaseResourceData>(resourceName);
+        if (resource == null)
             return null;
         
-        return (Sprite)sprite.GetResource();
+        return (Sprite)resource.GetResource();
     }
 
     /// <summary>
@@ -243,10 +243,10 @@ public class QuestManager : Singleton<QuestManager>
     {
         // Quest 57 is left out of the all-daily counter, and quest 35 is left out of the
         // all-quests counter. Event quests and daily quests never add to the all-quests goal.
-        if (quest.Id != 57 && quest.IsDaily)
+        if (quest.Id != StaticConsts.MAIN_DAILY_QUEST_ID && quest.IsDaily)
             UpdateQuestProgress(QuestGoalType.CompleteAllDailyQuests, 1);
 
-        if (quest.Id != 35 && (!quest.IsDaily && quest.Type != QuestType.Event))
+        if (quest.Id != StaticConsts.COMPLETE_ALL_QUESTS_QUEST_ID && (!quest.IsDaily && quest.Type != QuestType.Event))
             UpdateQuestProgress(QuestGoalType.CompleteAllQuests, 1);
         
         foreach (var ri in quest.Rewards)

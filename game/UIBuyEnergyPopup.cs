@@ -72,7 +72,7 @@ public class UIBuyEnergyPopup : UIBasePopup
     private void OnAdsButtonHandler()
     {
         // Ad rewards stop once the ad energy count reaches 20, before any readiness check.
-        if (AdsManager.Instance.GetEnergyTimeData().energyCount >= 20)
+        if (AdsManager.Instance.GetEnergyTimeData().energyCount >= EnergyTimeData.LIMIT)
         {
             TooltipManager.Instance.ShowFloatingTooltip(Locale.Get("ads_energy_extra_limit"), 5f);
         }

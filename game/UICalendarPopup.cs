@@ -60,9 +60,7 @@ public class UICalendarPopup : UI.UIBasePopup {
 	/// </summary>
 	private void OnClaimReward(DailyRewardInfo info)
 	{
-		var type = info.Type.ToString();
-		var day = info.Day;
-		NewServerManager.Instance.TakeDailyReward(type, day,
+		NewServerManager.Instance.TakeDailyReward(info.Type.ToString(), info.Day,
 			() => {
 				switch (info.Type)
 				{

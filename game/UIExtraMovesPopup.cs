@@ -94,7 +94,7 @@ public class UIExtraMovesPopup : UIBasePopup
     /// Обработчик нажатия на кнопку просмотра рекламы
     /// </summary>
     void OnAdsButtonHandler() {
-        if (AdsManager.Instance.GetTurnsTimeData().turnsCount >= 1) {
+        if (AdsManager.Instance.GetTurnsTimeData().turnsCount >= TurnsTimeData.LIMIT) {
             TooltipManager.Instance.ShowFloatingTooltip(Locale.Get("ads_move_extra_limit"), 5f);
             return;
         }

@@ -15,7 +15,7 @@ public class UIFloatingTooltip : MonoBehaviour, IToolTip
 
     private DG.Tweening.Tweener movingTweener;
     private DG.Tweening.Tweener bgTweener;
-    private DG.Tweening.Tweener iconTweener;
+    private DG.Tweening.Tweener textTweener;
     private DG.Tweening.Tweener valueTweener;
     private DG.Tweening.Tweener messageTweener;
 
@@ -52,7 +52,7 @@ public class UIFloatingTooltip : MonoBehaviour, IToolTip
             movingTweener.onComplete = () =>
             {
                 bgTweener = backgroundImage.DOFade(0, lifeTime / 2);
-                iconTweener = mainText.DOFade(0, lifeTime / 2);
+                textTweener = mainText.DOFade(0, lifeTime / 2);
 
                 movingTweener = transform.DOLocalMoveY(positionOffset, lifeTime / 2);
 

@@ -169,11 +169,11 @@ public class UIGatchaGroupTooltip : MonoBehaviour, IToolTip
 
         if (screenPos != oldScreenPos)
         {
-            var delta = Camera.main.ScreenToWorldPoint(screenPos);
+            var clampedCorner = Camera.main.ScreenToWorldPoint(screenPos);
             // The clamped corner minus the unclamped one is the shift. The z from
             // WorldToScreenPoint keeps the depth for the reverse conversion.
-            backgroundImage.transform.DOMoveX(backgroundImage.transform.position.x - newPos.x + delta.x, 0.15f);
-            backgroundImage.transform.DOMoveY(backgroundImage.transform.position.y - newPos.y + delta.y, 0.15f);
+            backgroundImage.transform.DOMoveX(backgroundImage.transform.position.x - newPos.x + clampedCorner.x, 0.15f);
+            backgroundImage.transform.DOMoveY(backgroundImage.transform.position.y - newPos.y + clampedCorner.y, 0.15f);
         }
     }
 

@@ -304,12 +304,12 @@ public class UIGatchaPopup : UIBasePopup {
                         // photo and may be null.
                         PhotoStaticData photo = StaticData.Data.Photos.FirstOrDefault(x => x.Id == reward.photo_id);
                         MessageStaticData message = StaticData.Data.Messages.FirstOrDefault(x => x.PhotoId == reward.photo_id);
-                        GirlStaticData gr = null;
+                        GirlStaticData photoGirl = null;
                         if (message != null) {
-                            gr = StaticData.Data.Girls.FirstOrDefault(x => x.Id == message.GirlId);
+                            photoGirl = StaticData.Data.Girls.FirstOrDefault(x => x.Id == message.GirlId);
                         }
 
-                        NewPhotoPopupData photoData = new NewPhotoPopupData() { photoData = photo, buySlotsAction = UpdateGallerySize, type = NewPhotoPopupType.newPhoto, girl = gr };
+                        NewPhotoPopupData photoData = new NewPhotoPopupData() { photoData = photo, buySlotsAction = UpdateGallerySize, type = NewPhotoPopupType.newPhoto, girl = photoGirl };
                         Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.NewPhotoPopup, photoData, 2,
                             newPhotoPopup => {
                                 Singleton<UIPopupManager>.Instance.ShowPopup(UIpopupType.PhotoPopup, photoData, 3, photoPopup => {

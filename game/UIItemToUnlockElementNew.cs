@@ -67,7 +67,7 @@ public class UIItemToUnlockElementNew : MonoBehaviour
                     cellImage.color = Color.white;
                     // Crystal price is three per missing item, for example 5 required and 2 owned
                     // gives (5-2)*3 = 9.
-                    unlockCrystallButtonText.text = ((info.Count - item.Count) * 3).ToString();
+                    unlockCrystallButtonText.text = ((info.Count - item.Count) * StaticConsts.COLLECTABLE_ITEM_COST).ToString();
                 }
                 // Only one unlock button is shown at a time: items when Count >= required,
                 // crystals otherwise.

@@ -45,7 +45,7 @@ public class UISuperGameLevel : MonoBehaviour
             
             // Levels below 3 that the girl has already reached count as completed and can't be
             // replayed; level 3 and higher stays playable after completion.
-            if (data.Level <= girlInfo.CurrentSuperDate && data.Level < 3)
+            if (data.Level <= girlInfo.CurrentSuperDate && data.Level < StaticConsts.MAX_SUPER_DATE_LEVEL)
             {
                 buttonText.text = LocalizationManager.Instance.GetLocalizedText("completed").ToUpper();
                 button.interactable = false;

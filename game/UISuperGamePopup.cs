@@ -193,7 +193,7 @@ public class UISuperGamePopup : UIBasePopup
         if (item != null)
         {
             // Three crystals per missing item: needing 10 while holding 7 costs (10 - 7) * 3 = 9.
-            cost = (info.Count - item.Count) * 3;
+            cost = (info.Count - item.Count) * StaticConsts.COLLECTABLE_ITEM_COST;
             System.Action buyAction = delegate ()
             {
                 NewServerManager.Instance.SendEvent(new AnalyticPurchaseItemData

@@ -39,7 +39,7 @@ public class UITooltipButton : MonoBehaviour
 			{
 				// Parent rect is fetched but unused; the tooltip anchors to this button's own
 				// rect.
-				RectTransform component = rectTransform.transform.parent.GetComponent<RectTransform>();
+				RectTransform parentRect = rectTransform.transform.parent.GetComponent<RectTransform>();
 				string text = string.Empty;
 				if(parameters == null)
 					text = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText(tooltipId);

@@ -24,7 +24,7 @@ namespace Animations
             {
                 if (data == null)
                 {
-                    data = (EmotionsDatabase)Resources.Load<EmotionsDatabase>(FILE_NAME);
+                    data = Resources.Load<EmotionsDatabase>(FILE_NAME);
                 }
                 return data;
             }

@@ -135,9 +135,9 @@ namespace Data
 
                     if (item.Photos != null)
                     {
-                        foreach (var giftItem in item.Photos)
+                        foreach (var photoItem in item.Photos)
                         {
-                            baseResources.Add(giftItem.Id, giftItem);
+                            baseResources.Add(photoItem.Id, photoItem);
                         }
                     }
 
@@ -271,12 +271,12 @@ namespace Data
 
                     if (item.Photos != null)
                     {
-                        foreach (var giftItem in item.Photos)
+                        foreach (var photoItem in item.Photos)
                         {
-                            if (baseResources.ContainsKey(giftItem.Id))
-                                baseResources[giftItem.Id] = giftItem;
+                            if (baseResources.ContainsKey(photoItem.Id))
+                                baseResources[photoItem.Id] = photoItem;
                             else
-                                baseResources.Add(giftItem.Id, giftItem);
+                                baseResources.Add(photoItem.Id, photoItem);
                         }
                     }
 

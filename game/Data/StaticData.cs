@@ -364,7 +364,7 @@ namespace Data
                         Cost = item.Value.cost,
                         CostCurrencyType = (CurrencyType)item.Value.currency,
                         PowerUpType = (PowerUpType)item.Value.power_up_type,
-                        PowerUpUsage = (PowerUpUsageType)(item.Value.power_up_usage_type.HasValue ? item.Value.power_up_usage_type.Value : 1)
+                        PowerUpUsage = (PowerUpUsageType)(item.Value.power_up_usage_type.HasValue ? item.Value.power_up_usage_type.Value : (int)PowerUpUsageType.All)
                     });
                 }
 
@@ -1125,14 +1125,14 @@ namespace Data
 
                 if (p.player_photo != null)
                 {
-                    foreach (var p2 in p.player_photo)
+                    foreach (var playerPhoto in p.player_photo)
                     {
                         // First throws for an unknown photo id. Photos absent from the response
                         // keep whatever state they had before.
-                        PhotoStaticData photo = Data.Photos.First(x => x.Id == p2.Value.photo_id);
+                        PhotoStaticData photo = Data.Photos.First(x => x.Id == playerPhoto.Value.photo_id);
 
-                        photo.GettingOrder = p2.Value.getting_order;
-                        photo.IsFavorite = p2.Value.is_favourite;
+                        photo.GettingOrder = playerPhoto.Value.getting_order;
+                        photo.IsFavorite = playerPhoto.Value.is_favourite;
                         photo.IsOpen = true;
                     }
                 }

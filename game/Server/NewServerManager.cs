@@ -74,8 +74,7 @@ namespace Server
         public void SendEvent<T>(T data) where T : BaseAnalyticEvent
         { 
             var analyticManagerRequestItem = new ServerAnalyticRequestItem();
-            var converted = (T)data;
-            analyticManagerRequestItem.data = JsonConvert.SerializeObject(converted);
+            analyticManagerRequestItem.data = JsonConvert.SerializeObject(data);
             if (typeof(T) == typeof(AnalyticLoginData))
             {
                 analyticManagerRequestItem.type = AnalyticEventType.login.ToString();
@@ -1750,13 +1749,13 @@ namespace Server
             // sent immediately. Otherwise a stored "referrer" pref is used, or
             // "utm_medium=organic" for an organic install. A non-empty Facebook deep link then
             // replaces either of those. With no source at all the referrer is an empty string.
-            var convNon = AppsFlyerTrackerCallbacks.data;
-            if (convNon != null && convNon.af_status != null && convNon.af_status == "Non-organic")
+            var conversionData = AppsFlyerTrackerCallbacks.data;
+            if (conversionData != null && conversionData.af_status != null && conversionData.af_status == "Non-organic")
             {
                 // Example: campaign "c1", af_sub1 "m", af_sub2 "s", af_sub3 "x" gives
                 // utm_campaign=c1&utm_medium=m&utm_source=s&utm_content=x.
                 referrer =
-                    $"utm_campaign={convNon.campaign}&utm_medium={convNon.af_sub1}&utm_source={convNon.af_sub2}&utm_content={convNon.af_sub3}";
+                    $"utm_campaign={conversionData.campaign}&utm_medium={conversionData.af_sub1}&utm_source={conversionData.af_sub2}&utm_content={conversionData.af_sub3}";
                 sendEvents.Invoke(referrer);
             }
             else
@@ -1764,7 +1763,7 @@ namespace Server
                 referrer = PlayerPrefs.GetString("referrer");
                 if (!string.IsNullOrEmpty(referrer))
                     Debug.Log($"AnalyticRegisterData Referrer = {referrer}");
-                else if (convNon != null && convNon.af_status == "Organic")
+                else if (conversionData != null && conversionData.af_status == "Organic")
                     referrer = $"utm_medium=organic";
                 // The event is sent only from inside this callback. If GetFacebookReferrer never
                 // calls back, no register or login analytics are sent on this path.
@@ -1836,7 +1835,7 @@ namespace Server
                 D2D.Send(eventParams, "startMatch");
 
                 // A match start counts as 4 energy toward SpendEnergy quests.
-                Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendEnergy, 4);
+                Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendEnergy, StaticConsts.MATCH_ENERGY_COST);
 
                 Singleton<MapGameplayManager>.Instance.PrepareMap();
 
@@ -1893,7 +1892,7 @@ namespace Server
         {
             GetProfile(false, () =>
             {
-                Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendEnergy, 1);
+                Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendEnergy, StaticConsts.DIALOG_ENERGY_COST);
                 callback?.Invoke();
             });
         }
@@ -1917,7 +1916,7 @@ namespace Server
 
             Singleton<NewServerManager>.Instance.SendEvent<AnalyticTalkGirlData>(new AnalyticTalkGirlData
             {
-                girl_id = (int)MainInterface.Instance.PlayerData.MainData.SelectedGirl.Id,
+                girl_id = MainInterface.Instance.PlayerData.MainData.SelectedGirl.Id,
                 zone_id = (int)MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.Id,
                 is_correct = isCorrect,
                 g_soft = softCurrencyReward,
@@ -2049,7 +2048,7 @@ namespace Server
             {
                 SendEvent<AnalyticBuyEnergyData>(new AnalyticBuyEnergyData
                 {
-                    s_crystals = 20
+                    s_crystals = StaticConsts.REFILL_ENERGY_PRICE
                 });
                 Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.RechargeEnergy, 1);
                 Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendHardCurrency, StaticData.Data.Consts.EnergyRefillCost);
@@ -2288,7 +2287,7 @@ namespace Server
                     {
                         int deficientCount = itemToUnlock.Count - itemStaticData.Count;
                         Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendItems, itemStaticData.Count, itemStaticData.Id);
-                        Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendHardCurrency, deficientCount * 3);
+                        Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendHardCurrency, deficientCount * StaticConsts.COLLECTABLE_ITEM_COST);
                     }
                     else
                     {
@@ -2463,7 +2462,7 @@ namespace Server
                     times = times,
                     is_force = isForce,
                     rewards = response.item.rewards,
-                    s_crystals = times == 10 ? 69 : 9,
+                    s_crystals = times == 10 ? StaticConsts.TEN_TIME_GATCHA_ROLL_COST : StaticConsts.ONE_TIME_GATCHA_ROLL_COST,
                 });
 
                 if (callback != null)

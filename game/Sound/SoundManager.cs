@@ -226,11 +226,11 @@ namespace Sound
             SoundSource soundSource = null;
             // With no free source, the one holding the lowest id, i.e. the longest-playing sound,
             // is taken over.
-            soundSource = soundSources.FirstOrDefault((SoundSource x) => x.IsFree);
+            soundSource = soundSources.FirstOrDefault(x => x.IsFree);
             if (soundSource == null)
             {
-                int olderSoundSource = soundSources.Min((SoundSource x) => x.Id);
-                soundSource = soundSources.FirstOrDefault((SoundSource x) => x.Id == olderSoundSource);
+                int oldestId = soundSources.Min(x => x.Id);
+                soundSource = soundSources.FirstOrDefault(x => x.Id == oldestId);
             }
             return soundSource;
         }

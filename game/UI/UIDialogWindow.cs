@@ -493,14 +493,14 @@ namespace UI
             }
 
             GameObject girlObject = (GameObject)ResourceManager.Instance.GetResource<BaseResourceData>(girlResource).GetResource();
-            var temp = girlObject.GetComponent<UIGirl>();
+            var girlPrefab = girlObject.GetComponent<UIGirl>();
 
             if (girlFull != null)
             {
                 Destroy(girlFull.gameObject);
             }
 
-            girlFull = Instantiate(temp, girlTransform, false);
+            girlFull = Instantiate(girlPrefab, girlTransform, false);
             girlFull.Init(girl);
             girlFull.HideGirl(0f);
 
@@ -528,11 +528,11 @@ namespace UI
 
             // The index search stops at the current outfit's position among available outfits. It
             // is skipped entirely when there is no current outfit, so the index stays unchanged.
-            foreach (var out_ in girl.Outfits.Where(x => x.IsAvaliable))
+            foreach (var availableOutfit in girl.Outfits.Where(x => x.IsAvaliable))
             {
                 if (girl.CurrentOutfit != null)
                 {
-                    if (out_.Id != girl.CurrentOutfit.Id)
+                    if (availableOutfit.Id != girl.CurrentOutfit.Id)
                         outfitIndex++;
                     else
                         break;

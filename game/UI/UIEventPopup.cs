@@ -55,7 +55,7 @@ namespace UI
             }
             
             popupTitle.text = Locale.Get(info.TitleKey);
-            confirmButton.onClick.AddListener(OnConfirmButtonButtonClick);
+            confirmButton.onClick.AddListener(OnConfirmButtonClick);
             closeButton.onClick.AddListener(OnCancelButtonClick);
             shadowButton.onClick.AddListener(OnCancelButtonClick);
 
@@ -64,7 +64,7 @@ namespace UI
         }
         
 
-        private void OnConfirmButtonButtonClick()
+        private void OnConfirmButtonClick()
         {
             if (confirmCallback != null)
             {

@@ -135,7 +135,7 @@ namespace UI
                         // Each missing item costs 3 crystals: with 4 of 10 items the button shows
                         // (10 - 4) * 3 = 18. OnUpgradeButtonForCrystals charges the same formula,
                         // so the two must change together.
-                        this.upgradeButtonForCrystalsText.text = ((nextUpgradeLevel.ItemCounts - item.Count) * 3).ToString();
+                        this.upgradeButtonForCrystalsText.text = ((nextUpgradeLevel.ItemCounts - item.Count) * StaticConsts.COLLECTABLE_ITEM_COST).ToString();
                     }
                 }
                 
@@ -312,7 +312,7 @@ namespace UI
             
             var hardCurrency = StaticData.Data.Profile.HardCurrency;
             // Same price rule as the button label: 3 crystals per missing item.
-            var hardToNextLevel = (nextUpgradeLevel.ItemCounts - item.Count) * 3;
+            var hardToNextLevel = (nextUpgradeLevel.ItemCounts - item.Count) * StaticConsts.COLLECTABLE_ITEM_COST;
 
             if (hardCurrency >= hardToNextLevel)
             {

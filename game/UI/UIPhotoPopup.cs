@@ -385,8 +385,7 @@ namespace UI
 			
 			public void SetData(NewPhotoPopupData newPhotoPopupData)
 			{
-				var backgorund = (Sprite) Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>("outfit_preview_background").GetResource();
-				outfitBackground.sprite = backgorund;
+				outfitBackground.sprite = (Sprite) Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>("outfit_preview_background").GetResource();
 
 				// The resource key is FullResourceId plus an outfit suffix; types not listed get
 				// no suffix.
@@ -420,7 +419,7 @@ namespace UI
 						break;
 				}
 				
-				var girlObj = ((GameObject) Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>(girlResource).GetResource()).GetComponent<UIGirl>();
+				var girlPrefab = ((GameObject) Singleton<ResourceManager>.Instance.GetResource<BaseResourceData>(girlResource).GetResource()).GetComponent<UIGirl>();
 
 				// Removes the previous character so repeated SetData calls do not stack instances.
 				if (girlObject != null)
@@ -429,7 +428,7 @@ namespace UI
 					girlObject = null;
 				}
 				
-				girlObject = UnityEngine.Object.Instantiate(girlObj, outfitGirlTransform, false);
+				girlObject = UnityEngine.Object.Instantiate(girlPrefab, outfitGirlTransform, false);
 				girlObject.Init(newPhotoPopupData.girl);
 				
 				// Hide then show with zero duration sets the visible state at once.

@@ -96,7 +96,7 @@ namespace UI
                         if (MainInterface.Instance.PlayerData.MainData.HardCurrency >= skipCost)
                         {
                             QuestManager.Instance.TakeQuestReward(info.Id, true);
-                            NewServerManager.Instance.SendEvent<AnalyticSkipQuestData>(new AnalyticSkipQuestData{quest_id = info.Id, s_crystals = skipCost});
+                            NewServerManager.Instance.SendEvent(new AnalyticSkipQuestData{quest_id = info.Id, s_crystals = skipCost});
                         }
                         else
                         {
@@ -112,7 +112,7 @@ namespace UI
                                         if (MainInterface.Instance.PlayerData.MainData.HardCurrency >= skipCost)
                                         {
                                             QuestManager.Instance.TakeQuestReward(info.Id, true);
-                                            NewServerManager.Instance.SendEvent<AnalyticSkipQuestData>(new AnalyticSkipQuestData{quest_id = info.Id, s_crystals = skipCost});
+                                            NewServerManager.Instance.SendEvent(new AnalyticSkipQuestData{quest_id = info.Id, s_crystals = skipCost});
                                         }
                                         else
                                         {

@@ -102,25 +102,25 @@ namespace UI {
 
     private void OnItemClick() { 
       // Fallback key shown when the reward type or its data is not matched below.
-      string text = "error_title";
+      string tooltipText = "error_title";
 
       switch (info.Type) {
         case QuestRewardType.Girl:
           var girl = StaticData.Data.Girls.FirstOrDefault(x => x.Id == info.IntParameter);
           if (girl != null) {
-            text = Locale.Get(girl.Name);
+            tooltipText = Locale.Get(girl.Name);
           }
 
           break;
 
         case QuestRewardType.HardCurrency:
-          text = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("currency_item_1");
+          tooltipText = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("currency_item_1");
           break;
 
         case QuestRewardType.Item:
           var item = StaticData.Data.Items.FirstOrDefault(x => x.Id == info.IntParameter);
           if (item != null) {
-            text = Locale.Get(item.TitleKey);
+            tooltipText = Locale.Get(item.TitleKey);
           }
 
           break;
@@ -137,7 +137,7 @@ namespace UI {
               ownerGirl = StaticData.Data.Girls.FirstOrDefault(x => x.Id == message.GirlId);
 
               if (ownerGirl != null) {
-                text = string.Format(Locale.Get(photo.IsAnimated ? "animated_photo_for" : "photo_for"), Locale.Get(ownerGirl.Name));
+                tooltipText = string.Format(Locale.Get(photo.IsAnimated ? "animated_photo_for" : "photo_for"), Locale.Get(ownerGirl.Name));
               }
             }
           }
@@ -145,17 +145,17 @@ namespace UI {
           break;
 
         case QuestRewardType.Secret:
-          text = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("complete_all_tasks_reward");
+          tooltipText = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("complete_all_tasks_reward");
           break;
 
         case QuestRewardType.SoftCurrency:
-          text = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("currency_item_0");
+          tooltipText = Core.Singleton<LocalizationManager>.Instance.GetLocalizedText("currency_item_0");
           break;
       }
 
       // Guards against an empty localization result so no blank tooltip opens.
-      if (!string.IsNullOrEmpty(text)) {
-        Core.Singleton<Tooltip.TooltipManager>.Instance.ShowTooltip(text, tooltipButton.GetComponent<RectTransform>());
+      if (!string.IsNullOrEmpty(tooltipText)) {
+        Core.Singleton<Tooltip.TooltipManager>.Instance.ShowTooltip(tooltipText, tooltipButton.GetComponent<RectTransform>());
       }
     }
   }

@@ -78,10 +78,10 @@ namespace UI {
         button.SetState(MenuButtonState.NotSelected, false);
       }
 
-      UIMenuButton buttn = menuButtons.FirstOrDefault(x => x.Type == controller.MenuButtonType);
-      if (buttn != null)
+      UIMenuButton selectedButton = menuButtons.FirstOrDefault(x => x.Type == controller.MenuButtonType);
+      if (selectedButton != null)
       {
-        buttn.SetState(MenuButtonState.Selected, false);
+        selectedButton.SetState(MenuButtonState.Selected, false);
       }
 
       // Panels are set before the tab lists are rebuilt, because an empty daily or event list may

@@ -66,14 +66,14 @@ namespace UI
                     salesStok.Transform.gameObject.SetActive(false);
                 }
                 
-                var firstOrDefault = salesStocks.FirstOrDefault(x => x.Type == shopPackInfo.StockType);
-                if (firstOrDefault != null)
+                var matchingStock = salesStocks.FirstOrDefault(x => x.Type == shopPackInfo.StockType);
+                if (matchingStock != null)
                 {
-                    firstOrDefault.Transform.gameObject.SetActive(true);
+                    matchingStock.Transform.gameObject.SetActive(true);
                     // Only the Discount50 badge gets its text set; Discount 0.5 shows "50%".
-                    if (firstOrDefault.Type == StockType.Discount50)
+                    if (matchingStock.Type == StockType.Discount50)
                     {
-                        firstOrDefault.Text.text = String.Format((shopPackInfo.Discount * 100).ToString() + "%");
+                        matchingStock.Text.text = String.Format((shopPackInfo.Discount * 100).ToString() + "%");
                     }
                 }
             }
@@ -88,10 +88,10 @@ namespace UI
                 
                 // The promo layout is picked by matching its image key to the pack's ShopImage; no
                 // match leaves every layout hidden.
-                var firstOrDefault = salesPromos.FirstOrDefault(x => x.PromoImageKey == this.shopPackInfo.ShopImage);
-                if (firstOrDefault != null)
+                var matchingPromo = salesPromos.FirstOrDefault(x => x.PromoImageKey == this.shopPackInfo.ShopImage);
+                if (matchingPromo != null)
                 {
-                    firstOrDefault.Transform.gameObject.SetActive(true);
+                    matchingPromo.Transform.gameObject.SetActive(true);
                 }
             }
 
@@ -106,10 +106,10 @@ namespace UI
                     // Item tiles go under the ItemsTransform of the matching promo layout; with no
                     // match or no ItemsTransform the item is skipped. Tiles are added without
                     // clearing old ones.
-                    var firstOrDefault = salesPromos.FirstOrDefault(x => x.PromoImageKey == this.shopPackInfo.ShopImage);
-                    if (firstOrDefault != null && firstOrDefault.ItemsTransform!=null)
+                    var matchingPromo = salesPromos.FirstOrDefault(x => x.PromoImageKey == this.shopPackInfo.ShopImage);
+                    if (matchingPromo != null && matchingPromo.ItemsTransform!=null)
                     {
-                        var shopItem = Instantiate(itemPrefab, firstOrDefault.ItemsTransform, false);
+                        var shopItem = Instantiate(itemPrefab, matchingPromo.ItemsTransform, false);
                         shopItem.Init(item.IconResourceId, item.Count);    
                     }
                     

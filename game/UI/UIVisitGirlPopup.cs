@@ -84,7 +84,7 @@ namespace UI
         /// and never removed, so each Init on the same instance would stack another handler per
         /// button.
         /// </summary>
-        public override void Init(int weight, object data, Action<UIBasePopup> confirmCallback, Action<UIBasePopup> cancelCallback, int? order = default)
+        public override void Init(int weight, object data, Action<UIBasePopup> confirmCallback, Action<UIBasePopup> cancelCallback, int? order = null)
         {
             base.Init(weight, data, confirmCallback, cancelCallback, order);
             rewards = new List<RewardElement>();

@@ -213,7 +213,7 @@ namespace Game.Match3
             if (currentGem == null)
                 return;
 
-            currentGem.UnTouch(TOUCH_GEM_TIME);
+            currentGem.UnTouch(UNTOUCH_GEM_TIME);
 
             // Only adjacent cells can extend or shorten the chain.
             if (!currentGem.Cell.SubCells.ContainsValue(gem.Cell))
@@ -305,14 +305,14 @@ namespace Game.Match3
 
             if (currentGem != null)
             {
-                currentGem.UnTouch(TOUCH_GEM_TIME);
+                currentGem.UnTouch(UNTOUCH_GEM_TIME);
             }
 
             currentGem = null;
 
             if (gem != null)
             {
-                gem.UnTouch(TOUCH_GEM_TIME);
+                gem.UnTouch(UNTOUCH_GEM_TIME);
             }
 
             foreach (var cell in cells)
@@ -480,7 +480,7 @@ namespace Game.Match3
                 }
                 yield return DestroyGem(linkedGems[k]);
                 linkedGems[k].Cell.SetComplimentState(false);
-                yield return new WaitForSeconds(0.1f);
+                yield return new WaitForSeconds(DESTROY_GEM_TIME);
             }
             lastGem.Cell.SetComplimentState(false);
 
@@ -492,7 +492,7 @@ namespace Game.Match3
             else if(lastGem.Info.Type == GemType.Heart)
             Singleton<SoundManager>.Instance.PlaySound("heart_destroy7");
             yield return DestroyGem(lastGem);
-            yield return new WaitForSeconds(0.1f);
+            yield return new WaitForSeconds(DESTROY_GEM_TIME);
 
             yield return DestroyLinkedSuperGems();
 
@@ -786,12 +786,12 @@ namespace Game.Match3
             // division (for example, 15 becomes 7), unless the DisableUnfavoriteGem power-up is
             // selected.
             if (gem.Info.Type == girl.FavoriteGem) 
-                baseValue = gem.Info.BaseValue * 2;
+                baseValue = gem.Info.BaseValue * StaticConsts.FAVORITE_GEM_SCORE_MULTYPLIER;
             else if (gem.Info.Type == girl.UnfavoriteGem)
             {
                 if ((Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedPowerUp & PowerUpType.DisableUnfavoriteGem) != PowerUpType.DisableUnfavoriteGem)
                 {
-                    baseValue = gem.Info.BaseValue / 2;
+                    baseValue = gem.Info.BaseValue / StaticConsts.UNFAVORITE_GEM_SCORE_MULTYPLIER;
                 }
             }
             switch (gem.Info.Type)
@@ -1023,7 +1023,7 @@ namespace Game.Match3
                     if (!needToDestroyGems[i].DelayedDestroy)
                         continue;
                     yield return DestroyGem(needToDestroyGems.ToArray()[i], true, true);
-                    yield return new WaitForSeconds(0.1f);
+                    yield return new WaitForSeconds(DESTROY_GEM_TIME);
                 }
 
                 needToDestroyGems = new List<GemElement>();
@@ -1323,7 +1323,7 @@ namespace Game.Match3
                             continue;
                     }
                     yield return DestroyGem(GetCell(i, (int)fieldSize.y - 1).CurrentGem, true, true);
-                    yield return new WaitForSeconds(0.1f);
+                    yield return new WaitForSeconds(DESTROY_GEM_TIME);
                     needToDrop = true;
                 }
             }
@@ -1440,9 +1440,9 @@ namespace Game.Match3
         /// </summary>
         private int CheckCell(FieldCell cell)
         {
-            var iterator = 0;
+            var connectedCount = 0;
             if (cell == null)
-                return iterator;
+                return connectedCount;
 
             foreach (var subCell in cell.SubCells)
             {
@@ -1461,11 +1461,11 @@ namespace Game.Match3
                 // Non-interactable gems are marked as visited but neither counted nor expanded.
                 if (subCell.Value.CurrentGem.Info.IsInteractable)
                 {
-                    iterator += 1 + CheckCell(GetCell(subCell.Value.CurrentGem.Column, subCell.Value.CurrentGem.Row));
+                    connectedCount += 1 + CheckCell(GetCell(subCell.Value.CurrentGem.Column, subCell.Value.CurrentGem.Row));
                 }
             }
 
-            return iterator;
+            return connectedCount;
         }
 
         private IEnumerator CreateNewGems()
@@ -1773,18 +1773,18 @@ namespace Game.Match3
             {
                 for (var j = 0; j < fieldSize.y; j++)
                 {
-                    float isEven = 0;
+                    float oddColumnOffset = 0;
                     var cell = Instantiate(fieldCellprefab, backgroundTransform, false);
                     cell.Init();
                     if (i%2 == 0)
                     {
-                        isEven = 0;
+                        oddColumnOffset = 0;
                     }
                     else
                     {
-                        isEven = -fieldCellprefab.Size.y / 2;
+                        oddColumnOffset = -fieldCellprefab.Size.y / 2;
                     }
-                    cell.transform.localPosition = new Vector3(x, y - isEven, 0f);
+                    cell.transform.localPosition = new Vector3(x, y - oddColumnOffset, 0f);
                     cell.Position = Vector3.zero;
                     cells.Add(new Vector2(i, j), cell);
                     GetCell(i, j).CanSpawnPowerUps = j < fieldSize.y / 2;

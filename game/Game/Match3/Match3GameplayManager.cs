@@ -82,7 +82,7 @@ namespace Game.Match3
                 {
                     // Until the first scenario is complete, the goal is a fixed 700 and all
                     // modifiers are ignored.
-                    player.Match3Data.GoalScore = 700;
+                    player.Match3Data.GoalScore = StaticConsts.FIRST_GAME_GOAL;
                 }
                 else
                 {
@@ -435,7 +435,7 @@ namespace Game.Match3
                 {
                     // The quest counts only the first super dates, by the pre-match value saved in
                     // StartGame. The farm quest counts every super date win.
-                    if (girl.PreviousSuperDate < 3)
+                    if (girl.PreviousSuperDate < StaticConsts.MAX_SUPER_DATE_LEVEL)
                     {
                         Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SuperDate, 1, girl.Id);
                     }
@@ -473,7 +473,7 @@ namespace Game.Match3
             {
                 new ZoneReward()
                 {
-                    ItemId = 0,
+                    ItemId = StaticConsts.SOFT_CURRENCY_ITEM_ID,
                     Count = response.item == null ? 0 : (int)response.item.soft
                 }
             };
@@ -528,7 +528,7 @@ namespace Game.Match3
                 newPhoto = StaticData.Data.Photos.FirstOrDefault(x => x.Id == msg.PhotoId);
             }
             // The first non-soft reward is the one reported to analytics and shown as a tooltip.
-            ZoneReward rewardItem = rewards.FirstOrDefault(x => x.ItemId != 0);
+            ZoneReward rewardItem = rewards.FirstOrDefault(x => x.ItemId != StaticConsts.SOFT_CURRENCY_ITEM_ID);
             ItemStaticData rewardItemStaticData = null;
             if (rewardItem != null)
             {

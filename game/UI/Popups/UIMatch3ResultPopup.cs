@@ -270,7 +270,7 @@ namespace UI.Popups
             MainInterface.Instance.PlayerData.MainData.OnMainDataChanged -= Refresh;
 
             // ItemId 0 marks the gold reward; its count is shown as an income tooltip.
-            var money = info.ZoneRewards == null ? null : info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
+            var money = info.ZoneRewards == null ? null : info.ZoneRewards.FirstOrDefault(x => x.ItemId == StaticConsts.SOFT_CURRENCY_ITEM_ID);
             if (money != null)
             {
                 TooltipManager.Instance.ShowIncomeTooltip(IncomeTooltipType.Value, money.Count.ToString(),
@@ -296,7 +296,7 @@ namespace UI.Popups
             }
 
             // After three lose refills the ad is refused.
-            if (loseTimeData.refillCount >= 3) {
+            if (loseTimeData.refillCount >= LoseRefillTimeData.LIMIT) {
                 TooltipManager.Instance.ShowFloatingTooltip(Locale.Get("ads_lose_refill_extra_limit"), 5f);
                 return;
             }
@@ -338,7 +338,7 @@ namespace UI.Popups
             }
             else if (type == AdsManager.AdsRewardType.additionalCurrency)
             {
-                var money = info.ZoneRewards == null ? null : info.ZoneRewards.FirstOrDefault(x => x.ItemId == 0);
+                var money = info.ZoneRewards == null ? null : info.ZoneRewards.FirstOrDefault(x => x.ItemId == StaticConsts.SOFT_CURRENCY_ITEM_ID);
                 if (money != null) {
                     NewServerManager.Instance.AddAdditionalCurrencyForWinAndAds(
                         softWalue: money.Count, 
@@ -357,7 +357,7 @@ namespace UI.Popups
                 Debug.Log("Not correct AdsManager.AdsRewardType");
             }
 
-            adsButton.interactable = false;;
+            adsButton.interactable = false;
         }
     }
 }

@@ -74,7 +74,7 @@ namespace UI.Popups
         {
             this.mode = mode;
             UserSkillStaticData userSkillStaticData = StaticData.Data.GetUserSkill(UserSkillType.Flirt);
-            ItemStaticData itemStaticData = StaticData.Data.Items.FirstOrDefault((ItemStaticData x) => x.PowerUpType == powerUpType);
+            ItemStaticData itemStaticData = StaticData.Data.Items.FirstOrDefault(x => x.PowerUpType == powerUpType);
             if (itemStaticData != null)
             {
                 info = itemStaticData;
@@ -109,17 +109,17 @@ namespace UI.Popups
             {
                 // Picks the Flirt upgrade matching the current level; with no match the modifier
                 // falls back to 1, meaning no bonus.
-                UserSkillUpgrade userSkillUpgrade = userSkillStaticData.Upgrades.FirstOrDefault((UserSkillUpgrade x) => x.Level == userSkillStaticData.CurrentUpgrade);
+                UserSkillUpgrade userSkillUpgrade = userSkillStaticData.Upgrades.FirstOrDefault(x => x.Level == userSkillStaticData.CurrentUpgrade);
                 
                 int tooltipValue = 0;
 
                 // The base tooltip value depends only on the title key; keys not listed here leave
                 // it at 0.
                 switch(info.TitleKey) {
-                    case "power_up_0": tooltipValue = 250; break;
-                    case "power_up_1": tooltipValue = 500; break;
-                    case "power_up_2": tooltipValue = 750; break;
-                    case "ads_power_up": tooltipValue = 100; break;
+                    case "power_up_0": tooltipValue = StaticConsts.POWER_UP_0_POINTS; break;
+                    case "power_up_1": tooltipValue = StaticConsts.POWER_UP_1_POINTS; break;
+                    case "power_up_2": tooltipValue = StaticConsts.POWER_UP_2_POINTS; break;
+                    case "ads_power_up": tooltipValue = StaticConsts.ADS_POWER_UP_POINTS; break;
                 }
 
                 float extraModifier = (userSkillUpgrade == null) ? 1f : userSkillUpgrade.ExtraModifier;
@@ -148,8 +148,7 @@ namespace UI.Popups
                 // this flips only this item's bit.
                 if ((MainInterface.Instance.PlayerData.MainData.SelectedPowerUp & info.PowerUpType) == info.PowerUpType)
                 {
-                    Maindata mainData = MainInterface.Instance.PlayerData.MainData;
-                    mainData.SelectedPowerUp &= ~info.PowerUpType;
+                    MainInterface.Instance.PlayerData.MainData.SelectedPowerUp &= ~info.PowerUpType;
                 }
                 else
                 {

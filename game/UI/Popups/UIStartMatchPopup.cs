@@ -58,7 +58,7 @@ namespace UI.Popups
 
         private StartMatchPopupData data;
 
-        public override void Init(int weight, object data, Action<UIBasePopup> confirmCallback, Action<UIBasePopup> cancelCallback, int? order = default(int?))
+        public override void Init(int weight, object data, Action<UIBasePopup> confirmCallback, Action<UIBasePopup> cancelCallback, int? order = null)
         {
             base.Init(weight, data, confirmCallback, cancelCallback, order);
             this.data = (StartMatchPopupData)data;
