@@ -54,9 +54,9 @@ public class MapTests
         Play.Tap("Button Quest");
         Assert.True(Object.FindObjectOfType<UIQuestsWindow>() != null);
         Play.Tap("Button Shop");
-        Assert.True(Object.FindObjectOfType<UiShopWindow>() != null);
+        Assert.True(Object.FindObjectOfType<UIShopWindow>() != null);
         Play.Tap("Button Map");
-        Assert.True(Object.FindObjectOfType<UIPhoneWindow>() == null && Object.FindObjectOfType<UiShopWindow>() == null);
+        Assert.True(Object.FindObjectOfType<UIPhoneWindow>() == null && Object.FindObjectOfType<UIShopWindow>() == null);
 
         Play.Tap("addDollarsButton");
         Play.AssertShows(" coins\"");

@@ -1162,7 +1162,7 @@ namespace Server
         {
             CheckInternetConnection(() =>
             {
-                var request = new ServerServerSendEmailRequest
+                var request = new ServerSendEmailRequest
                 {
                     item = new ServerSendEmailRequestItem
                     {
@@ -1174,7 +1174,7 @@ namespace Server
                         }
                     },
                 };
-                StartCoroutine(ServerPostCoroutine<ServerServerSendEmailRequest, ServerActionResponse>(serverData.Token, request, $"/api/action/",
+                StartCoroutine(ServerPostCoroutine<ServerSendEmailRequest, ServerActionResponse>(serverData.Token, request, $"/api/action/",
                     response =>
                     {
                         if (response.error_code == 0)

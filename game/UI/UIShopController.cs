@@ -6,7 +6,7 @@ using Server;
 
 namespace UI {
   public class UIShopController : UIBaseController {
-    private UiShopWindow window;
+    private UIShopWindow window;
 
     [HideInInspector] public MenuButtonType MenuButtonType;
 
@@ -22,7 +22,7 @@ namespace UI {
         MenuButtonType = MenuButtonType.Sales;
       }
 
-      window = windowInst.GetComponent<UiShopWindow>();
+      window = windowInst.GetComponent<UIShopWindow>();
 
       window.Init(this);
       animation = window.GetComponent<UIAnimation>();

@@ -9,7 +9,7 @@ namespace UI
     /// Shop window: feeds pack lists and tab state from the controller to the view and passes buy
     /// taps back.
     /// </summary>
-    public class UiShopWindow : UIBaseWindow, UIShopViewDelegate
+    public class UIShopWindow : UIBaseWindow, UIShopViewDelegate
     {
         private UIShopController controller;
         [SerializeField]

@@ -3,7 +3,7 @@ using JetBrains.Annotations;
 namespace Server
 {
     [Serializable]
-    public class ServerServerSendEmailRequest : ServerBaseRequest
+    public class ServerSendEmailRequest : ServerBaseRequest
     {
         public ServerSendEmailRequestItem item;
     }
