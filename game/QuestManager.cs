@@ -262,7 +262,7 @@ public class QuestManager : Singleton<QuestManager>
                     {
                         GirlStaticData girl = null;
                         GirlOutfitInfo outfit = null;
-                        StaticDataExtensions.GetGirlAndOutfitInfoByItemId(StaticData.Data, itemStaticData.Id, out outfit, out girl);
+                        StaticData.Data.GetGirlAndOutfitInfoByItemId(itemStaticData.Id, out outfit, out girl);
 
                         if (outfit != null && girl != null)
                         {

@@ -346,7 +346,7 @@ public class UIGatchaPopup : UIBasePopup {
                     Action buyAction = () => {
                         Debug.Log("Gallery buy size: " + data.price + " / " + data.type);
                         Singleton<NewServerManager>.Instance.UpdateGallerySize(data, () => {
-                            D2D.Send(D2D.Add(D2D.CreateCustom(), "size", data.size), "buyPhotoMemory");
+                            D2D.CreateCustom().Add("size", data.size).Send("buyPhotoMemory");
                         });
                     };
                     // The currency type picks which balance is checked and which shop tab opens;

@@ -45,7 +45,7 @@ public class UIInventoryElement : MonoBehaviour
     {
         // Lists every zone whose rewards include this item's id; an empty list is expected to
         // yield an empty string.
-        var stringForTooltip = ZoneExtension.GetStringForTooltip(StaticData.Data.Zones.Where(zone => zone.ZoneRewards.FirstOrDefault(reward => reward.ItemId == info.Id) != null).ToList());
+        var stringForTooltip = StaticData.Data.Zones.Where(zone => zone.ZoneRewards.FirstOrDefault(reward => reward.ItemId == info.Id) != null).ToList().GetStringForTooltip();
         // With no source zones the tooltip shows only the item title, without a trailing newline.
         if (stringForTooltip != "")
         {

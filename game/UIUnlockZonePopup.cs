@@ -113,7 +113,7 @@ public class UIUnlockZonePopup : UIBasePopup
         if (CheckZoneConditions())
         {
             WriteOfConditions();
-            D2D.Send(D2D.Add(D2D.CreateCustom(), "zone", Locale.GetDefault(this.data.Zone.ZoneInfo.TitleKey)), "unlockZone");
+            D2D.CreateCustom().Add("zone", Locale.GetDefault(this.data.Zone.ZoneInfo.TitleKey)).Send("unlockZone");
             NewServerManager.Instance.SendEvent(new AnalyticUnlockZoneData { currency = "Items" });
             if (confirmCallback != null)
             {

@@ -291,7 +291,7 @@ namespace Map
             profitTimer.gameObject.SetActive(true);
             profitTimer.StartTimer((int)Data.ProfitTimer);
             
-            D2D.Send(D2D.Add(D2D.CreateCustom(), "zone", Singleton<LocalizationManager>.Instance.GetLocalizedTextByDefault(Data.ZoneInfo.TitleKey)), "getZoneBonus");
+            D2D.CreateCustom().Add("zone", Singleton<LocalizationManager>.Instance.GetLocalizedTextByDefault(Data.ZoneInfo.TitleKey)).Send("getZoneBonus");
         }
 
         private void OnTimerComplete()

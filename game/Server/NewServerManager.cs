@@ -1832,7 +1832,7 @@ namespace Server
                         eventParams.Add("item", itemData.TitleKey.GetDefault());
                     }
                 }
-                D2D.Send(eventParams, "startMatch");
+                eventParams.Send("startMatch");
 
                 // A match start counts as 4 energy toward SpendEnergy quests.
                 Singleton<QuestManager>.Instance.UpdateQuestProgress(QuestGoalType.SpendEnergy, StaticConsts.MATCH_ENERGY_COST);

@@ -709,11 +709,11 @@ namespace UI
                 {
                     NewServerManager.Instance.RefillEnergy(() =>
                     {
-                        D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "startDialog"), "buyEnergy");
+                        D2D.CreateCustom().Add("from", "startDialog").Send("buyEnergy");
                     });
                 };
 
-                D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "startDialog"), "showBuyEnergy");
+                D2D.CreateCustom().Add("from", "startDialog").Send("showBuyEnergy");
 
                 UIManager.Instance.PopupManager.ShowPopup(UI.UIpopupType.BuyEnergyPopup, new BuyPopupInfo
                 {
@@ -838,11 +838,11 @@ namespace UI
                 {
                     NewServerManager.Instance.RefillEnergy(() =>
                     {
-                        D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "startDate"), "buyEnergy");
+                        D2D.CreateCustom().Add("from", "startDate").Send("buyEnergy");
                     });
                 };
 
-                D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "startDate"), "showBuyEnergy");
+                D2D.CreateCustom().Add("from", "startDate").Send("showBuyEnergy");
 
                 UIManager.Instance.PopupManager.ShowPopup(UI.UIpopupType.BuyEnergyPopup, new BuyPopupInfo
                 {
@@ -992,11 +992,11 @@ namespace UI
                 {
                     NewServerManager.Instance.RefillEnergy(() =>
                     {
-                        D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "startSuperDate"), "buyEnergy");
+                        D2D.CreateCustom().Add("from", "startSuperDate").Send("buyEnergy");
                     });
                 };
 
-                D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "startSuperDate"), "showBuyEnergy");
+                D2D.CreateCustom().Add("from", "startSuperDate").Send("showBuyEnergy");
 
                 UIManager.Instance.PopupManager.ShowPopup(UI.UIpopupType.BuyEnergyPopup, new BuyPopupInfo
                 {

@@ -285,9 +285,10 @@ namespace UI
 
                     if (girlGem != null)
                     {
-                        D2D.Send(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl",
-                            LocalizationManager.Instance.GetLocalizedTextByDefault(this.girl.Name)), "type",
-                            LocalizationManager.Instance.GetLocalizedTextByDefault(girlGem.TitleLocalizationKey)), "upgradeGirlSkill");
+                        D2D.CreateCustom()
+                            .Add("girl", LocalizationManager.Instance.GetLocalizedTextByDefault(this.girl.Name))
+                            .Add("type", LocalizationManager.Instance.GetLocalizedTextByDefault(girlGem.TitleLocalizationKey))
+                            .Send("upgradeGirlSkill");
                     }
 
                     QuestManager.Instance.UpdateQuestProgress(QuestGoalType.SpendItems, nextUpgradeLevel.ItemCounts,
@@ -343,9 +344,10 @@ namespace UI
 
                     if (girlGem != null)
                     {
-                        D2D.Send(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl",
-                            LocalizationManager.Instance.GetLocalizedTextByDefault(this.girl.Name)), "type",
-                            LocalizationManager.Instance.GetLocalizedTextByDefault(girlGem.TitleLocalizationKey)), "upgradeGirlSkill");
+                        D2D.CreateCustom()
+                            .Add("girl", LocalizationManager.Instance.GetLocalizedTextByDefault(this.girl.Name))
+                            .Add("type", LocalizationManager.Instance.GetLocalizedTextByDefault(girlGem.TitleLocalizationKey))
+                            .Send("upgradeGirlSkill");
                     }
 
                     QuestManager.Instance.UpdateQuestProgress(QuestGoalType.SpendItems, spentItems,

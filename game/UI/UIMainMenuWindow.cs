@@ -426,7 +426,7 @@ namespace UI
       Maindata mainData = Singleton<MainInterface>.Instance.PlayerData.MainData;
       // A devtodev custom event is sent when the buy-energy popup is shown, with the source
       // "addEnergyButton".
-      D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "addEnergyButton"), "showBuyEnergy");
+      D2D.CreateCustom().Add("from", "addEnergyButton").Send("showBuyEnergy");
       Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.BuyEnergyPopup, new BuyPopupInfo()
       {
         TitleKey = "buy_energy",
@@ -440,7 +440,7 @@ namespace UI
           return;
         Action buyAction = () => Singleton<NewServerManager>.Instance.RefillEnergy(() =>
         {
-          D2D.Send(D2D.Add(D2D.CreateCustom(), "from", "addEnergyButton"), "buyEnergy");
+          D2D.CreateCustom().Add("from", "addEnergyButton").Send("buyEnergy");
         });
         // The crystal balance is checked against MainData, while Refresh shows the Profile values.
         if (mainData.HardCurrency >= Data.StaticData.Data.Consts.EnergyRefillCost)

@@ -336,7 +336,7 @@ namespace UI
                     // purchases are not reported.
                     NewServerManager.Instance.UpdateGallerySize(data, ()=>
                         {
-                            D2D.Send(D2D.Add(D2D.CreateCustom(), "size", data.size), "buyPhotoMemory");
+                            D2D.CreateCustom().Add("size", data.size).Send("buyPhotoMemory");
                         });
                 };
 
@@ -429,12 +429,12 @@ namespace UI
                 UpdateGallerySize();
 
                 if (girl != null)
-                    D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl", Data.Localization.Locale.GetDefault(girl.Name)), "photoId", info.Id), "from", "photo"), "openPhotoLocked");
+                    D2D.CreateCustom().Add("girl", Data.Localization.Locale.GetDefault(girl.Name)).Add("photoId", info.Id).Add("from", "photo").Send("openPhotoLocked");
                 return;
             }
 
             if (girl != null)
-                D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl", Data.Localization.Locale.GetDefault(girl.Name)), "photoId", info.Id), "from", "photo"), "openPhoto");
+                D2D.CreateCustom().Add("girl", Data.Localization.Locale.GetDefault(girl.Name)).Add("photoId", info.Id).Add("from", "photo").Send("openPhoto");
 
             Core.Singleton<Sound.SoundManager>.Instance.PlaySound("photo_open");
 
@@ -459,7 +459,7 @@ namespace UI
                 UpdateGallerySize();
 
                 if (girl != null && photo != null)
-                    D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl", Data.Localization.Locale.GetDefault(girl.Name)), "photoId", photo.Id), "from", "message"), "openPhotoLocked");
+                    D2D.CreateCustom().Add("girl", Data.Localization.Locale.GetDefault(girl.Name)).Add("photoId", photo.Id).Add("from", "message").Send("openPhotoLocked");
                 return;
             }
 
@@ -467,7 +467,7 @@ namespace UI
             {
 
                 if (girl != null)
-                    D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(), "girl", Data.Localization.Locale.GetDefault(girl.Name)), "photoId", photo.Id), "from", "message"), "openPhoto");
+                    D2D.CreateCustom().Add("girl", Data.Localization.Locale.GetDefault(girl.Name)).Add("photoId", photo.Id).Add("from", "message").Send("openPhoto");
 
                 Core.Singleton<Sound.SoundManager>.Instance.PlaySound("photo_open");
 

@@ -260,15 +260,15 @@ namespace UI
                     break;
 
                 case Data.ShopPackType.StarterPack:
-                    D2D.Send(D2D.Add(D2D.Add(D2D.CreateCustom(), "from", "shop"), "name", info.GooglePlayId), "tapSaleOffer");
+                    D2D.CreateCustom().Add("from", "shop").Add("name", info.GooglePlayId).Send("tapSaleOffer");
                     break;
 
                 case Data.ShopPackType.HardCurrency:
-                    D2D.Send(D2D.Add(D2D.Add(D2D.CreateCustom(), "from", "shop"), "name", info.GooglePlayId), "tapCrystal");
+                    D2D.CreateCustom().Add("from", "shop").Add("name", info.GooglePlayId).Send("tapCrystal");
                     break;
 
                 case Data.ShopPackType.SoftCurrency:
-                    D2D.Send(D2D.Add(D2D.Add(D2D.CreateCustom(), "from", "shop"), "name", info.GooglePlayId), "tapMoney");
+                    D2D.CreateCustom().Add("from", "shop").Add("name", info.GooglePlayId).Send("tapMoney");
                     break;
             }
         }

@@ -124,7 +124,7 @@ namespace UI
                 // a reply, so the row updates at once.
                 info.CurrentUpgrade = nextUpgrade.Level;
                 Refresh();
-                D2D.Send(D2D.Add(D2D.CreateCustom(), "type", Localization.Locale.GetDefault(info.TitleKey)), "upgradeSkill");
+                D2D.CreateCustom().Add("type", Localization.Locale.GetDefault(info.TitleKey)).Send("upgradeSkill");
             });
             if (Singleton<MainInterface>.Instance.PlayerData.MainData.SoftCurrency >= nextUpgrade.UpgradeCost)
             {

@@ -328,7 +328,7 @@ namespace UI
                 // The analytics event "visitGirl" carries the default-language girl name and zone
                 // title and the popup's From value, so the values do not change with the player's
                 // language.
-                D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(),"girl",LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedGirl.Name)),"zone", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey)),"from",info.From.ToString()),"visitGirl");
+                D2D.CreateCustom().Add("girl", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedGirl.Name)).Add("zone", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey)).Add("from", info.From.ToString()).Send("visitGirl");
             }
             // Day-time-locked and empty zones close as a cancel even though the button reads OK.
             // VisitGirl and Locked confirm.

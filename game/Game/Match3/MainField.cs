@@ -650,11 +650,12 @@ namespace Game.Match3
                             n_extra_turns = Singleton<MainInterface>.Instance.PlayerData.Match3Data.BuyTurnsPower,
                         });
 
-                        D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(), "zone",
-                                                        Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey)), "girl",
-                                                    Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.Name)), "dateLevel",
-                                                Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentDate), "superDateLevel",
-                                            Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentSuperDate), "buyExtraTurns");
+                        D2D.CreateCustom()
+                            .Add("zone", Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey))
+                            .Add("girl", Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.Name))
+                            .Add("dateLevel", Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentDate)
+                            .Add("superDateLevel", Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentSuperDate)
+                            .Send("buyExtraTurns");
                     });
                 };
 

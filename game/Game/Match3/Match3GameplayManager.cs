@@ -552,13 +552,13 @@ namespace Game.Match3
                 n_extra_turns = Singleton<MainInterface>.Instance.PlayerData.Match3Data.BuyTurnsPower
             });
             // The date levels are sent one-based. CurrentDate 0 is sent as 1.
-            D2D.Send(D2D.Add(D2D.Add(D2D.Add(D2D.Add(D2D.Add(D2D.CreateCustom(),
-                "zone", Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey)),
-                "girl", Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.Name)),
-                "dateLevel", (Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentDate + 1)),
-                "superDateLevel", (Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentSuperDate + 1)),
-                "result", isWin ? "win" : "lose"),
-                "completeMatch");
+            D2D.CreateCustom()
+                .Add("zone", Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey))
+                .Add("girl", Locale.GetDefault(Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.Name))
+                .Add("dateLevel", (Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentDate + 1))
+                .Add("superDateLevel", (Singleton<MainInterface>.Instance.PlayerData.MainData.SelectedGirl.CurrentSuperDate + 1))
+                .Add("result", isWin ? "win" : "lose")
+                .Send("completeMatch");
 
             Singleton<UIManager>.Instance.PopupManager.ShowPopup(UIpopupType.Match3ResultPopup, new Match3ResultPopupInfo()
             {

@@ -268,11 +268,11 @@ namespace UI.Popups
 
         private void SendDevToDev()
         {
-            DevToDev.CustomEventParams customEventParams = D2D.Add(D2D.CreateCustom(), "item", LocalizationManager.Instance.GetLocalizedTextByDefault(info.TitleKey));
+            DevToDev.CustomEventParams customEventParams = D2D.CreateCustom().Add("item", LocalizationManager.Instance.GetLocalizedTextByDefault(info.TitleKey));
             // Date levels are sent 1-based: a CurrentDate of 0 is reported as 1.
-            D2D.Add(D2D.Add(D2D.Add(D2D.Add(D2D.Add(customEventParams, "from", "dateStart"), "zone", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey)), "girl", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedGirl.Name)), "dateLevel", MainInterface.Instance.PlayerData.MainData.SelectedGirl.CurrentDate + 1), "superDateLevel", MainInterface.Instance.PlayerData.MainData.SelectedGirl.CurrentSuperDate + 1);
+            customEventParams.Add("from", "dateStart").Add("zone", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedZone.ZoneInfo.TitleKey)).Add("girl", LocalizationManager.Instance.GetLocalizedTextByDefault(MainInterface.Instance.PlayerData.MainData.SelectedGirl.Name)).Add("dateLevel", MainInterface.Instance.PlayerData.MainData.SelectedGirl.CurrentDate + 1).Add("superDateLevel", MainInterface.Instance.PlayerData.MainData.SelectedGirl.CurrentSuperDate + 1);
 
-            D2D.Send(customEventParams, "buyPowerUp");
+            customEventParams.Send("buyPowerUp");
         }
 
         /// <summary>
